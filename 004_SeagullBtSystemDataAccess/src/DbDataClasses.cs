@@ -1,0 +1,2 @@
+namespace Seagull.BtSystem.DataAccess {
+}

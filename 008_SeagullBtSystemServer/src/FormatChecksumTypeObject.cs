@@ -1,0 +1,22 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace Seagull.BtSystem.Server
+{
+    [Serializable()]
+    [DesignerCategory("code")]
+    [DebuggerStepThrough()]
+    [XmlType(AnonymousType=true)]
+    [GeneratedCode("xsd", "2.0.50727.42")]
+    public class FormatChecksumTypeObject {
+        [XmlAttribute]
+        public string Name { get; set; }
+        [XmlAttribute]
+        public string Type { get; set; }
+        [XmlAttribute]
+        public string Checksum { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace Seagull.BtSystem.Server
+{
+    [Serializable()]
+    [DesignerCategory("code")]
+    [DebuggerStepThrough()]
+    [XmlType(AnonymousType=true)]
+    [GeneratedCode("xsd", "2.0.50727.42")]
+    public class ObjectPropertyType {
+        public ObjectPropertyType() {
+            this.Name = string.Empty;
+            this.Value = string.Empty;
+        }
+
+        [XmlAttribute]
+        public string Name { get; set; }
+        [XmlElement()]
+        public string Value { get; set; }
+    }
+}

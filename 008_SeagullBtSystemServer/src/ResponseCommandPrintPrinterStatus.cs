@@ -1,0 +1,19 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace Seagull.BtSystem.Server
+{
+    [Serializable()]
+    [DesignerCategory("code")]
+    [DebuggerStepThrough()]
+    [XmlType(AnonymousType=true)]
+    [GeneratedCode("xsd", "2.0.50727.42")]
+    public class ResponseCommandPrintPrinterStatus {
+        public string BeforeJobSubmit { get; set; }
+        public string WhenJobSpooled { get; set; }
+        public string WhenJobCompleted { get; set; }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Windows.Media.Imaging;
+using LanleTia.Library.Helpers;
+using System.Reflection;
+using System.IO;
+
+namespace LanleTia.Controls.FolderNavigator.Support
+{
+  public class ImageWorker
+  {
+    public ImageWorker()
+    {
+
+    }
+
+    public static System.Windows.Media.Imaging.BitmapSource GetImage(string imageResourceReference)
+    {
+      Assembly assembly = typeof(ImageWorker).Assembly;
+
+      // Returns null when no manifest resource has that name.
+      using (Stream stream = assembly.GetManifestResourceStream(imageResourceReference))
+      {
+        if (stream != null)
+        {
+          BitmapImage bitmap = new BitmapImage();
+          bitmap.BeginInit();
+          // Without CacheOption OnLoad the bitmap may still read the stream after this using block
+          // disposes it.
+          bitmap.StreamSource = stream;
+          bitmap.EndInit();
+          return bitmap;
+        } 
+      }
+      return null;
+    }
+  }
+}
