@@ -23,8 +23,8 @@ namespace LanleTia.Controls.FolderNavigator.Support
         {
           BitmapImage bitmap = new BitmapImage();
           bitmap.BeginInit();
-          // Without CacheOption OnLoad the bitmap may still read the stream after this using block
-          // disposes it.
+          // OnLoad reads the whole stream now, before this using block disposes it.
+          bitmap.CacheOption = BitmapCacheOption.OnLoad;
           bitmap.StreamSource = stream;
           bitmap.EndInit();
           return bitmap;
