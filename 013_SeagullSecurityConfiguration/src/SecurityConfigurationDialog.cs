@@ -6,7 +6,6 @@ using System.Security.Principal;
 
 using Seagull.BtSystem.Support;
 using Seagull.Security;
-using Seagull.Framework.Logging.BtSystem;
 using Seagull.Framework.BtSystem.Support.Licensing;
 using Seagull.Framework.Utility;
 using Seagull.Security.Configuration.Properties;
