@@ -45,7 +45,7 @@ namespace Seagull.Scales
             @"|(?<Tola>tola)" + // Tola
             @")?" +
             @"(?<NetStatus>[NG])" +
-            @"(?<Stable>\x20|\x3F)" +
+            @"(?:(?<Stable>\x20)|\x3F)" +
             @")" +
             @"(?:\x0D\x0A)";
 

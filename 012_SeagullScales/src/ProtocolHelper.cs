@@ -35,6 +35,10 @@ namespace Seagull.Scales
 			AddProtocol(new OhausAdventurerPro());
 			AddProtocol(new RiceLake520());
 			AddProtocol(new RiceLakeTP());
+			AddProtocol(new OhausAdventurer());
+			AddProtocol(new OhausCHBx11());
+			AddProtocol(new OhausNav());
+			AddProtocol(new NCI());
 #if IncludeStubbedProtocols
 			AddProtocol(new SMA_Standard());
 			AddProtocol(new Fairbanks2455());

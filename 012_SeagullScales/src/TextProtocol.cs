@@ -26,6 +26,9 @@ namespace Seagull.Scales
 		/// </summary>
 		private const int MaxDataLenght = 512;
 
+		protected const char CR = '\r';
+		protected const char LF = '\n';
+
 		private delegate Weight ParseWeightDelegate(string data, ref int foundIndex, ref int foundLength, out Weight netWeight, out Weight grossWeight, out Weight tareWeight);
 
 		/// <summary>
