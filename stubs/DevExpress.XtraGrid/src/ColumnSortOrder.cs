@@ -1,0 +1,10 @@
+// Replacement for DevExpress.Data: the sort order of a grid column.
+namespace DevExpress.Data
+{
+    public enum ColumnSortOrder
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}
