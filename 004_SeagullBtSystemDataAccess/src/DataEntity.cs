@@ -19,7 +19,7 @@ namespace Seagull.BtSystem.DataAccess {
 		Exclusive,
 	}
 
-	public enum ECacheLoadMethod { LoadAll = 0, LoadLazy };
+	public enum ECacheLoadMethod { LoadAll = 0, LoadLazy, LoadAllOnInit, Incremental, Fixed };
 
 	public enum ESqlSelect { All = 0, Count, Distinct, Fields, Max, Min };
 

@@ -1,7 +1,4 @@
 using System.Data.Common;
-using Seagull.BtSystem.Common;
-using Seagull.BtSystem.Common.Data;
-using Seagull.BtSystem.Common.Strings;
 namespace Seagull.BtSystem.DataAccess
 {
 	/// <summary>

@@ -1,8 +1,5 @@
 using System;
 using System.Data.Common;
-using Seagull.BtSystem.Common;
-using Seagull.BtSystem.Common.Data;
-using Seagull.BtSystem.Common.Strings;
 namespace Seagull.BtSystem.DataAccess
 {
 	/// <summary>

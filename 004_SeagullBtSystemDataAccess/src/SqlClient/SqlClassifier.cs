@@ -111,12 +111,6 @@ namespace Seagull.BtSystem.DataAccess.SqlClient
 
         #region Events
         /// <summary>
-        /// This is the delegate signature for error messages propagated from this class.
-        /// </summary>
-        /// <param name="errorNum">specified error number</param>
-        /// <param name="message">error message</param>
-        public delegate void ErrorMessageDelegate(int errorNum, string message);
-        /// <summary>
         /// Events and event raising/queuing methods
         /// </summary>
         public event ErrorMessageDelegate OnError;
