@@ -158,7 +158,7 @@ namespace FakeScale
 					case "JannerOnline":
 						return Encoding.ASCII.GetBytes(AnswerJanner(command));
 					case "Scanvaegt":
-						return command == "P" ? ScanvaegtFrame() : null;
+						return command == "P" ? ScanvaegtFrame(m_gross, m_tare, m_unit) : null;
 					default:
 						return Encoding.ASCII.GetBytes(AnswerSics(command.TrimEnd('\r', '\n')));
 				}
@@ -194,7 +194,7 @@ namespace FakeScale
 			{
 				case "<RM1>":
 				case "<RN1>":
-					return JannerFrame() + "\r\n";
+					return JannerFrame(m_gross, m_tare, m_unit) + "\r\n";
 				case "<TA1>":
 					m_tare = m_gross;
 					return "<00>\r\n";
@@ -212,10 +212,10 @@ namespace FakeScale
 		/// and net in 8 characters each, a 2-character unit, 6 filler digits, the CRC-16/MODBUS of
 		/// characters 1..54 as 8 decimal digits, '&gt;'.
 		/// </summary>
-		private string JannerFrame()
+		public static string JannerFrame(double gross, double tare, string unit)
 		{
 			string body = string.Format(Invariant, "000{0}1{1,8:0.000}{2,8:0.000}{3,8:0.000}{4}000000",
-				new string('0', 18), m_gross, m_tare, m_gross - m_tare, m_unit.PadRight(2).Substring(0, 2));
+				new string('0', 18), gross, tare, gross - tare, unit.PadRight(2).Substring(0, 2));
 			CRCTool crcTool = new CRCTool();
 			crcTool.Init(CRCTool.CRCCode.CRC16_Modus);
 			ulong crc = crcTool.crctable(Encoding.ASCII.GetBytes(body));
@@ -227,21 +227,21 @@ namespace FakeScale
 		/// digit, sign ('1' negative), 5 tare digits, XOR of bytes 1..14 as two nibbles + 64, ETX.
 		/// A value is digits * 10^exponent / 1000.
 		/// </summary>
-		private byte[] ScanvaegtFrame()
+		public static byte[] ScanvaegtFrame(double gross, double tare, string unit)
 		{
-			double net = m_gross - m_tare;
+			double net = gross - tare;
 			int exponent = 0;
-			while (Math.Round(Math.Max(Math.Abs(net), m_tare) * 1000 / Math.Pow(10, exponent)) > 99999)
+			while (Math.Round(Math.Max(Math.Abs(net), tare) * 1000 / Math.Pow(10, exponent)) > 99999)
 			{
 				exponent++;
 			}
-			byte status = (byte)(0x20 | 0x08 | (m_unit == "lb" ? 0x01 : 0x00));
+			byte status = (byte)(0x20 | 0x08 | (unit == "lb" ? 0x01 : 0x00));
 			string text = string.Format(Invariant, "{0}{1}{2}{3}{4}",
 				'0',
 				Digits(Math.Abs(net), exponent),
 				(char)('0' + exponent),
 				net < 0 ? '1' : '0',
-				Digits(m_tare, exponent));
+				Digits(tare, exponent));
 			byte[] frame = new byte[18];
 			frame[0] = 0x02;
 			frame[1] = status;
