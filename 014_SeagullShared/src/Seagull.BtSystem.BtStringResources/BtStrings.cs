@@ -9,5 +9,6 @@ namespace Seagull.BtSystem.BtStringResources
         public const string IDS_TABLE = "Table";
         public const string IDS_COMMAND = "Command";
         public const string IDS_MESSAGE = "Message";
+        public const string IDS_BATCH_MAKER_NAME = "Batch Maker";
     }
 }

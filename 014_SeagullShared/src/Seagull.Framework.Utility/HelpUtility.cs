@@ -1,0 +1,56 @@
+// Help for the suite's programs: the technical support page, named by
+// HKLM\SOFTWARE\Seagull Scientific\Common value TechSupportUrl; without it, support is not offered.
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace Seagull.Framework.Utility
+{
+    public static class HelpUtility
+    {
+        public const string TechSupportUrlValue = "TechSupportUrl";
+
+        private static string TechSupportUrl
+        {
+            get
+            {
+                try
+                {
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SeagullAppManager.InstallRegistryPath))
+                    {
+                        return key != null ? key.GetValue(TechSupportUrlValue) as string : null;
+                    }
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            }
+        }
+
+        /// <summary>Whether a technical support page is configured.</summary>
+        public static bool CanShowTechSupport
+        {
+            get { return !String.IsNullOrEmpty(TechSupportUrl); }
+        }
+
+        /// <summary>Opens the technical support page; false when none is configured or it can't be opened.</summary>
+        public static bool ShowTechSupport(IWin32Window owner)
+        {
+            string url = TechSupportUrl;
+            if (String.IsNullOrEmpty(url))
+                return false;
+            try
+            {
+                Process.Start(url);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(owner, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+    }
+}
