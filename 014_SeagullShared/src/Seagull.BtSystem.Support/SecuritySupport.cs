@@ -17,6 +17,24 @@ namespace Seagull.BtSystem.Support
             return HasPermission(ReprintPermission);
         }
 
+        public const string AdministerPermission = "Administer";
+        public const string ExitFullScreenPermission = "ExitFullScreen";
+
+        /// <summary>
+        /// The window the calling program shows its security prompts over.
+        /// </summary>
+        public static object ParentWindow { get; set; }
+
+        public static bool HasAdministerPermission()
+        {
+            return HasPermission(AdministerPermission);
+        }
+
+        public static bool HasExitFullScreenPermission()
+        {
+            return HasPermission(ExitFullScreenPermission);
+        }
+
         private static bool HasPermission(string permission)
         {
             SecurityXmlDoc doc = StorageManager.GetSecurityXmlDocument();

@@ -52,5 +52,39 @@ namespace Seagull.Framework.Utility
                 return false;
             }
         }
+
+        public const string RegisterUrlValue = "RegisterUrl";
+        public const string WebSiteUrlValue = "WebSiteUrl";
+
+        /// <summary>Opens the product registration page named by the RegisterUrl value; false when none is configured.</summary>
+        public static bool ShowRegisterOnTheWeb()
+        {
+            return OpenConfiguredUrl(RegisterUrlValue);
+        }
+
+        /// <summary>Opens the maker's web site named by the WebSiteUrl value; false when none is configured.</summary>
+        public static bool ShowSeagullOnTheWeb()
+        {
+            return OpenConfiguredUrl(WebSiteUrlValue);
+        }
+
+        private static bool OpenConfiguredUrl(string valueName)
+        {
+            string url = null;
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SeagullAppManager.InstallRegistryPath))
+                {
+                    url = key != null ? key.GetValue(valueName) as string : null;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            if (String.IsNullOrEmpty(url))
+                return false;
+            Process.Start(url);
+            return true;
+        }
     }
 }
