@@ -82,5 +82,29 @@ namespace Seagull.BtSystem.Support
         {
             return id != int.MinValue && id >= 0;
         }
+            /// <summary>Compares two texts in the invariant culture, with or without case.</summary>
+        public static bool EqualInvariantCulture(string a, string b, bool bIgnoreCase)
+        {
+            return string.Compare(a, b, bIgnoreCase, System.Globalization.CultureInfo.InvariantCulture) == 0;
+        }
+
+        /// <summary>
+        /// The folder backups go to (ends with a separator): the setting SEAGULL_ARCHIVE_PATH, else
+        /// Archive under the common application data folder; false when it does not exist.
+        /// </summary>
+        public static bool GetArchivePath(out string path)
+        {
+            path = Environment.GetEnvironmentVariable("SEAGULL_ARCHIVE_PATH");
+            if (string.IsNullOrEmpty(path))
+            {
+                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                    Path.Combine("Seagull", "Archive"));
+            }
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                path += Path.DirectorySeparatorChar;
+            }
+            return Directory.Exists(path);
+        }
     }
 }
