@@ -71,5 +71,40 @@ namespace Seagull.BtSystem.BtStringResources
                 return field == null ? null : field.GetValue(null) as string;
             }
         }
+            // Data service (008) strings.
+        public const string IDS_ALLOWED = "Allowed";
+        public const string IDS_ARCHIVED_AND_DELETED = "archived and deleted";
+        public const string IDS_ARCHIVE_DELETE_RECORDS = "Backup and delete old records";
+        public const string IDS_ATTEMPT_FAILED = "Attempt failed";
+        public const string IDS_BACKUP_SUCCESS = "The database {0} on {1} was backed up to {2}.";
+        public const string IDS_BARTENDER = "the label engine";
+        public const string IDS_CANCELLED = "Cancelled";
+        public const string IDS_CANNOT_CREATE_TEMPORARY_FORMAT_FILE = "Cannot create the temporary format file {0}";
+        public const string IDS_CANNOT_LOG_SECURITY_EVENT = "Cannot log the security event";
+        public const string IDS_COULDNT_SAVE_XML_REQUEST = "Could not save the XML request";
+        public const string IDS_DAYS = "days";
+        public const string IDS_DB_DEADLOCK = "A database deadlock occurred; the operation will be retried.";
+        public const string IDS_DELETED = "deleted";
+        public const string IDS_DELETE_OLDER_COMPLETE = "Records older than {0} {1} were deleted from the database {2} on {3}.";
+        public const string IDS_DELETE_RECORDS = "Delete old records";
+        public const string IDS_DENIED = "Denied";
+        public const string IDS_ERR_MAINTENANCE_RUNNING = "Database maintenance is already running on {0}.";
+        public const string IDS_GLOBAL_DATA_FIELD_ERROR = "Global data field error";
+        public const string IDS_MAINTENANCEOWNERFAIL = "The maintenance ownership could not be updated";
+        public const string IDS_MAINTENANCETASKFAIL = "The maintenance task failed";
+        public const string IDS_MAINTENANCE_COMPLETE = "Database maintenance completed at {0}. {1}";
+        public const string IDS_MAINTENANCE_DETAIL_MSG = "Records older than {0} {1} were {2}.";
+        public const string IDS_MAINTENANCE_OPERATION_STATUS_FAIL_ERROR_TIMESTAMP = "The maintenance operation {0} failed at {1}: {2}";
+        public const string IDS_MAINTENANCE_STARTED = "Database maintenance started at {0}.";
+        public const string IDS_MONTHS = "months";
+        public const string IDS_NULL_BACKUP_FILE = "No backup file was given";
+        public const string IDS_OK = "OK";
+        public const string IDS_PURGE_COMPLETE = "The database {0} on {1} was purged.";
+        public const string IDS_REQUEST_FAILED = "{0} could not run the request on {1}.";
+        public const string IDS_RESTORE_DB = "Restore";
+        public const string IDS_RESTORE_SUCCESS = "The database {0} on {1} was restored from {2}.";
+        public const string IDS_STARTING_SERVER_ERROR = "Error starting the data service";
+        public const string IDS_STOPPING_SERVER_ERROR = "Error stopping the data service";
+        public const string IDS_WEEKS = "weeks";
     }
 }

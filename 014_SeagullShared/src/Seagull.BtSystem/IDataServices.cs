@@ -16,6 +16,5 @@ namespace Seagull.BtSystem
         ISecurityLog GetSecurityLog();
         IBtGlobalData GetBtGlobalData();
         IServerProperties GetProperties();
-        void FlushDbTimingLog();
     }
 }
