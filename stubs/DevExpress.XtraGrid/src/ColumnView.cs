@@ -95,6 +95,8 @@ namespace DevExpress.XtraGrid.Views.Base
             if (m_dataView == null && dataSource is DataTable)
                 m_dataView = ((DataTable)dataSource).DefaultView;
             m_list = m_dataView != null ? m_dataView : dataSource as IList;
+            if (m_list == null && dataSource is IListSource)
+                m_list = ((IListSource)dataSource).GetList();
             if (m_dataView != null)
             {
                 m_dataView.ListChanged += DataView_ListChanged;

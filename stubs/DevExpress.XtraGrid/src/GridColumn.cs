@@ -11,6 +11,7 @@ namespace DevExpress.XtraGrid.Columns
         private string m_caption;
         private bool m_visible = true;
         private int m_width = 100;
+        private int m_groupIndex = -1;
 
         public GridColumn()
         {
@@ -35,6 +36,13 @@ namespace DevExpress.XtraGrid.Columns
         }
 
         public int VisibleIndex { get; set; }
+
+        /// <summary>The column's level in the grouping; -1 when the rows are not grouped by it.</summary>
+        public int GroupIndex
+        {
+            get { return m_groupIndex; }
+            set { m_groupIndex = value; }
+        }
 
         public int Width
         {
