@@ -19,6 +19,7 @@ namespace Seagull.BarTender.Print
     internal class PrintJobResult
     {
         public string OutputFile;
+        public int JobId;
         public string JobName;
         public string Printer;
         public int IdenticalCopies;
@@ -40,14 +41,9 @@ namespace Seagull.BarTender.Print
         /// the printed labels. Returns null, with an error in messages, when it can't print.</summary>
         public static PrintJobResult Print(LabelFormat format, string jobName, Messages messages)
         {
-            string printer = format.PrintSetup.PrinterName;
-            if (String.IsNullOrEmpty(printer))
-                printer = StandInSettings.DefaultPrinter;
-            if (String.IsNullOrEmpty(printer) || !StandInSettings.IsPrinter(printer))
-            {
-                messages.Add(new Message(String.Format("The printer '{0}' was not found.", printer), 3200, MessageSeverity.Error, "Printer"));
+            string printer = ResolvePrinter(format.PrintSetup.PrinterName, messages);
+            if (printer == null)
                 return null;
-            }
 
             // Prompt answers go into the substrings they feed.
             foreach (Prompt prompt in format.Prompts)
@@ -59,20 +55,61 @@ namespace Seagull.BarTender.Print
                     target.Value = prompt.Value;
             }
 
-            PrintJobResult result = new PrintJobResult();
-            result.Printer = printer;
-            result.JobName = String.IsNullOrEmpty(jobName) ? Path.GetFileNameWithoutExtension(format.FileName) : jobName;
-            result.IdenticalCopies = format.PrintSetup.SupportsIdenticalCopies ? Math.Max(1, format.PrintSetup.IdenticalCopiesOfLabel) : 1;
-            result.SerializedLabels = format.PrintSetup.SupportsSerializedLabels ? Math.Max(1, format.PrintSetup.NumberOfSerializedLabels) : 1;
-            for (int serial = 0; serial < result.SerializedLabels; serial++)
+            int copies = format.PrintSetup.SupportsIdenticalCopies ? Math.Max(1, format.PrintSetup.IdenticalCopiesOfLabel) : 1;
+            int serialized = format.PrintSetup.SupportsSerializedLabels ? Math.Max(1, format.PrintSetup.NumberOfSerializedLabels) : 1;
+            List<List<KeyValuePair<string, string>>> labels = new List<List<KeyValuePair<string, string>>>();
+            for (int serial = 0; serial < serialized; serial++)
             {
                 List<KeyValuePair<string, string>> values = new List<KeyValuePair<string, string>>();
                 foreach (SubString subString in format.SubStrings)
                     values.Add(new KeyValuePair<string, string>(subString.Name, subString.Serialized(serial)));
-                result.Labels.Add(values);
+                labels.Add(values);
             }
 
+            PrintJobResult result = Write(format, printer, jobName, copies, labels, messages);
+
+            // The serial substrings continue after the last printed label.
+            bool stepped = false;
+            foreach (SubString subString in format.SubStrings)
+            {
+                if (subString.SerialIncrement != 0)
+                {
+                    subString.Value = subString.Serialized(serialized);
+                    stepped = true;
+                }
+            }
+            if (stepped)
+                format.IsModified = true;
+            return result;
+        }
+
+        /// <summary>The printer to print to: the one named, else the default. Null, with an
+        /// error in messages, when there is no such printer.</summary>
+        public static string ResolvePrinter(string printer, Messages messages)
+        {
+            if (String.IsNullOrEmpty(printer))
+                printer = StandInSettings.DefaultPrinter;
+            if (String.IsNullOrEmpty(printer) || !StandInSettings.IsPrinter(printer))
+            {
+                messages.Add(new Message(String.Format("The printer '{0}' was not found.", printer), 3200, MessageSeverity.Error, "Printer"));
+                return null;
+            }
+            return printer;
+        }
+
+        /// <summary>Writes the job file for the given labels (the substring values of each
+        /// serialized label), each printed in the given number of identical copies.</summary>
+        public static PrintJobResult Write(LabelFormat format, string printer, string jobName, int copies, List<List<KeyValuePair<string, string>>> labels, Messages messages)
+        {
+            PrintJobResult result = new PrintJobResult();
+            result.Printer = printer;
+            result.JobName = String.IsNullOrEmpty(jobName) ? Path.GetFileNameWithoutExtension(format.FileName) : jobName;
+            result.IdenticalCopies = copies;
+            result.SerializedLabels = labels.Count;
+            result.Labels = labels;
+
             int number = Interlocked.Increment(ref s_jobNumber);
+            result.JobId = number;
             string fileName = String.Format(CultureInfo.InvariantCulture, "job-{0:yyyyMMdd-HHmmss-fff}-{1}-{2}.xml", DateTime.Now, System.Diagnostics.Process.GetCurrentProcess().Id, number);
             result.OutputFile = Path.Combine(StandInSettings.OutputFolder, fileName);
 
@@ -98,7 +135,7 @@ namespace Seagull.BarTender.Print
                     {
                         writer.WriteStartElement("SubString");
                         writer.WriteAttributeString("Name", value.Key);
-                        writer.WriteAttributeString("Value", value.Value);
+                        writer.WriteAttributeString("Value", value.Value ?? String.Empty);
                         writer.WriteEndElement();
                     }
                     writer.WriteEndElement();
@@ -112,19 +149,6 @@ namespace Seagull.BarTender.Print
                 }
                 writer.WriteEndElement();
             }
-
-            // The serial substrings continue after the last printed label.
-            bool stepped = false;
-            foreach (SubString subString in format.SubStrings)
-            {
-                if (subString.SerialIncrement != 0)
-                {
-                    subString.Value = subString.Serialized(result.SerializedLabels);
-                    stepped = true;
-                }
-            }
-            if (stepped)
-                format.IsModified = true;
 
             messages.Add(new Message(String.Format("The print job '{0}' was sent to '{1}': {2} label(s).", result.JobName, printer, result.LabelCount), 3000, MessageSeverity.Information, "Print"));
             return result;

@@ -155,8 +155,9 @@ namespace Seagull.BarTender.PrintServer.Tasks
         protected override bool OnRun()
         {
             string script = m_sourceType == XMLSourceType.File ? File.ReadAllText(m_script) : m_script;
+            string baseFolder = m_sourceType == XMLSourceType.File ? Path.GetDirectoryName(Path.GetFullPath(m_script)) : null;
             bool ok;
-            Response = XmlScriptRunner.Run(Engine, script, Messages, CloseFormatsAfterCompletion, out ok);
+            Response = XmlScriptRunner.Run(Engine, script, baseFolder, Messages, CloseFormatsAfterCompletion, out ok);
             return ok;
         }
     }
