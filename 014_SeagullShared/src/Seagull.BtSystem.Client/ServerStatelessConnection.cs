@@ -77,6 +77,14 @@ namespace Seagull.BtSystem.Client
         }
 
         /// <summary>
+        /// The service's reprint interface; null when the service is not running.
+        /// </summary>
+        public IBtReprintJob GetReprintJob()
+        {
+            return Service.GetReprintJob();
+        }
+
+        /// <summary>
         /// The service's settings interface; null when the service is not running.
         /// </summary>
         public IServerProperties GetProperties()
