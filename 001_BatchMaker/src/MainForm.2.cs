@@ -14,7 +14,6 @@ using System.Xml.Schema;
 using System.Windows.Forms;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraEditors;
-using Seagull.BartDi;
 using Seagull.BarTender.Print;
 using Seagull.Framework.Controls;
 
@@ -23,7 +22,6 @@ using Seagull.BtSystem.Support;
 using Seagull.BtSystem.UI;
 using Seagull.Framework.About;
 using Seagull.Framework.Interfaces;
-using Seagull.Framework.Interfaces.Srv;
 using Seagull.Librarian;
 using Seagull.Librarian.LocationSetup;
 using Seagull.Librarian.VaultSelector;
@@ -469,7 +467,7 @@ namespace BatchMaker
     /// <summary>
     /// Preprocess and filter a message before it is dispatched. Don't allow mouse events to do anything.
     /// </summary>
-    public bool PreFilterMessage(ref Message m)
+    public bool PreFilterMessage(ref System.Windows.Forms.Message m)
     {
       // Verify that this event is for this window.
       TabPage selectedTabPage = tabControl.SelectedTab;
