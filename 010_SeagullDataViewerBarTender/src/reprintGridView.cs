@@ -14,7 +14,6 @@ using DevExpress.XtraGrid;
 using DevExpress.Utils.Menu;
 using System.Drawing;
 using DevExpress.XtraGrid.Menu;
-using DevExpress.XtraGrid.Columns.BaseRenderView;
 using Seagull.BtSystem.DevExpressUtil;
 
 namespace Seagull.DataViewer.BarTender

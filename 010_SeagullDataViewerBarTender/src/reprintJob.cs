@@ -2,7 +2,7 @@ using System;
 using Seagull.BtSystem.Reprint;
 using System.Windows.Forms;
 using Seagull.DataViewer.DataAccess;
-using Seagull.BtSystem.Server;
+using Seagull.BtSystem.Support;
 using Seagull.XpoDataAccess;
 using Seagull.BtSystem.Network;
 
