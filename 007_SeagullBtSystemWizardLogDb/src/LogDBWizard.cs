@@ -49,5 +49,47 @@ namespace Seagull.BtSystem.Wizard.LogDb {
                 resourceCulture = value;
             }
         }
+        
+        internal static string IDS_WIZARD_UPGRADING {
+            get {
+                return ResourceManager.GetString("IDS_WIZARD_UPGRADING", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BACKING_UP_DATABASE {
+            get {
+                return ResourceManager.GetString("IDS_BACKING_UP_DATABASE", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BACKUP_TIMED_OUT {
+            get {
+                return ResourceManager.GetString("IDS_BACKUP_TIMED_OUT", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BACKUP_PASSED {
+            get {
+                return ResourceManager.GetString("IDS_BACKUP_PASSED", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BACKUP_FAILED_REASON {
+            get {
+                return ResourceManager.GetString("IDS_BACKUP_FAILED_REASON", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_BACKUP_FAILED {
+            get {
+                return ResourceManager.GetString("IDS_BACKUP_FAILED", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_WIZARD_CANT_CONNECT {
+            get {
+                return ResourceManager.GetString("IDS_WIZARD_CANT_CONNECT", resourceCulture);
+            }
+        }
     }
 }

@@ -67,6 +67,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
             // Passive is the default here; EvaluateBaseParameters turns it off when no ParentHWND
             // is given, and Run can set it again.
             m_config.PassiveMode = true;
+            m_WriteErrorHandler = delegate(string entry, bool bError) { if (bError) Console.Error.WriteLine(entry); };
         }
 
         // *********************************************************************

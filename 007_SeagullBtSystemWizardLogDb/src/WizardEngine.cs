@@ -8,7 +8,6 @@ using System.Data;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Seagull.BtSystem;
-using Seagull.BtSystem.BtSystemServices;
 using Seagull.BtSystem.BtStringResources;
 using Seagull.BtSystem.Client;
 using Seagull.BtSystem.DataAccess.SqlClient;
@@ -17,6 +16,7 @@ using Seagull.BtSystem.Support;
 using Seagull.BtSystem.Wizard.LogDb.Common;
 using Seagull.Framework.OS;
 using Seagull.Framework.Utility;
+using Resources = Seagull.BtSystem.Wizard.LogDb.LogDBWizard;
 
 namespace Seagull.BtSystem.Wizard.LogDb
 {

@@ -86,5 +86,17 @@ namespace Seagull.Framework.Utility
             Process.Start(url);
             return true;
         }
+            /// <summary>
+        /// The help file in the current UI language's folder beside the program (e.g. de\Help\x.chm)
+        /// when there is one, else the program's own (Help\x.chm).
+        /// </summary>
+        public static string GetLocalizedHelpFilePath(string helpFile)
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string relative = helpFile.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            string localized = System.IO.Path.Combine(System.IO.Path.Combine(baseDir,
+                System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName), relative);
+            return System.IO.File.Exists(localized) ? localized : System.IO.Path.Combine(baseDir, relative);
+        }
     }
 }
