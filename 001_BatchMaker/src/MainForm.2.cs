@@ -933,7 +933,8 @@ namespace BatchMaker
 
         // Get a sorted list of printers and paste them into our control.
         string[] installedPrinters = new string[PrinterSettings.InstalledPrinters.Count];
-        PrinterSettings.InstalledPrinters.CopyTo(installedPrinters, 0);
+        // Copied through ICollection, whose CopyTo Mono implements (its typed CopyTo throws).
+        ((System.Collections.ICollection)PrinterSettings.InstalledPrinters).CopyTo(installedPrinters, 0);
         // The natural ordering sorts embedded numbers by value, so "Printer 2" comes before
         // "Printer 10".
         Array.Sort(installedPrinters, new NaturalStringComparer());

@@ -347,6 +347,7 @@ namespace BatchMaker
             this.tabControl.Controls.Add(this.webPageTabPage);
             this.tabControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tabControl.Name = "tabControl";
+            this.tabControl.Size = new System.Drawing.Size(784, 339);
             //
             // labelTabPage
             //
@@ -356,6 +357,7 @@ namespace BatchMaker
             this.labelTabPage.Controls.Add(this.btFormatNameText);
             this.labelTabPage.Controls.Add(this.btFormatNameLabel);
             this.labelTabPage.Name = "labelTabPage";
+            this.labelTabPage.Size = new System.Drawing.Size(776, 313);
             this.labelTabPage.Padding = new System.Windows.Forms.Padding(3);
             this.labelTabPage.Text = "Label Format";
             this.btFormatNameLabel.AutoSize = true;
@@ -385,6 +387,7 @@ namespace BatchMaker
             //
             this.printOptionsTabPage.Controls.Add(this.overridesTableLayoutPanel);
             this.printOptionsTabPage.Name = "printOptionsTabPage";
+            this.printOptionsTabPage.Size = new System.Drawing.Size(776, 313);
             this.printOptionsTabPage.Text = "Print Options";
             this.overridesTableLayoutPanel.ColumnCount = 2;
             this.overridesTableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 200F));
@@ -455,6 +458,7 @@ namespace BatchMaker
             this.mediaHandlingTabPage.Controls.Add(this.numberOfLabelsNumericUpDown);
             this.mediaHandlingTabPage.Controls.Add(this.ignoreCaseCheckBox);
             this.mediaHandlingTabPage.Name = "mediaHandlingTabPage";
+            this.mediaHandlingTabPage.Size = new System.Drawing.Size(776, 313);
             this.mediaHandlingTabPage.Text = "Media Handling";
             this.mediaHandlingCheckBox.AutoSize = true;
             this.mediaHandlingCheckBox.Location = new System.Drawing.Point(10, 10);
@@ -505,6 +509,7 @@ namespace BatchMaker
             //
             this.subStringsTabPage.Controls.Add(this.panel1);
             this.subStringsTabPage.Name = "subStringsTabPage";
+            this.subStringsTabPage.Size = new System.Drawing.Size(776, 313);
             this.subStringsTabPage.Text = "Named Substrings";
             this.panel1.Controls.Add(this.subStringsGridControl);
             this.panel1.Controls.Add(this.subStringsErrorLabel);
@@ -518,6 +523,7 @@ namespace BatchMaker
             //
             this.queryPromptsTabPage.Controls.Add(this.panel2);
             this.queryPromptsTabPage.Name = "queryPromptsTabPage";
+            this.queryPromptsTabPage.Size = new System.Drawing.Size(776, 313);
             this.queryPromptsTabPage.Text = "Query Prompts";
             this.panel2.Controls.Add(this.queryPromptsGridControl);
             this.panel2.Controls.Add(this.queryPromptsErrorLabel);
@@ -530,6 +536,7 @@ namespace BatchMaker
             // webPageTabPage
             //
             this.webPageTabPage.Name = "webPageTabPage";
+            this.webPageTabPage.Size = new System.Drawing.Size(776, 313);
             this.webPageTabPage.Text = "Web Page";
             //
             // barTenderBackgroundWorker
