@@ -16,7 +16,8 @@ namespace Seagull.BarTender.PrintServer
         private readonly Window m_window = new Window();
         private Engine m_engine;
         private Thread m_thread;
-        private volatile bool m_stopping;
+        // Each start gets a new token; a thread runs only while its token is the current one.
+        private volatile object m_runToken;
         private DateTime m_started;
 
         internal TaskEngine(TaskManager manager, EngineSettings settings)
@@ -39,13 +40,13 @@ namespace Seagull.BarTender.PrintServer
 
         public bool IsAlive
         {
-            get { return m_thread != null && m_thread.IsAlive && !m_stopping; }
+            get { return m_thread != null && m_thread.IsAlive && m_runToken != null; }
         }
 
         /// <summary>Stops the engine at once; a task it is running ends as aborted.</summary>
         public void Terminate()
         {
-            m_stopping = true;
+            m_runToken = null;
             m_manager.TaskQueue.Wake();
         }
 
@@ -57,32 +58,32 @@ namespace Seagull.BarTender.PrintServer
         internal void Start()
         {
             m_engine = new Engine(m_settings);
-            m_stopping = false;
+            m_runToken = new object();
             m_started = DateTime.UtcNow;
             m_thread = new Thread(Run);
             m_thread.IsBackground = true;
             m_thread.Name = "Label engine stand-in";
-            m_thread.Start();
+            m_thread.Start(m_runToken);
         }
 
         internal void Stop(int timeoutMs)
         {
-            m_stopping = true;
+            m_runToken = null;
             m_manager.TaskQueue.Wake();
             if (m_thread != null && m_thread != Thread.CurrentThread)
                 m_thread.Join(Math.Max(0, timeoutMs));
         }
 
-        internal bool Stopping
+        internal bool IsCurrent(object runToken)
         {
-            get { return m_stopping; }
+            return runToken != null && runToken == m_runToken;
         }
 
-        private void Run()
+        private void Run(object runToken)
         {
-            while (!m_stopping)
+            while (IsCurrent(runToken))
             {
-                Task task = m_manager.TaskQueue.Take(this);
+                Task task = m_manager.TaskQueue.Take(this, runToken);
                 if (task == null)
                     continue;
 
@@ -95,7 +96,7 @@ namespace Seagull.BarTender.PrintServer
                     m_started = DateTime.UtcNow;
                 }
 
-                TaskStatus status = task.Run(this);
+                TaskStatus status = task.Run(this, runToken);
                 if (status == TaskStatus.Failed && task.Exception != null
                     && m_manager.RestartSchedule.Type == RestartSchedule.RestartType.OnlyOnFailure)
                 {

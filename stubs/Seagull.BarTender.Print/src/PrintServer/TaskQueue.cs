@@ -70,13 +70,13 @@ namespace Seagull.BarTender.PrintServer
         }
 
         /// <summary>The next task for an engine; null when the engine is stopping.</summary>
-        internal Task Take(TaskEngine engine)
+        internal Task Take(TaskEngine engine, object runToken)
         {
             lock (m_pending)
             {
-                while (m_pending.Count == 0 && !engine.Stopping)
+                while (m_pending.Count == 0 && engine.IsCurrent(runToken))
                     Monitor.Wait(m_pending, 1000);
-                if (engine.Stopping)
+                if (!engine.IsCurrent(runToken))
                     return null;
                 Task task = m_pending.First.Value;
                 m_pending.RemoveFirst();

@@ -51,7 +51,7 @@ namespace Seagull.BarTender.PrintServer.Tasks
             m_status = TaskStatus.Pending;
         }
 
-        internal TaskStatus Run(TaskEngine taskEngine)
+        internal TaskStatus Run(TaskEngine taskEngine, object runToken)
         {
             TaskEngine = taskEngine;
             Engine = taskEngine.Engine;
@@ -67,7 +67,7 @@ namespace Seagull.BarTender.PrintServer.Tasks
                 Messages.Add(new Message(ex.Message, 0, MessageSeverity.Error, "Task"));
                 status = TaskStatus.Failed;
             }
-            if (m_abortRequested || taskEngine.Stopping)
+            if (m_abortRequested || !taskEngine.IsCurrent(runToken))
                 status = TaskStatus.Aborted;
             End(status, taskEngine);
             return status;
