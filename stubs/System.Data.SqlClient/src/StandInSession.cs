@@ -1,0 +1,154 @@
+// SQL Server stand-in: one login's session on the server: its current database (an open SQLite
+// connection; master is an empty in-memory one), its transaction count, and the database-level
+// operations (CREATE/DROP/BACKUP/RESTORE DATABASE, USE) and rights checks.
+using System;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    internal class StandInSession : IDisposable
+    {
+        public StandInLogin Login;
+        public string DatabaseName = "master";
+        public SqliteConnection Db;
+        public int TranCount;
+        public int RowCount;
+
+        public StandInSession(StandInLogin login, string database)
+        {
+            Login = login;
+            Use(string.IsNullOrEmpty(database) ? "master" : database, SqlErrors.CannotOpenDatabase);
+        }
+
+        public static SqliteConnection OpenFile(string name)
+        {
+            SqliteConnection db = new SqliteConnection("Data Source=" + StandInServer.DatabaseFile(name) +
+                                                       ";Version=3;BinaryGUID=False;Default Timeout=30;Pooling=False");
+            db.Open();
+            using (SqliteCommand command = db.CreateCommand())
+            {
+                command.CommandText = "PRAGMA foreign_keys = ON; CREATE TABLE IF NOT EXISTS __standin_objects " +
+                                      "(name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT, owner TEXT)";
+                command.ExecuteNonQuery();
+            }
+            return db;
+        }
+
+        /// <summary>
+        /// Switches the session to the database; error 911 (or the given number) when it does not
+        /// exist or the login has no access to it.
+        /// </summary>
+        public void Use(string name, int errorNumber)
+        {
+            if (!StandInServer.DatabaseExists(name))
+                throw SqlErrors.Create(errorNumber, string.Format("Database '{0}' does not exist.", name));
+            if (!HasAccess(name))
+                throw SqlErrors.Create(errorNumber, string.Format("Cannot open database \"{0}\" requested by the login.", name));
+            SqliteConnection db;
+            if (StandInServer.IsSystemDatabase(name))
+            {
+                db = new SqliteConnection("Data Source=:memory:;Version=3;BinaryGUID=False");
+                db.Open();
+            }
+            else
+            {
+                db = OpenFile(name);
+            }
+            if (Db != null)
+                Db.Dispose();
+            Db = db;
+            DatabaseName = name;
+            TranCount = 0;
+        }
+
+        public string Owner(string database)
+        {
+            if (StandInServer.IsSystemDatabase(database) || !File.Exists(StandInServer.DatabaseFile(database)))
+                return null;
+            using (SqliteConnection db = OpenFile(database))
+            using (SqliteCommand command = db.CreateCommand())
+            {
+                command.CommandText = "SELECT owner FROM __standin_objects WHERE name = '$database'";
+                return command.ExecuteScalar() as string;
+            }
+        }
+
+        public bool IsDbOwner(string database)
+        {
+            return Login.IsSysAdmin || Login.HasGrant(database, "db_owner")
+                   || string.Equals(Owner(database), Login.Name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool HasPermission(string database, string permission)
+        {
+            return IsDbOwner(database) || Login.HasGrant(database, permission);
+        }
+
+        public bool HasAccess(string database)
+        {
+            return StandInServer.IsSystemDatabase(database) || IsDbOwner(database) || Login.Grants.ContainsKey(database);
+        }
+
+        public void CreateDatabase(string name)
+        {
+            if (!Login.IsSysAdmin && !Login.ServerRoles.Contains("dbcreator"))
+                throw SqlErrors.Create(262, "CREATE DATABASE permission denied in database 'master'.");
+            if (StandInServer.DatabaseExists(name))
+                throw SqlErrors.Create(SqlErrors.DatabaseExists, string.Format("Database '{0}' already exists. Choose a different database name.", name));
+            using (SqliteConnection db = OpenFile(name))
+            using (SqliteCommand command = db.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO __standin_objects (name, type, owner) VALUES ('$database', 'DB', @owner)";
+                command.Parameters.AddWithValue("@owner", Login.Name);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public void DropDatabase(string name)
+        {
+            if (!IsDbOwner(name))
+                throw SqlErrors.Create(3701, string.Format("Cannot drop the database '{0}', because it does not exist or you do not have permission.", name));
+            if (string.Equals(name, DatabaseName, StringComparison.OrdinalIgnoreCase))
+                throw SqlErrors.Create(3702, string.Format("Cannot drop database \"{0}\" because it is currently in use.", name));
+            SqliteConnection.ClearAllPools();
+            File.Delete(StandInServer.DatabaseFile(name));
+        }
+
+        public void Backup(string name, string device)
+        {
+            if (!StandInServer.DatabaseExists(name) || StandInServer.IsSystemDatabase(name))
+                throw SqlErrors.Create(SqlErrors.DatabaseNotFound, string.Format("Database '{0}' does not exist.", name));
+            if (!IsDbOwner(name))
+                throw SqlErrors.Create(262, string.Format("BACKUP DATABASE permission denied in database '{0}'.", name));
+            File.Copy(StandInServer.DatabaseFile(name), DevicePath(device), true);
+        }
+
+        public void Restore(string name, string device)
+        {
+            if (!Login.IsSysAdmin && !Login.ServerRoles.Contains("dbcreator") && !IsDbOwner(name))
+                throw SqlErrors.Create(262, "CREATE DATABASE permission denied in database 'master'.");
+            string path = DevicePath(device);
+            if (!File.Exists(path))
+                throw SqlErrors.Create(3201, string.Format("Cannot open backup device '{0}'.", device));
+            if (string.Equals(name, DatabaseName, StringComparison.OrdinalIgnoreCase))
+                throw SqlErrors.Create(3101, "Exclusive access could not be obtained because the database is in use.");
+            File.Copy(path, StandInServer.DatabaseFile(name), true);
+        }
+
+        /// <summary>
+        /// A relative device name is a file in the server's backup folder.
+        /// </summary>
+        private static string DevicePath(string device)
+        {
+            return Path.IsPathRooted(device) ? device : Path.Combine(StandInServer.BackupFolder, device);
+        }
+
+        public void Dispose()
+        {
+            if (Db != null)
+                Db.Dispose();
+            Db = null;
+        }
+    }
+}
