@@ -14,6 +14,7 @@ using LanleTia.UI.MessageResponse;
 using LanleTia.Properties;
 using Seagull.Repository;
 using System.Windows;
+using Window = System.Windows.Window;
 
 namespace LanleTia.Commands
 {

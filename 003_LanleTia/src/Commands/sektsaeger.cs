@@ -10,6 +10,7 @@ namespace LanleTia.Commands {
     using System.Windows;
     using Seagull.BarTender.PrintServer;
     using LanleTia.UI.MessageResponse;
+    using Window = System.Windows.Window;
 
     internal class CommandPrintLabel_PrintWizard : ICommand
     {
@@ -155,7 +156,7 @@ namespace LanleTia.Commands {
                             this._printingPage.StartPrinting += new System.EventHandler(this.PrintingPage_StartPrinting);
                             this._printingPage.CancelPrinting += new System.EventHandler(this.PrintingPage_CancelPrinting);
                         }
-                        this._printingPage.PreviewImageDataContext = this._repositoryFile;
+                        this._printingPage.PreviewImageDataContext = item;
                         this._printWizardWindow.Add(this._printingPage);
                     }
                 }

@@ -42,7 +42,7 @@ namespace LanleTia.UI.MessageResponse
                 
             // Pack URI resolves the icon from the application's embedded resources, so the file
             // name must match a resource in the Resources folder.
-            this.IconSource = (ImageSource)iSourceConverter.ConvertFromString("pack://application:,,/Resources/" + filename);
+            this.IconSource = (ImageSource)iSourceConverter.ConvertFromString("pack://application:,,,/Resources/" + filename);
         }
 
 		#endregion

@@ -9,6 +9,7 @@ using System.Windows.Interop;
 using Seagull.BarTender.Print;
 using LanleTia.Properties;
 using LanleTia.Support;
+using Window = System.Windows.Window;
 
 #endregion // Using Directives
 

@@ -11,6 +11,8 @@ namespace LanleTia.UI.Windows
     /// </summary>
     public partial class GeneralOptionsPanel : UserControl
     {
+        private AppData _appData;
+
         /// <summary>
         /// Edits the general options held in AppData; values load when AppData is set and are saved
         /// only by WriteSettings.

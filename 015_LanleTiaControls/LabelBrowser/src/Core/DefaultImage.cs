@@ -5,41 +5,63 @@ using System.Windows.Media.Imaging;
 namespace LanleTia.Controls.LabelBrowser.Core
 {
     /// <summary>
-    /// Shared, frozen images read once from this assembly's embedded resources.
+    /// A shared, frozen image read once from this assembly's embedded resources; one instance
+    /// per resource name. It stands wherever a BitmapSource is wanted.
     /// </summary>
-    public static class DefaultImage
+    public class DefaultImage
     {
-        private static Dictionary<string, BitmapSource> m_images = new Dictionary<string, BitmapSource>();
+        private static Dictionary<string, DefaultImage> m_instances = new Dictionary<string, DefaultImage>();
+
+        private BitmapSource m_image;
+
+        private DefaultImage(BitmapSource image)
+        {
+            m_image = image;
+        }
 
         /// <summary>
-        /// The image held under the manifest resource name, or null when there is none.
+        /// The image (null when the resource holds none).
         /// </summary>
-        public static BitmapSource GetInstance(string manifestResourceName)
+        public BitmapSource Image
         {
-            lock (m_images)
+            get { return m_image; }
+        }
+
+        /// <summary>
+        /// The image held under the manifest resource name.
+        /// </summary>
+        public static DefaultImage GetInstance(string manifestResourceName)
+        {
+            lock (m_instances)
             {
-                BitmapSource image;
-                if (m_images.TryGetValue(manifestResourceName, out image))
+                DefaultImage instance;
+                if (m_instances.TryGetValue(manifestResourceName, out instance))
                 {
-                    return image;
+                    return instance;
                 }
 
+                BitmapImage bitmap = null;
                 using (Stream stream = typeof(DefaultImage).Assembly.GetManifestResourceStream(manifestResourceName))
                 {
                     if (stream != null)
                     {
-                        BitmapImage bitmap = new BitmapImage();
+                        bitmap = new BitmapImage();
                         bitmap.BeginInit();
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.StreamSource = stream;
                         bitmap.EndInit();
                         bitmap.Freeze();
-                        image = bitmap;
                     }
                 }
-                m_images[manifestResourceName] = image;
-                return image;
+                instance = new DefaultImage(bitmap);
+                m_instances[manifestResourceName] = instance;
+                return instance;
             }
+        }
+
+        public static implicit operator BitmapSource(DefaultImage defaultImage)
+        {
+            return (defaultImage == null) ? null : defaultImage.m_image;
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace LanleTia.DocumentLibrary
+{
+    public enum LibraryChangeAction
+    {
+        Add,
+        Delete,
+        Rename
+    }
+}
