@@ -44,11 +44,19 @@ namespace Seagull.BarTender.Print
         {
             if (String.IsNullOrEmpty(fileName))
                 throw new ArgumentNullException("fileName");
-            string fullName = Path.GetFullPath(fileName);
+            string fullName = Key(fileName);
             lock (m_open)
             {
                 DropIdle();
                 LabelFormat format = Find(fullName);
+                DateTime lastUse;
+                if (format != null && m_settings.OpenDocumentRefreshTime >= 0 && !format.IsModified
+                    && m_lastUse.TryGetValue(fullName, out lastUse) && File.Exists(fullName) && File.GetLastWriteTimeUtc(fullName) > lastUse)
+                {
+                    // The file changed since the format was last used: it is read again.
+                    m_open.Remove(format);
+                    format = null;
+                }
                 if (format == null)
                 {
                     format = new LabelFormat(fullName);
@@ -68,15 +76,15 @@ namespace Seagull.BarTender.Print
         {
             lock (m_open)
             {
-                LabelFormat old = Find(format.FileName);
+                LabelFormat old = Find(Key(format.FileName));
                 if (old != null)
                     m_open.Remove(old);
                 m_open.Add(format);
-                m_lastUse[format.FileName] = DateTime.UtcNow;
+                m_lastUse[Key(format.FileName)] = DateTime.UtcNow;
                 int limit = m_settings.OpenDocumentLimit;
                 while (limit >= 0 && m_open.Count > limit)
                 {
-                    m_lastUse.Remove(m_open[0].FileName);
+                    m_lastUse.Remove(Key(m_open[0].FileName));
                     m_open.RemoveAt(0);
                 }
             }
@@ -86,11 +94,11 @@ namespace Seagull.BarTender.Print
         {
             lock (m_open)
             {
-                LabelFormat format = Find(Path.GetFullPath(fileName));
+                LabelFormat format = Find(Key(fileName));
                 if (format != null)
                 {
                     m_open.Remove(format);
-                    m_lastUse.Remove(format.FileName);
+                    m_lastUse.Remove(Key(format.FileName));
                 }
             }
         }
@@ -106,7 +114,20 @@ namespace Seagull.BarTender.Print
 
         private LabelFormat Find(string fullName)
         {
-            return m_open.Find(f => String.Equals(f.FileName, fullName, StringComparison.OrdinalIgnoreCase));
+            return m_open.Find(f => String.Equals(Key(f.FileName), fullName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // Formats are known by their full path.
+        private static string Key(string fileName)
+        {
+            try
+            {
+                return Path.GetFullPath(fileName);
+            }
+            catch (Exception)
+            {
+                return fileName;
+            }
         }
 
         // Formats unused for longer than the idle time (in seconds; 0 or less keeps them) are closed.
@@ -115,7 +136,7 @@ namespace Seagull.BarTender.Print
             if (m_settings.OpenDocumentIdleTime <= 0)
                 return;
             DateTime limit = DateTime.UtcNow.AddSeconds(-m_settings.OpenDocumentIdleTime);
-            m_open.RemoveAll(f => m_lastUse.ContainsKey(f.FileName) && m_lastUse[f.FileName] < limit);
+            m_open.RemoveAll(f => m_lastUse.ContainsKey(Key(f.FileName)) && m_lastUse[Key(f.FileName)] < limit);
         }
 
         public IEnumerator<LabelFormat> GetEnumerator()
