@@ -51,7 +51,7 @@ namespace Seagull.BarTender.Print
                 LabelFormat format = Find(fullName);
                 DateTime lastUse;
                 if (format != null && m_settings.OpenDocumentRefreshTime >= 0 && !format.IsModified
-                    && m_lastUse.TryGetValue(fullName, out lastUse) && File.Exists(fullName) && File.GetLastWriteTimeUtc(fullName) > lastUse)
+                    && m_lastUse.TryGetValue(fullName, out lastUse) && File.Exists(LabelFormat.LocalPath(fullName)) && File.GetLastWriteTimeUtc(LabelFormat.LocalPath(fullName)) > lastUse)
                 {
                     // The file changed since the format was last used: it is read again.
                     m_open.Remove(format);
@@ -117,9 +117,11 @@ namespace Seagull.BarTender.Print
             return m_open.Find(f => String.Equals(Key(f.FileName), fullName, StringComparison.OrdinalIgnoreCase));
         }
 
-        // Formats are known by their full path.
+        // Formats are known by their full path, or their document library path.
         private static string Key(string fileName)
         {
+            if (LabelFormat.IsLibraryPath(fileName))
+                return fileName;
             try
             {
                 return Path.GetFullPath(fileName);

@@ -1,5 +1,6 @@
 // Stand-in for the label engine's SDK: a label format (.btw). The stand-in's format file is its
-// own plain XML, laid out as below; opening reads it and saving writes it.
+// own plain XML, laid out as below; opening reads it and saving writes it. A document library
+// path (lib://...) is read from and saved to the library's working copy (Seagull.Librarian).
 //
 //   <LabelFormat>
 //     <PrintSetup Printer="..." IdenticalCopiesOfLabel="1" NumberOfSerializedLabels="1" StartingPosition="0"
@@ -43,6 +44,23 @@ namespace Seagull.BarTender.Print
             get { return m_fileName; }
         }
 
+        /// <summary>The file the format is read from and saved to: for a document library path
+        /// ("lib://..."), the library's working copy of it.</summary>
+        internal string LocalFileName
+        {
+            get { return LocalPath(m_fileName); }
+        }
+
+        internal static bool IsLibraryPath(string fileName)
+        {
+            return fileName != null && fileName.StartsWith("lib://", StringComparison.OrdinalIgnoreCase);
+        }
+
+        internal static string LocalPath(string fileName)
+        {
+            return IsLibraryPath(fileName) ? Seagull.Librarian.LibrarianSupport.Instance.GetFileSystemPath(fileName) : fileName;
+        }
+
         /// <summary>True once a value of the format changed since it was read or saved.</summary>
         public bool IsModified { get; set; }
 
@@ -78,7 +96,7 @@ namespace Seagull.BarTender.Print
 
         private void EnsureLoaded()
         {
-            if (!m_loaded && File.Exists(m_fileName))
+            if (!m_loaded && File.Exists(LocalFileName))
                 Load();
         }
 
@@ -86,7 +104,7 @@ namespace Seagull.BarTender.Print
         internal void Load()
         {
             XmlDocument document = new XmlDocument();
-            document.Load(m_fileName);
+            document.Load(LocalFileName);
             XmlElement root = document.DocumentElement;
             if (root == null || root.Name != "LabelFormat")
                 throw new InvalidDataException(String.Format("'{0}' is not a label format.", m_fileName));
@@ -223,7 +241,7 @@ namespace Seagull.BarTender.Print
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             settings.Encoding = new UTF8Encoding(false);
-            using (XmlWriter writer = XmlWriter.Create(fileName, settings))
+            using (XmlWriter writer = XmlWriter.Create(LocalPath(fileName), settings))
                 document.Save(writer);
 
             m_fileName = fileName;

@@ -326,7 +326,7 @@ namespace Seagull.BarTender.Print
 
             string folder = Text(export, "Folder");
             if (String.IsNullOrEmpty(folder))
-                folder = Path.GetDirectoryName(format.FileName);
+                folder = Path.GetDirectoryName(Path.GetFullPath(format.LocalFileName));
             else if (!Path.IsPathRooted(folder) && context.BaseFolder != null)
                 folder = Path.Combine(context.BaseFolder, folder);
             string typeName = Text(export, "ImageFormatType");
@@ -374,7 +374,7 @@ namespace Seagull.BarTender.Print
             string name = request.GetAttribute("Name");
             result.SetAttribute("Name", name);
             string path = Resolve(context, name);
-            if (!File.Exists(path))
+            if (!File.Exists(LabelFormat.LocalPath(path)))
             {
                 messages.Add(new Message(String.Format("The label format '{0}' was not found.", name), 3100, MessageSeverity.Error, "Format"));
                 return result;
@@ -383,7 +383,7 @@ namespace Seagull.BarTender.Print
             format.Load();
             XmlElement checksum = Add(result, "FormatChecksum");
             checksum.SetAttribute("BarTenderVersion", StandInSettings.BuildNumber.ToString(CultureInfo.InvariantCulture));
-            checksum.SetAttribute("All", Hash(File.ReadAllBytes(path)));
+            checksum.SetAttribute("All", Hash(File.ReadAllBytes(LabelFormat.LocalPath(path))));
             PageSetup page = format.PageSetup;
             checksum.SetAttribute("PageSetup", Hash(String.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}|{3}|{4}|{5}|{6}|{7}|{8}|{9}",
                 page.PaperWidth, page.PaperHeight, page.MarginTop, page.MarginBottom, page.MarginLeft, page.MarginRight,
@@ -474,6 +474,8 @@ namespace Seagull.BarTender.Print
 
         private static string Resolve(Context context, string name)
         {
+            if (LabelFormat.IsLibraryPath(name))
+                return name;
             if (Path.IsPathRooted(name) || context.BaseFolder == null)
                 return Path.GetFullPath(name);
             return Path.GetFullPath(Path.Combine(context.BaseFolder, name));

@@ -69,7 +69,7 @@ namespace Seagull.BarTender.PrintServer.Tasks
 
         protected override bool OnRun()
         {
-            if (!File.Exists(LabelFormat.FileName))
+            if (!File.Exists(LabelFormat.LocalFileName))
                 throw new FileNotFoundException(String.Format("The label format '{0}' was not found.", LabelFormat.FileName), LabelFormat.FileName);
 
             string savedPrinter = LabelFormat.PrintSetup.SavedPrinterName;
