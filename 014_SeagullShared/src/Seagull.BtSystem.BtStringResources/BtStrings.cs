@@ -106,6 +106,8 @@ namespace Seagull.BtSystem.BtStringResources
         public const string IDS_STARTING_SERVER_ERROR = "Error starting the data service";
         public const string IDS_STOPPING_SERVER_ERROR = "Error stopping the data service";
         public const string IDS_WEEKS = "weeks";
+        public const string IDS_CANNOT_LOG_MESSAGE = "Cannot log the message";
+        public const string IDS_CANNOT_LOG_PRINT_JOB = "Cannot log the print job";
         public const string IDS_REPRINT_THIS_LABEL = "Reprint This Label";
         public const string IDS_REPRINT_THIS_PAGE = "Reprint This Page";
         public const string IDS_REPRINT_CONTEXT = "Reprint";

@@ -7,7 +7,7 @@ namespace Seagull.BtSystem
         XmlDataService GetDataServiceOptions();
         /// <summary>Stores new options (saved to the service's options file); false when they could not be saved.</summary>
         bool SetDataServiceOptions(XmlDataService options);
-        /// <summary>Opens the database named by the connection string; empty when it worked, else the error.</summary>
+        /// <summary>Opens the database named by the connection string; "True" (bool.TrueString) when it worked, else the error.</summary>
         string TestDatabaseConnection(string connectionString);
         /// <summary>The schema version this service expects.</summary>
         int ExpectedSchemaVersion();
