@@ -3,6 +3,7 @@
 // was printed with, plus the job it reprints (for the data service's log).
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.Common;
 using System.Globalization;
 using System.IO;
@@ -14,9 +15,13 @@ namespace Seagull.BtSystem.Reprint
     internal static class ReprintScript
     {
         /// <summary>
-        /// The SQL Server provider of the system database (this machine's programs register their own).
+        /// The ADO.NET provider of the system database: the program's setting SystemDatabaseProvider,
+        /// else SQL Server's.
         /// </summary>
-        public const string ProviderName = "System.Data.SqlClient";
+        public static string ProviderName
+        {
+            get { return ConfigurationManager.AppSettings["SystemDatabaseProvider"] ?? "System.Data.SqlClient"; }
+        }
 
         private class PrintedLabel
         {
@@ -59,11 +64,12 @@ namespace Seagull.BtSystem.Reprint
                     writer.WriteAttributeString("Version", "2.0");
                     writer.WriteStartElement("Command");
                     writer.WriteStartElement("Reprint");
+                    writer.WriteAttributeString("JobName", request.JobName ?? String.Empty);
+                    writer.WriteAttributeString("ReturnPrintData", "true");
                     writer.WriteElementString("Format", formatName);
                     writer.WriteStartElement("PrintSetup");
                     writer.WriteElementString("Printer", printer);
                     writer.WriteEndElement();
-                    writer.WriteElementString("JobName", request.JobName ?? String.Empty);
                     WritePages(writer, connection, labels);
                     writer.WriteEndElement();
                     writer.WriteStartElement("BtSystem");
