@@ -9,6 +9,7 @@ using BarTenderLicenseDetection;
 using Seagull.BarTender.PrintServer;
 using Seagull.BarTender.Print;
 using Seagull.Repository;
+using Path = System.IO.Path;
 using Seagull.Security;
 
 using System.Configuration;
@@ -858,7 +859,11 @@ public enum PrintClientType
    Auto,
    ActiveX,
    PureJava,
-   None
+   None,
+   // The print client installed on the local machine (ActiveX) and the one loaded from the
+   // server (Java applet).
+   Local = ActiveX,
+   Remote = PureJava
 }
 
 public enum PrintMethod

@@ -68,7 +68,8 @@ public class Config : ICloneable
     public enum RepositoryType
     {
         SystemFile,
-        Librarian
+        Librarian,
+        LocalRepository = SystemFile
     }
 
     private RepositoryType m_repositoryType = RepositoryType.SystemFile;

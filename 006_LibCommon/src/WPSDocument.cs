@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 using System.IO;
 
 using Seagull.Repository;
+using Path = System.IO.Path;
 
 public class WPSDocument : IComparable<WPSDocument>
 {
