@@ -3041,6 +3041,29 @@ namespace LanleTia
 
         private void UpdateLabelBrowser()
         {
+            // The click and tool tip settings may have changed in the setup; they are applied to
+            // the browser and the items it shows.
+            _browser.ClickWaitMilliseconds = _appData.ClickWaitMilliseconds;
+            _browser.SingleClickToPrint = (_appData.ClickPrintMethod == AppData.ClickMethod.SingleClick);
+            foreach (IBrowserItem item in _browser.Items)
+            {
+                DocumentBrowserItem documentItem = item as DocumentBrowserItem;
+                if (documentItem != null)
+                {
+                    documentItem.ShowToolTip = _appData.ShowInformationOnHover;
+                    documentItem.ShowInfoInToolTip = _appData.ShowFileInformation;
+                    documentItem.ShowCommentInToolTip = _appData.ShowFileComments;
+                }
+
+                HomeItem homeItem = item as HomeItem;
+                if (homeItem != null)
+                {
+                    homeItem.ShowToolTip = _appData.ShowInformationOnHover;
+                    homeItem.ShowInfo = _appData.ShowFileInformation;
+                    homeItem.ShowComment = _appData.ShowFileComments;
+                }
+            }
+            _browser.RefreshBrowser();
         }
 
         private void ShowNavigationButtons(bool show)

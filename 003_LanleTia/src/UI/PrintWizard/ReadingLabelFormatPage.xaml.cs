@@ -17,7 +17,6 @@ namespace LanleTia.UI.PrintWizard
             : base()
         {
             InitializeComponent();
-            _readingPanel.StatusMessage = Properties.Resources.Message_Searching;
         }
 
         public object PreviewImageDataContext

@@ -47,6 +47,7 @@ namespace LanleTia.UI.Windows
 
         public void SetFocusFirstItem()
         {
+            this._optionShowPrintDialog.Focus();
         }
 
         private void LoadSettings()
