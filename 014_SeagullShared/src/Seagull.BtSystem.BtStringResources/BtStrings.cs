@@ -110,6 +110,6 @@ namespace Seagull.BtSystem.BtStringResources
         public const string IDS_CANNOT_LOG_PRINT_JOB = "Cannot log the print job";
         public const string IDS_REPRINT_THIS_LABEL = "Reprint This Label";
         public const string IDS_REPRINT_THIS_PAGE = "Reprint This Page";
-        public const string IDS_REPRINT_CONTEXT = "Reprint";
+        public const string IDS_REPRINT_CONTEXT = "Reprint This Job";
     }
 }
