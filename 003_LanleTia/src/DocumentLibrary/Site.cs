@@ -13,8 +13,8 @@ namespace LanleTia.DocumentLibrary
     /// <summary>
     /// A library over a folder of the file system or of the document library (lib:// paths).
     /// Each folder read becomes a SiteData whose files the Filterer keeps and types (FileInfo
-    /// "FileType"); read folders are kept, and for file-system libraries a watcher keeps them and
-    /// the folder tree up to date.
+    /// "FileType"). For file-system libraries a watcher keeps the folders read, and the folder
+    /// tree, up to date; other libraries are read again on each request.
     /// </summary>
     public class Site : ISite
     {
@@ -69,7 +69,8 @@ namespace LanleTia.DocumentLibrary
                 return null;
             }
 
-            if (useCache)
+            // Read folders are reused only while the watcher keeps them current.
+            if (useCache && _watcher != null)
             {
                 lock (_cache)
                 {

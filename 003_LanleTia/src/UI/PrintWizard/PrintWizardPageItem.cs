@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace LanleTia.UI.PrintWizard
 {
@@ -19,8 +20,12 @@ namespace LanleTia.UI.PrintWizard
         /// </summary>
         internal PrintWizardWindow Wizard { get; set; }
 
+        /// <summary>
+        /// Called when the wizard shows the page: the keyboard goes to the page's first control.
+        /// </summary>
         public virtual void PageEntered()
         {
+            MoveFocus(new TraversalRequest(FocusNavigationDirection.First));
         }
 
         /// <summary>
