@@ -329,6 +329,21 @@ namespace Seagull.BtSystem.Setup
 
             }
         }
+        /// <summary>
+        /// Loads what Save writes: the cache options, the message settings and the connection
+        /// string the service holds, then the connection status.
+        /// </summary>
+        private void RefreshPageInfo()
+        {
+            if (m_ClientHelper != null)
+            {
+                m_CacheLog.Checked = m_ClientHelper.CacheEnabled;
+                m_MinFreeSpace.Value = Math.Max(m_MinFreeSpace.Minimum, Math.Min(m_MinFreeSpace.Maximum, m_ClientHelper.CacheMinSize));
+                m_MessagesType = m_ClientHelper.DatabaseMessagesSettings;
+                m_sConnection = m_ClientHelper.GetConnectionString();
+            }
+            RefreshStatusInfo();
+        }
         private void SetMaxFreeSpace()
         {
             // The limits come from the drive holding the system folder, with its total size in MB

@@ -152,5 +152,45 @@ namespace Seagull.BtSystem.Client
             IServerProperties props = m_connection == null ? null : m_connection.GetProperties(ref ex);
             return props != null && props.IsDbUpgradeRequired(connectionString);
         }
+            /// <summary>Whether the service caches print-job records while the system database can't be reached.</summary>
+        public bool CacheEnabled
+        {
+            get { return m_options != null && m_options.DatabaseCache != null && m_options.DatabaseCache.Enable; }
+            set
+            {
+                if (m_options == null)
+                    return;
+                if (m_options.DatabaseCache == null)
+                    m_options.DatabaseCache = new DataServiceDatabaseCache();
+                m_options.DatabaseCache.Enable = value;
+            }
+        }
+
+        /// <summary>The free disk space (MB) below which the service stops caching.</summary>
+        public int CacheMinSize
+        {
+            get { return m_options == null || m_options.DatabaseCache == null ? new DataServiceDatabaseCache().StopIfFreeDiskSpaceLessThan : m_options.DatabaseCache.StopIfFreeDiskSpaceLessThan; }
+            set
+            {
+                if (m_options == null)
+                    return;
+                if (m_options.DatabaseCache == null)
+                    m_options.DatabaseCache = new DataServiceDatabaseCache();
+                m_options.DatabaseCache.StopIfFreeDiskSpaceLessThan = value;
+                m_options.DatabaseCache.StopIfFreeDiskSpaceLessThanSpecified = true;
+            }
+        }
+
+        /// <summary>Which messages the service logs to the system database (a DataServiceDatabaseMessages).</summary>
+        public object DatabaseMessagesSettings
+        {
+            get { return m_options == null ? null : m_options.Messages; }
+            set
+            {
+                DataServiceDatabaseMessages messages = value as DataServiceDatabaseMessages;
+                if (m_options != null && messages != null)
+                    m_options.Messages = messages;
+            }
+        }
     }
 }

@@ -90,7 +90,7 @@ namespace Seagull.BtSystem.Support
 
         /// <summary>
         /// The folder backups go to (ends with a separator): the setting SEAGULL_ARCHIVE_PATH, else
-        /// Archive under the common application data folder; false when it does not exist.
+        /// Archive under the common application data folder, created when missing; false when it can't be.
         /// </summary>
         public static bool GetArchivePath(out string path)
         {
@@ -104,7 +104,15 @@ namespace Seagull.BtSystem.Support
             {
                 path += Path.DirectorySeparatorChar;
             }
-            return Directory.Exists(path);
+            try
+            {
+                Directory.CreateDirectory(path);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }
