@@ -42,13 +42,13 @@ namespace Seagull.BtSystem.DataAccess
             proc.SqlCommandType = CommandType.StoredProcedure;
         }
 
-        protected static DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
+        protected DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
             ParameterDirection direction, object theValue)
         {
             return DbCommandHelper.CreateAddParam(procedure, paramName, direction, theValue);
         }
 
-        protected static DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
+        protected DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
             ParameterDirection direction, object theValue, DbType theType)
         {
             DbParameter param = DbCommandHelper.CreateAddParam(procedure, paramName, direction, theValue);
@@ -56,29 +56,29 @@ namespace Seagull.BtSystem.DataAccess
             return param;
         }
 
-        protected static DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
+        protected DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
             ParameterDirection direction, object theValue, DbType theType, int theSize)
         {
             return DbCommandHelper.CreateAddParam(procedure, paramName, direction, theValue, theType, theSize);
         }
 
-        protected static DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
+        protected DbParameter CreateAddParam(DbStoredProcedure procedure, string paramName,
             ParameterDirection direction, object theValue, int theType, int theSize)
         {
             return DbCommandHelper.CreateAddParam(procedure, paramName, direction, theValue, theType, theSize);
         }
 
-        protected static bool ParseIntParam(DbParameter param, out int value)
+        protected bool ParseIntParam(DbParameter param, out int value)
         {
             return DbCommandHelper.ParseIntParam(param, out value);
         }
 
-        protected static string ParseStringParam(DbParameter param)
+        protected string ParseStringParam(DbParameter param)
         {
             return DbCommandHelper.ParseStringParam(param);
         }
 
-        protected static bool ParseDateParam(DbParameter param, out DateTime value)
+        protected bool ParseDateParam(DbParameter param, out DateTime value)
         {
             return DbCommandHelper.ParseDateParam(param, out value);
         }

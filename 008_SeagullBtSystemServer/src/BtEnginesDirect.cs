@@ -19,7 +19,7 @@ namespace Seagull.BtSystem.Server
     public class BtEnginesDirect : BtEngines
     {
         #region - Members -
-        private BarTender.Application m_btApp = null;
+        private global::BarTender.Application m_btApp = null;
         private object m_btAppLock = new object();
         private int m_procId = 0;
 
@@ -97,7 +97,7 @@ namespace Seagull.BtSystem.Server
 
                     if (!bUseActivator)
                         // try the standard way
-                        m_btApp = new BarTender.Application();
+                        m_btApp = new global::BarTender.Application();
 
                     // capture current BarTender process ids so we can kill only off
                     // the ones that are associated with this service later

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Text;
 using Seagull.BtSystem.Diagnostics;
-using Seagull.BtSystem.XmlTags;
 using Seagull.BtSystem.Support;
 using Seagull.BtSystem.BtStringResources;
 

@@ -1,6 +1,7 @@
 using Seagull.BtSystem.BtStringResources;
 using Seagull.BtSystem.DataAccess;
 using Seagull.BtSystem.Diagnostics;
+using Seagull.BtSystem.Interface;
 using Seagull.BtSystem.Support;
 using System;
 using System.Diagnostics;

@@ -183,8 +183,8 @@ namespace Seagull.BtSystem.Server
             // Does nothing unless the caller has already set the state to Stopping.
             if (ServerState.State == ServerState.States.Stopping) {
                 try {
-                    // Remove is given a new listener instance, not the one that DoStartup added.
-                    Trace.Listeners.Remove(new DbTraceListener());
+                    // Removed by name: the instance is the one that DoStartup added.
+                    Trace.Listeners.Remove(DbTraceListener.ListenerName);
                     if (m_printEventsMonitor != null) {
                         m_printEventsMonitor.Dispose();
                         m_printEventsMonitor = null;

@@ -884,7 +884,7 @@ namespace Seagull.BtSystem.Server
             }
             catch (Exception e)
             {
-                DataServiceTrace.TraceError(Msg.IDE_DB_ERROR, DataServiceTrace.CategoryBtSystemService, BtStrings.IDS_GLOBAL_DATA_FIELD_ERROR + ": ", e);
+                DataServiceTrace.TraceError(MsgNum.IDE_DB_ERROR, DataServiceTrace.CategoryBtSystemService, BtStrings.IDS_GLOBAL_DATA_FIELD_ERROR + ": ", e);
                 _result = EBtGlobalDataResult.DatabaseError;
             }
             return Result;

@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using Seagull.BtSystem.DataAccess;
+using Seagull.BtSystem.DataAccess.SqlClient;
 using Seagull.BtSystem.Support;
 
 namespace Seagull.BtSystem.Server

@@ -157,7 +157,7 @@ namespace Seagull.BtSystem.Server
             ClearAllMembers();
             // Only the simple host name is stored, so ownership is compared across hosts by that
             // short name.
-            _primaryHost = Support.Utils.SimpleHostName;
+            _primaryHost = Seagull.BtSystem.Support.Utils.SimpleHostName;
 
             SetOperation(OpType.OpAddPrimary);
             Execute();
@@ -174,7 +174,7 @@ namespace Seagull.BtSystem.Server
         {
             // Unlike InitializeOwnerTable, this keeps the other members. Only the host, the force
             // flag and the result are reset before the call.
-            _primaryHost = Support.Utils.SimpleHostName;
+            _primaryHost = Seagull.BtSystem.Support.Utils.SimpleHostName;
             _forceOperation = force;
             // Resetting the result means that if Execute fails and ParseResults never runs,
             // Success reports false instead of the outcome of an earlier call.
@@ -311,20 +311,20 @@ namespace Seagull.BtSystem.Server
                     // the operation is shown by Success.
                     ret = true;
                 }
-                catch (Support.DbSchemaVersionException ex)
+                catch (Seagull.BtSystem.Support.DbSchemaVersionException ex)
                 {
                     // Only the first five failures for each instance are logged, to limit repeated
                     // trace output when the call fails again and again. Later failures are silent
                     // and simply return false.
                     if (_exceptionLogCount++ < 5)
-                        Diagnostics.DataServiceTrace.TraceError(Support.MsgNum.MsgNumber10182, BtSystem.BtStringResources.BtStrings.IDS_MAINTENANCEOWNERFAIL, ex);
+                        Diagnostics.DataServiceTrace.TraceError(Seagull.BtSystem.Support.MsgNum.MsgNumber10182, BtSystem.BtStringResources.BtStrings.IDS_MAINTENANCEOWNERFAIL, ex);
                 }
                 catch (Exception ex)
                 {
                     // This shares the same five-entry log counter as the schema-version handler
                     // above.
                     if (_exceptionLogCount++ < 5)
-                        Diagnostics.DataServiceTrace.TraceError(Support.MsgNum.MsgNumber10182, BtSystem.BtStringResources.BtStrings.IDS_MAINTENANCEOWNERFAIL, ex);
+                        Diagnostics.DataServiceTrace.TraceError(Seagull.BtSystem.Support.MsgNum.MsgNumber10182, BtSystem.BtStringResources.BtStrings.IDS_MAINTENANCEOWNERFAIL, ex);
                 }
             }
 

@@ -248,7 +248,7 @@ namespace Seagull.BtSystem.Server
             DbMaintenanceCommand command =
                 new DbMaintenanceCommand((plan.PlanType == EMaintenanceTypes.Purge)
                     ? DbMaintenanceCommandType.Purge
-                    : DbMaintenanceCommandType.DeleteRecords);
+                    : DbMaintenanceCommandType.Delete);
             // assign the properties for the method you are calling
             if (plan.PlanType != EMaintenanceTypes.Purge)
             {

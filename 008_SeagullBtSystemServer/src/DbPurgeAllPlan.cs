@@ -6,7 +6,6 @@ using Seagull.BtSystem;
 using Seagull.BtSystem.DataAccess;
 using Seagull.BtSystem.Diagnostics;
 using Seagull.BtSystem.Support;
-using Seagull.Framework.Security;
 
 namespace Seagull.BtSystem.Server
 {

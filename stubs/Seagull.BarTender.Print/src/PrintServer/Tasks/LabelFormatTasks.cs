@@ -152,6 +152,9 @@ namespace Seagull.BarTender.PrintServer.Tasks
         /// <summary>The response XML of the last run.</summary>
         internal string Response { get; private set; }
 
+        /// <summary>The response XML of the last run (for callers outside the stand-in).</summary>
+        public string ResponseXml { get { return Response; } }
+
         protected override bool OnRun()
         {
             string script = m_sourceType == XMLSourceType.File ? File.ReadAllText(m_script) : m_script;

@@ -1,0 +1,63 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using Seagull.BtSystem.DataAccess;
+
+namespace Seagull.BtSystem.Server
+{
+    /// <summary>
+    /// Restores the system database from a backup device, on a connection to the server's master
+    /// database; with ResetMultiUserMode the database is set to single user for the restore and
+    /// back to multi user after it.
+    /// </summary>
+    internal class DbRestoreCommand : BaseDbCommand
+    {
+        private const string cnsDeviceParam = "@device";
+
+        public DbRestoreCommand()
+            : base("RESTORE DATABASE")
+        {
+        }
+
+        public string DatabaseName { get; set; }
+        public string DeviceName { get; set; }
+        public bool ResetMultiUserMode { get; set; }
+
+        public override bool Execute()
+        {
+            if (string.IsNullOrEmpty(DatabaseName) || string.IsNullOrEmpty(DeviceName))
+                return false;
+            DbConnectionStringBuilder b = new DbConnectionStringBuilder();
+            b.ConnectionString = DbProviderProperties.Instance.ConnectionString;
+            b["Initial Catalog"] = "master";
+            string db = "[" + DatabaseName.Replace("]", "]]") + "]";
+            EntityFactory.ClearConnectionPool();
+            using (DbStoredProcedure proc = new DbStoredProcedure(b.ConnectionString, false, false))
+            {
+                proc.SqlCommandType = CommandType.Text;
+                if (ResetMultiUserMode)
+                {
+                    proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE";
+                    proc.Execute();
+                }
+                try
+                {
+                    proc.Name = "RESTORE DATABASE " + db + " FROM DISK = " + cnsDeviceParam + " WITH REPLACE";
+                    CreateAddParam(proc, cnsDeviceParam, ParameterDirection.Input, DeviceName);
+                    proc.Execute();
+                    proc.Parameters.Clear();
+                }
+                finally
+                {
+                    if (ResetMultiUserMode)
+                    {
+                        proc.Parameters.Clear();
+                        proc.Name = "ALTER DATABASE " + db + " SET MULTI_USER";
+                        proc.Execute();
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}
