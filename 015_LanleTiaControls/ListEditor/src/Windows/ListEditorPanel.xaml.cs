@@ -9,7 +9,8 @@ namespace LanleTia.Controls.ListEditor.Windows
 {
     /// <summary>
     /// A list of entries on the left and, on the right, one panel of TypeOfPanelToLoad that edits
-    /// the selected entry (its DataContext). Entries can be added, copied, deleted and moved.
+    /// the selected entry (its DataContext). Entries can be added, copied, deleted and moved;
+    /// GetSettings hands back the edited list.
     /// </summary>
     public partial class ListEditorPanel : UserControl
     {
@@ -76,15 +77,18 @@ namespace LanleTia.Controls.ListEditor.Windows
                 _panelHost.Content = m_panel;
             }
 
+            // The entries are edited as copies, so that nothing changes until the owner takes
+            // them back through GetSettings.
             if (data.PanelCollection != null)
             {
                 foreach (IPanelData item in data.PanelCollection)
                 {
-                    m_items.Add(item);
-                    m_loadedItems.Add(item);
-                    if (item != null)
+                    IPanelData copy = (item == null) ? null : item.Clone();
+                    m_items.Add(copy);
+                    m_loadedItems.Add(copy);
+                    if (copy != null)
                     {
-                        m_dataType = item.GetType();
+                        m_dataType = copy.GetType();
                     }
                 }
             }
