@@ -75,8 +75,20 @@ namespace BatchMaker
             }
 
             EventHandler<LabelFormatThumbnailEventArgs> handler = image != null ? Generated : Error;
-            if (handler != null)
-                handler(null, new LabelFormatThumbnailEventArgs(item, image, messages));
+            if (handler == null)
+                return;
+            LabelFormatThumbnailEventArgs e = new LabelFormatThumbnailEventArgs(item, image, messages);
+            foreach (EventHandler<LabelFormatThumbnailEventArgs> listener in handler.GetInvocationList())
+            {
+                try
+                {
+                    listener(null, e);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // a window that asked for thumbnails was closed meanwhile
+                }
+            }
         }
 
         // the thumbnail keeps the proportions of the label's page

@@ -481,7 +481,7 @@ namespace BatchMaker
       {
         // Get the mouse position and check whether it's over our web page tab.
         Point mousePos = Cursor.Position;
-        Rectangle selectedTabPageBounds = selectedTabPage.RectangleToScreen(selectedTabPage.Bounds);
+        Rectangle selectedTabPageBounds = selectedTabPage.RectangleToScreen(selectedTabPage.ClientRectangle);
         bool isMouseOverSelectedTab = selectedTabPageBounds.Contains(mousePos);
         if (isMouseOverSelectedTab)
         {
@@ -489,7 +489,7 @@ namespace BatchMaker
           // handle scrolling the label.
           if (selectedTabPage == labelTabPage)
           {
-            Rectangle previewBounds = previewControl.RectangleToScreen(previewControl.Bounds);
+            Rectangle previewBounds = previewControl.RectangleToScreen(previewControl.ClientRectangle);
             if (previewBounds.Contains(mousePos))
               return false; // let it through
           }
@@ -1061,7 +1061,7 @@ namespace BatchMaker
       {
         // The dialog's starting folder is derived from the typed text on a best-effort basis.
         // Invalid path text throws and is ignored, leaving the previous directory.
-        OpenBtFileDialog.InitialDirectory = Path.GetFullPath(btFormatNameText.Text);
+        OpenBtFileDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(btFormatNameText.Text));
       }
       catch { }
       OpenBtFileDialog.FileName = Path.GetFileName(btFormatNameText.Text);

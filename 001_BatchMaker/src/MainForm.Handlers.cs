@@ -118,6 +118,18 @@ namespace BatchMaker
 
         #endregion Language
 
+        #region Closing
+
+        // The thumbnail events are static: a closed window stops listening to them.
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            LabelFormatThumbnail.Generated -= LabelFormatThumbnail_Generated;
+            LabelFormatThumbnail.Error -= LabelFormatThumbnail_Error;
+            base.OnFormClosed(e);
+        }
+
+        #endregion Closing
+
         #region File menu
 
         private void fileToolStripMenuItem_DropDownOpening(object sender, EventArgs e)

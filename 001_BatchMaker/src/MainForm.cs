@@ -882,7 +882,8 @@ namespace BatchMaker
                     // type is selected and before the stored name is set.
                     PopulateDataItemComboBox();
                     dataItemComboBox.Text = CurrentPrintCommand.MediaHandling.DataItemName;
-                    numberOfLabelsNumericUpDown.Value = CurrentPrintCommand.MediaHandling.NumberLabels;
+                    // a count is stored only for "after a number of labels"; otherwise the control's 1 stays.
+                    numberOfLabelsNumericUpDown.Value = CurrentPrintCommand.MediaHandling.NumberLabelsSpecified ? CurrentPrintCommand.MediaHandling.NumberLabels : 1;
                     ignoreCaseCheckBox.Checked = CurrentPrintCommand.MediaHandling.IgnoreCase;
                 }
                 else
