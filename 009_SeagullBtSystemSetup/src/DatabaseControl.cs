@@ -350,7 +350,7 @@ namespace Seagull.BtSystem.Setup
             // as the maximum, e.g. 274877906944 bytes / 1048576 = 262144. This replaces the
             // designer's 50..999999 range.
             string sProgramFiles = Environment.GetFolderPath(Environment.SpecialFolder.System);
-            string sDriveLetter = System.IO.Path.GetPathRoot(sProgramFiles);
+            string sDriveLetter = System.IO.Path.GetPathRoot(string.IsNullOrEmpty(sProgramFiles) ? System.IO.Path.DirectorySeparatorChar.ToString() : sProgramFiles);
             System.IO.DriveInfo drvSystem = new System.IO.DriveInfo(sDriveLetter);
             long nTotalSpace = drvSystem.TotalSize / (1024 * 1024);
 
