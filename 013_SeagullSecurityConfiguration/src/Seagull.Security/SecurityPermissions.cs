@@ -1,5 +1,6 @@
-// The permissions the programs check; built once at run time (the reprint permission of
-// SecuritySupport first) and offered by the security center.
+// The permissions the programs check; built once at run time from the rights of SecurityManager
+// and the checks of SecuritySupport, and offered by the security center.
+using System;
 using System.Collections.Generic;
 using Seagull.BtSystem.Support;
 
@@ -21,8 +22,14 @@ namespace Seagull.Security
 
         public static void InitializeDynamicPermissions()
         {
-            s_permissions = new List<string>();
-            s_permissions.Add(SecuritySupport.ReprintPermission);
+            List<string> permissions = new List<string>(Enum.GetNames(typeof(SecurityPermission)));
+            foreach (string name in new string[] { SecuritySupport.ReprintPermission,
+                SecuritySupport.AdministerPermission, SecuritySupport.ExitFullScreenPermission })
+            {
+                if (!permissions.Contains(name))
+                    permissions.Add(name);
+            }
+            s_permissions = permissions;
         }
     }
 }
