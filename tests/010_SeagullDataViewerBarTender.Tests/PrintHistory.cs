@@ -21,7 +21,8 @@ internal static class PrintHistory
 
     private static readonly string[] s_schema =
     {
-        "CREATE TABLE BtPrintJobs (PrintJobID INTEGER PRIMARY KEY, PrinterID INT, ServerID INT, FormatID INT, FormatFileNameID INT, TotalLabels INT)",
+        "CREATE TABLE BtPrintJobs (PrintJobID INTEGER PRIMARY KEY, PrinterID INT, ServerID INT, FormatID INT, FormatFileNameID INT, NameID INT, TotalLabels INT)",
+        "CREATE TABLE BtPrintJobNames (NameID INTEGER PRIMARY KEY, Name TEXT)",
         "CREATE TABLE Printers (PrinterID INTEGER PRIMARY KEY, Name TEXT)",
         "CREATE TABLE Servers (ServerID INTEGER PRIMARY KEY, Name TEXT, Domain TEXT)",
         "CREATE TABLE BtFormatFileNames (FileNameID INTEGER PRIMARY KEY, Name TEXT)",
@@ -35,7 +36,8 @@ internal static class PrintHistory
         "INSERT INTO Printers VALUES (1, 'Printer A')",
         "INSERT INTO Servers VALUES (1, 'localhost', '')",
         "INSERT INTO BtFormatFileNames VALUES (1, 'Shipping.btw'), (2, 'Duplex.btw')",
-        "INSERT INTO BtPrintJobs VALUES (1, 1, 1, 5, 1, 2), (2, 1, 1, 6, 2, 3), (3, 1, 1, 5, 1, 4)",
+        "INSERT INTO BtPrintJobs VALUES (1, 1, 1, 5, 1, NULL, 2), (2, 1, 1, 6, 2, 1, 3), (3, 1, 1, 5, 1, NULL, 4)",
+        "INSERT INTO BtPrintJobNames VALUES (1, 'Duplex run')",
         "INSERT INTO BtPrintedLabels VALUES (1, 1, 1, 1, 1, 0, 0), (2, 1, 1, 2, 2, 0, 0), " +
             "(10, 2, 1, 1, 1, 0, 0), (11, 2, 1, 2, 2, 0, 0), (12, 2, 2, 1, 3, 1, 0), (13, 2, 2, 2, 4, 1, 1)",
         "INSERT INTO BtObjectNames VALUES (1, 'Text 1'), (2, 'Serial')",
