@@ -1,3 +1,6 @@
+using System;
+using System.Configuration;
+using System.Data;
 using System.Data.Common;
 
 namespace Seagull.BtSystem.DataAccess
@@ -13,6 +16,26 @@ namespace Seagull.BtSystem.DataAccess
         public static DbProviderProperties Instance { get { return m_Instance; } }
 
         public string ConnectionString { get; set; }
+
+        /// <summary>
+        /// The provider factory that the program's .config registers for the invariant name
+        /// (system.data/DbProviderFactories, its own rows before machine.config's); Mono's
+        /// DbProviderFactories.GetFactory(string) keeps its built-in factory for its own providers.
+        /// </summary>
+        public static DbProviderFactory GetFactory(string invariantName)
+        {
+            DataSet section = ConfigurationManager.GetSection("system.data") as DataSet;
+            DataTable providers = section == null ? null : section.Tables["DbProviderFactories"];
+            if (providers != null)
+            {
+                foreach (DataRow row in providers.Rows)
+                {
+                    if (string.Equals(row["InvariantName"] as string, invariantName, StringComparison.OrdinalIgnoreCase))
+                        return DbProviderFactories.GetFactory(row);
+                }
+            }
+            return DbProviderFactories.GetFactory(invariantName);
+        }
 
         /// <summary>
         /// The name set, or else the catalog named by the connection string.

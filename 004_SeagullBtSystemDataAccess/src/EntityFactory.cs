@@ -33,7 +33,7 @@ namespace Seagull.BtSystem.DataAccess
             m_Instance = new EntityFactory();
             m_sPreviousConnection = string.Empty;
             m_prevConnectionLock = new object();
-            m_dbFactory = DbProviderFactories.GetFactory(m_sProviderName);
+            m_dbFactory = DbProviderProperties.GetFactory(m_sProviderName);
             // The SQL assistant and the update scripts are built last because both are chosen by
             // comparing m_sProviderName with the SQL Server provider name.
             InitializeSqlAssistant();
@@ -72,7 +72,7 @@ namespace Seagull.BtSystem.DataAccess
                 // DbProviderFactories.GetFactory throws ArgumentException for an unregistered
                 // provider name, so an unknown name leaves the old provider in place and nothing
                 // after this line runs.
-                DbProviderFactory oNewFactory = DbProviderFactories.GetFactory(value);
+                DbProviderFactory oNewFactory = DbProviderProperties.GetFactory(value);
                 if (oNewFactory != null)
                 {
                     m_sProviderName = value;

@@ -43,14 +43,14 @@ namespace Seagull.BtSystem.DataAccess.SqlClient
 
         #region Object and class properties and methods
 
-        private readonly DbProviderFactory _factory = DbProviderFactories.GetFactory("System.Data.SqlClient");
+        private readonly DbProviderFactory _factory = DbProviderProperties.GetFactory("System.Data.SqlClient");
 
         public static DbConnection CreateConnection(string connectionString)
         {
             // change localhost to (local) since Microsoft thinks they're the same!
             connectionString = connectionString.Replace("localhost", "(local)");
 
-            DbProviderFactory factory = DbProviderFactories.GetFactory("System.Data.SqlClient");
+            DbProviderFactory factory = DbProviderProperties.GetFactory("System.Data.SqlClient");
             if (factory == null)
                 throw new NullReferenceException("Failed to get SQL Client");
 

@@ -1,6 +1,7 @@
 // SQL Server stand-in: the "server" itself. Its databases are the SQLite files <name>.sqlite in
 // one data folder, set by the appSetting SqlServerStandIn.DataFolder (or the environment variable
-// SQLSERVER_STANDIN_DATA; default <LocalApplicationData>/SqlServerStandIn). Its logins are the
+// SQLSERVER_STANDIN_DATA; default <LocalApplicationData>/SqlServerStandIn; a relative folder is
+// under the program's own folder). Its logins are the
 // file logins.txt there, one "login password server-roles db:PERM+PERM,..." line each ("-" for
 // none); the Windows (integrated) login of the current user is sysadmin unless listed there.
 using System;
@@ -41,6 +42,7 @@ namespace SqlServerStandIn
                     folder = Environment.GetEnvironmentVariable(DataFolderVariable);
                 if (string.IsNullOrEmpty(folder))
                     folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SqlServerStandIn");
+                folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
                 Directory.CreateDirectory(folder);
                 return folder;
             }

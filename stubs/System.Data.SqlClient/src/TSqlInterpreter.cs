@@ -73,6 +73,7 @@ namespace SqlServerStandIn
 
         private readonly StandInSession m_session;
         private object m_returnValue;
+        private System.Data.SqlClient.SqlException m_lastError;
 
         public readonly List<DataTable> Results = new List<DataTable>();
         public int RowsAffected = -1;
@@ -156,6 +157,8 @@ namespace SqlServerStandIn
                         BeginTran();
                         return Flow.Next;
                     }
+                    if (pos + 1 < t.Count && t[pos + 1].Is("TRY"))
+                        return TryCatch(t, ref pos, scope);
                     pos++;
                     while (pos < t.Count && !t[pos].Is("END"))
                     {
@@ -235,6 +238,7 @@ namespace SqlServerStandIn
                         Assign(scope, t[pos + 1].Text, value);
                     }
                     break;
+                case "WITH":
                 case "SELECT":
                 case "INSERT":
                 case "UPDATE":
@@ -282,12 +286,16 @@ namespace SqlServerStandIn
                         throw SqlErrors.Create(SqlErrors.User, severity, message, null);
                     break;
                 }
+                case "WAITFOR":
+                    end = StatementEnd(t, pos);
+                    if (t[pos + 1].Is("DELAY"))
+                        System.Threading.Thread.Sleep(TimeSpan.Parse(Convert.ToString(Eval(t, pos + 2, end, scope)), CultureInfo.InvariantCulture));
+                    break;
                 case "PRINT":
                 case "GRANT":
                 case "DENY":
                 case "REVOKE":
                 case "GO":
-                case "WAITFOR":
                     end = StatementEnd(t, pos);
                     break;
                 default:
@@ -323,6 +331,10 @@ namespace SqlServerStandIn
                         caseDepth--;
                     else if (k.Is("VALUES"))
                         sawRows = true;
+                    else if (caseDepth == 0 && kind == "WITH" && (k.Is("SELECT") || k.Is("INSERT") || k.Is("UPDATE") || k.Is("DELETE")))
+                    {
+                        kind = k.Text.ToUpperInvariant();
+                    }
                     else if (caseDepth == 0 && s_starts.Contains(k.Text))
                     {
                         if (k.Is("SELECT") && (t[i - 1].Is("UNION") || t[i - 1].Is("ALL") || t[i - 1].Is("EXCEPT") || t[i - 1].Is("INTERSECT")))
@@ -353,15 +365,10 @@ namespace SqlServerStandIn
                 return pos + 1;
             if (t[pos].Is("BEGIN") && !(pos + 1 < t.Count && (t[pos + 1].Is("TRAN") || t[pos + 1].Is("TRANSACTION"))))
             {
-                int depth = 0;
-                for (int i = pos; i < t.Count; i++)
-                {
-                    if (t[i].Is("CASE") || (t[i].Is("BEGIN") && !(i + 1 < t.Count && (t[i + 1].Is("TRAN") || t[i + 1].Is("TRANSACTION")))))
-                        depth++;
-                    else if (t[i].Is("END") && --depth == 0)
-                        return i + 1;
-                }
-                return t.Count;
+                int close = BlockClose(t, pos);
+                if (close + 1 < t.Count && t[close + 1].Is("TRY"))
+                    return Skip(t, close + 2);
+                return close + 1 < t.Count && t[close + 1].Is("CATCH") ? close + 2 : close + 1;
             }
             if (t[pos].Is("IF"))
             {
@@ -373,6 +380,22 @@ namespace SqlServerStandIn
             if (t[pos].Is("WHILE"))
                 return Skip(t, StatementEnd(t, pos));
             return StatementEnd(t, pos);
+        }
+
+        /// <summary>
+        /// The index of the END that closes the BEGIN at pos (CASE ... END counted too).
+        /// </summary>
+        private static int BlockClose(List<TSqlToken> t, int pos)
+        {
+            int depth = 0;
+            for (int i = pos; i < t.Count; i++)
+            {
+                if (t[i].Is("CASE") || (t[i].Is("BEGIN") && !(i + 1 < t.Count && (t[i + 1].Is("TRAN") || t[i + 1].Is("TRANSACTION")))))
+                    depth++;
+                else if (t[i].Is("END") && --depth == 0)
+                    return i;
+            }
+            return t.Count;
         }
 
         private void Declare(List<TSqlToken> t, int pos, int end, Dictionary<string, Variable> scope)
@@ -439,7 +462,9 @@ namespace SqlServerStandIn
                 }
             }
             string text = Translate(t, pos, end, scope, bind);
-            if (t[pos].Is("SELECT"))
+            if (t[pos].Is("WITH"))
+                text = "WITH RECURSIVE" + text.Substring(4);
+            if (t[pos].Is("SELECT") || (t[pos].Is("WITH") && t[MainKeyword(t, pos, end)].Is("SELECT")))
             {
                 AddResult(Query(text, bind));
             }
@@ -449,6 +474,63 @@ namespace SqlServerStandIn
                 m_session.RowCount = n;
                 RowsAffected = (RowsAffected < 0 ? 0 : RowsAffected) + n;
             }
+        }
+
+        private static int MainKeyword(List<TSqlToken> t, int pos, int end)
+        {
+            int depth = 0;
+            for (int i = pos; i < end; i++)
+            {
+                if (t[i].IsSymbol("(")) depth++;
+                else if (t[i].IsSymbol(")")) depth--;
+                else if (depth == 0 && (t[i].Is("SELECT") || t[i].Is("INSERT") || t[i].Is("UPDATE") || t[i].Is("DELETE"))) return i;
+            }
+            return pos;
+        }
+
+        /// <summary>
+        /// BEGIN TRY ... END TRY BEGIN CATCH ... END CATCH: an error in the first block runs the
+        /// second, where ERROR_NUMBER() and ERROR_MESSAGE() report it.
+        /// </summary>
+        private Flow TryCatch(List<TSqlToken> t, ref int pos, Dictionary<string, Variable> scope)
+        {
+            int tryClose = BlockClose(t, pos);
+            int catchStart = tryClose + 2;
+            int catchClose = BlockClose(t, catchStart);
+            int catchEnd = catchClose + 2;
+            try
+            {
+                int p = pos + 2;
+                while (p < tryClose)
+                {
+                    Flow flow = Exec(t, ref p, scope);
+                    if (flow != Flow.Next)
+                    {
+                        pos = catchEnd;
+                        return flow;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Data.SqlClient.SqlException sqlEx = ex as System.Data.SqlClient.SqlException
+                                                           ?? (ex is SqliteException ? SqlErrors.FromSqlite((SqliteException)ex) : null);
+                if (sqlEx == null)
+                    throw;
+                m_lastError = sqlEx;
+                int p = catchStart + 2;
+                while (p < catchClose)
+                {
+                    Flow flow = Exec(t, ref p, scope);
+                    if (flow != Flow.Next)
+                    {
+                        pos = catchEnd;
+                        return flow;
+                    }
+                }
+            }
+            pos = catchEnd;
+            return Flow.Next;
         }
 
         private void AddResult(DataTable table)
@@ -601,7 +683,7 @@ namespace SqlServerStandIn
                 throw SqlErrors.Create(SqlErrors.Syntax, "Only BACKUP DATABASE and RESTORE DATABASE are supported.");
             string database = Convert.ToString(Eval(t, pos + 2, pos + 3, scope));
             int disk = pos + 3;
-            while (disk < end && !t[disk].Is("DISK"))
+            while (disk < end && !t[disk].Is("DISK") && !t[disk].Is("TAPE"))
                 disk++;
             int with = disk;
             while (with < end && !t[with].Is("WITH"))
@@ -1078,6 +1160,10 @@ namespace SqlServerStandIn
                 case "NEWID": sql.Append("standin_newid()"); break;
                 case "SCOPE_IDENTITY": sql.Append("last_insert_rowid()"); break;
                 case "SUBSTRING": sql.Append("substr(").Append(inner).Append(')'); break;
+                case "LEFT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", 1, ").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append(')'); break;
+                case "RIGHT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", -(").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append("))"); break;
+                case "ERROR_NUMBER": bind["@__error_number"] = m_lastError == null ? (object)null : m_lastError.Number; sql.Append("@__error_number"); break;
+                case "ERROR_MESSAGE": bind["@__error_message"] = m_lastError == null ? null : m_lastError.Errors[0].Message; sql.Append("@__error_message"); break;
                 case "CHARINDEX": case "DATALENGTH": case "OBJECT_ID": case "DB_NAME": case "SERVERPROPERTY":
                 case "IS_SRVROLEMEMBER": case "IS_ROLEMEMBER": case "HAS_PERMS_BY_NAME":
                     sql.Append("standin_").Append(name.ToLowerInvariant()).Append('(').Append(inner).Append(')');
