@@ -15,6 +15,13 @@ namespace Seagull.BtSystem.DataAccess.Tests
     {
         public const string Server = "Data Source=(local);Integrated Security=SSPI";
 
+        static SystemDatabase()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
         public SystemDatabase()
         {
             Name = "BtTest" + Guid.NewGuid().ToString("N").Substring(0, 8);

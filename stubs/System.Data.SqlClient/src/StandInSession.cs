@@ -26,6 +26,14 @@ namespace SqlServerStandIn
             SqliteConnection db = new SqliteConnection("Data Source=" + StandInServer.DatabaseFile(name) +
                                                        ";Version=3;BinaryGUID=False;Default Timeout=30;Pooling=False");
             db.Open();
+            return Prepare(db);
+        }
+
+        /// <summary>
+        /// The table of a database's procedures and functions (and its owner row).
+        /// </summary>
+        private static SqliteConnection Prepare(SqliteConnection db)
+        {
             using (SqliteCommand command = db.CreateCommand())
             {
                 command.CommandText = "PRAGMA foreign_keys = ON; CREATE TABLE IF NOT EXISTS __standin_objects " +
@@ -50,6 +58,7 @@ namespace SqlServerStandIn
             {
                 db = new SqliteConnection("Data Source=:memory:;Version=3;BinaryGUID=False");
                 db.Open();
+                Prepare(db);
             }
             else
             {

@@ -1077,7 +1077,7 @@ namespace SqlServerStandIn
             if (!scope.TryGetValue(name, out variable))
                 throw SqlErrors.Create(137, string.Format("Must declare the scalar variable \"{0}\".", name));
             object value = variable.Value;
-            bind[param] = value is Guid ? value.ToString() : value;
+            bind[param] = value is Guid ? value.ToString() : value is bool ? ((bool)value ? 1 : 0) : value;
             return param;
         }
 

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Seagull.BtSystem.DataAccess;
+using Seagull.BtSystem.DataAccess.SqlClient;
+using Xunit;
+
+namespace Seagull.BtSystem.DataAccess.Tests
+{
+    public class ClassifierTests : IClassFixture<SystemDatabase>
+    {
+        private readonly SystemDatabase m_db;
+
+        public ClassifierTests(SystemDatabase db)
+        {
+            m_db = db;
+            DbProviderProperties.Instance.ConnectionString = db.ConnectionString;
+        }
+
+        [Fact]
+        public void AdministratorSeesTheDatabaseWithItsVersion()
+        {
+            SqlClassifier classifier = new SqlClassifier(SystemDatabase.Server);
+            Assert.True(classifier.ClassifyAll(""));
+            DbCharacteristic dbc = classifier.Facets.FindDatabase(m_db.Name, true);
+            Assert.NotNull(dbc);
+            Assert.Equal(SqlDbUpdateScripts.CurrentSchemaVersion, dbc.BtVersion);
+            Assert.True(dbc.NumTables > 40);
+            Assert.Equal(DbAccessRights.FullControl, dbc.Rights);
+            Assert.True(classifier.Facets.UserIsSysAdmin);
+            Assert.True(classifier.Facets.UserCanCreate);
+            Assert.True(classifier.Facets.CanUpgrade(m_db.Name, true));
+        }
+
+        [Fact]
+        public void LimitedLoginGetsItsGrantedRightsOnly()
+        {
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "logins.txt"),
+                              "reader secret - " + m_db.Name + ":SELECT+INSERT\n");
+            List<int> errors = new List<int>();
+            SqlClassifier classifier = new SqlClassifier(SystemDatabase.Server.Replace("Integrated Security=SSPI", "User ID=reader;Password=secret"));
+            classifier.OnError += (number, message) => errors.Add(number);
+            Assert.True(classifier.ClassifyAll(""));
+            DbCharacteristic dbc = Assert.Single(classifier.Facets.Characteristics);
+            Assert.Equal(m_db.Name, dbc.Name);
+            Assert.Equal(DbAccessFlags.Select | DbAccessFlags.Insert, dbc.AccessFlags);
+            Assert.False(dbc.CanConnect);
+            Assert.Equal(0, dbc.BtVersion);
+            Assert.False(classifier.Facets.UserCanCreate);
+            Assert.Contains(1147, errors);
+
+            SqlClassifier wrong = new SqlClassifier(SystemDatabase.Server.Replace("Integrated Security=SSPI", "User ID=reader;Password=bad"));
+            Assert.Throws<DataException>(() => wrong.ClassifyAll(""));
+        }
+
+        [Fact]
+        public void SpaceReportCountsGlobalDataAndTheFile()
+        {
+            using (EntityConnection conn = EntityFactory.CreateConnection(true))
+            {
+                BtGlobalDataEntity field = EntityFactory.CreateEntity<BtGlobalDataEntity>(conn);
+                field.Name = "Lot";
+                field.Blob = new byte[20000];
+                field.Save();
+            }
+            DatabaseSizeInfo size = new DatabaseSizeInfo();
+            Assert.True(new SqlClassifier(m_db.ConnectionString).ReadDbSizeInfo(size));
+            Assert.True(size.GlobalDataUsedBytes >= 20000);
+            Assert.Equal(0, size.DocumentUsedBytes);
+            Assert.True(size.DatabaseSizeBytes > size.GlobalDataUsedBytes);
+        }
+    }
+}
