@@ -21,9 +21,37 @@ namespace BatchMaker
         /// <summary>How long an export may take, in milliseconds.</summary>
         public const int Timeout = 30000;
 
-        public static event EventHandler<LabelFormatThumbnailEventArgs> Generated;
+        private static readonly object m_lock = new object();
+        private static EventHandler<LabelFormatThumbnailEventArgs> m_generated;
+        private static EventHandler<LabelFormatThumbnailEventArgs> m_error;
+        // a result that came before anyone listened: it goes to the first listener
+        private static LabelFormatThumbnailEventArgs m_unheardGenerated;
+        private static LabelFormatThumbnailEventArgs m_unheardError;
 
-        public static event EventHandler<LabelFormatThumbnailEventArgs> Error;
+        public static event EventHandler<LabelFormatThumbnailEventArgs> Generated
+        {
+            add { Listen(ref m_generated, ref m_unheardGenerated, value); }
+            remove { lock (m_lock) { m_generated -= value; } }
+        }
+
+        public static event EventHandler<LabelFormatThumbnailEventArgs> Error
+        {
+            add { Listen(ref m_error, ref m_unheardError, value); }
+            remove { lock (m_lock) { m_error -= value; } }
+        }
+
+        private static void Listen(ref EventHandler<LabelFormatThumbnailEventArgs> listeners, ref LabelFormatThumbnailEventArgs unheard, EventHandler<LabelFormatThumbnailEventArgs> listener)
+        {
+            LabelFormatThumbnailEventArgs e;
+            lock (m_lock)
+            {
+                listeners += listener;
+                e = unheard;
+                unheard = null;
+            }
+            if (e != null)
+                Raise(listener, e);
+        }
 
         /// <summary>Starts making the thumbnail of a label format for a list entry.</summary>
         public static void Generate(string fileName, CommandItem item)
@@ -74,10 +102,25 @@ namespace BatchMaker
                 messages.Add(new Message(ex.Message, 0, MessageSeverity.Error, "Engine"));
             }
 
-            EventHandler<LabelFormatThumbnailEventArgs> handler = image != null ? Generated : Error;
-            if (handler == null)
-                return;
             LabelFormatThumbnailEventArgs e = new LabelFormatThumbnailEventArgs(item, image, messages);
+            EventHandler<LabelFormatThumbnailEventArgs> handler;
+            lock (m_lock)
+            {
+                handler = image != null ? m_generated : m_error;
+                if (handler == null)
+                {
+                    if (image != null)
+                        m_unheardGenerated = e;
+                    else
+                        m_unheardError = e;
+                    return;
+                }
+            }
+            Raise(handler, e);
+        }
+
+        private static void Raise(EventHandler<LabelFormatThumbnailEventArgs> handler, LabelFormatThumbnailEventArgs e)
+        {
             foreach (EventHandler<LabelFormatThumbnailEventArgs> listener in handler.GetInvocationList())
             {
                 try

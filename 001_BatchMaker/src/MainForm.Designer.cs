@@ -148,6 +148,14 @@ namespace BatchMaker
             this.queryPromptsErrorLabel = new DevExpress.XtraEditors.LabelControl();
             this.webPageTabPage = new System.Windows.Forms.TabPage();
             this.barTenderBackgroundWorker = new System.ComponentModel.BackgroundWorker();
+            this.subStringsNameGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.subStringsDefaultValueGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.subStringsOverrideGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.subStringsValueGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.queryPromptsNameGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.queryPromptsDefaultValueGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.queryPromptsOverrideGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
+            this.queryPromptsValueGridColumn = new DevExpress.XtraGrid.Columns.GridColumn();
             this.menuStrip.SuspendLayout();
             this.toolStrip.SuspendLayout();
             this.formatsContextMenu.SuspendLayout();
@@ -516,6 +524,17 @@ namespace BatchMaker
             this.subStringsGridControl.MainView = this.subStringsGridView;
             this.subStringsGridControl.Name = "subStringsGridControl";
             this.subStringsGridView.Name = "subStringsGridView";
+            this.subStringsGridView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] { this.subStringsNameGridColumn, this.subStringsDefaultValueGridColumn, this.subStringsOverrideGridColumn, this.subStringsValueGridColumn });
+            this.subStringsNameGridColumn.FieldName = "Name";
+            this.subStringsNameGridColumn.OptionsColumn.AllowEdit = false;
+            this.subStringsNameGridColumn.Width = 150;
+            this.subStringsDefaultValueGridColumn.FieldName = "Default Value";
+            this.subStringsDefaultValueGridColumn.OptionsColumn.AllowEdit = false;
+            this.subStringsDefaultValueGridColumn.Width = 200;
+            this.subStringsOverrideGridColumn.FieldName = "Override";
+            this.subStringsOverrideGridColumn.Width = 70;
+            this.subStringsValueGridColumn.FieldName = "Value";
+            this.subStringsValueGridColumn.Width = 300;
             this.subStringsErrorLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.subStringsErrorLabel.Visible = false;
             //
@@ -530,6 +549,17 @@ namespace BatchMaker
             this.queryPromptsGridControl.MainView = this.queryPromptsGridView;
             this.queryPromptsGridControl.Name = "queryPromptsGridControl";
             this.queryPromptsGridView.Name = "queryPromptsGridView";
+            this.queryPromptsGridView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] { this.queryPromptsNameGridColumn, this.queryPromptsDefaultValueGridColumn, this.queryPromptsOverrideGridColumn, this.queryPromptsValueGridColumn });
+            this.queryPromptsNameGridColumn.FieldName = "Name";
+            this.queryPromptsNameGridColumn.OptionsColumn.AllowEdit = false;
+            this.queryPromptsNameGridColumn.Width = 150;
+            this.queryPromptsDefaultValueGridColumn.FieldName = "Default Value";
+            this.queryPromptsDefaultValueGridColumn.OptionsColumn.AllowEdit = false;
+            this.queryPromptsDefaultValueGridColumn.Width = 200;
+            this.queryPromptsOverrideGridColumn.FieldName = "Override";
+            this.queryPromptsOverrideGridColumn.Width = 70;
+            this.queryPromptsValueGridColumn.FieldName = "Value";
+            this.queryPromptsValueGridColumn.Width = 300;
             this.queryPromptsErrorLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.queryPromptsErrorLabel.Visible = false;
             //
@@ -695,5 +725,14 @@ namespace BatchMaker
         private DevExpress.XtraGrid.Views.Grid.GridView queryPromptsGridView;
         private DevExpress.XtraEditors.LabelControl queryPromptsErrorLabel;
         private System.Windows.Forms.TabPage webPageTabPage;
-        private System.ComponentModel.BackgroundWorker barTenderBackgroundWorker;    }
+        private System.ComponentModel.BackgroundWorker barTenderBackgroundWorker;
+        private DevExpress.XtraGrid.Columns.GridColumn subStringsNameGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn subStringsDefaultValueGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn subStringsOverrideGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn subStringsValueGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn queryPromptsNameGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn queryPromptsDefaultValueGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn queryPromptsOverrideGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn queryPromptsValueGridColumn;
+    }
 }

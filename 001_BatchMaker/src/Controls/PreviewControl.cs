@@ -21,6 +21,7 @@ namespace BtSystem.UI.ObjectPanel
 
             m_pictureBox.Dock = DockStyle.Fill;
             m_pictureBox.SizeMode = PictureBoxSizeMode.Zoom;
+            m_pictureBox.BackColor = SystemColors.ControlDark;
             m_statusLabel.Dock = DockStyle.Fill;
             m_statusLabel.TextAlign = ContentAlignment.MiddleCenter;
 
