@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using Xunit;
+
+namespace MobilePrinting.Tests
+{
+    /// <summary>Issue 11: the site's life, the template browser and the administration.</summary>
+    public class SiteTests
+    {
+        [Fact]
+        public void SessionStartWritesDefaultConfigAndTheLicenceCheckShowsTheErrorPage()
+        {
+            using (Site site = new Site())
+            {
+                Page first = site.NewBrowser().Get("/Default.aspx");
+
+                Assert.Equal(302, first.Status);
+                Assert.Contains("Error.aspx?showLink=false", first.Location);
+                XmlDocument config = new XmlDocument();
+                config.Load(Path.Combine(site.Root, "config.xml"));
+                Assert.Equal("3", config.SelectSingleNode("//NUM_BT_PROCESSES").InnerText);
+                Page error = site.NewBrowser().Get("/Error.aspx?showLink=false");
+                Assert.Contains(Resources.resource.Error_BarTender_UnableToRun, error.Body);
+            }
+        }
+
+        [Fact]
+        public void TemplateBrowserListsSearchesAndFindsNothing()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+
+                Page all = browser.Get("/Default.aspx");
+                Assert.Contains("LabelingPage.aspx?Name=Product%20Label", all.Body);
+                Assert.Contains("LabelingPage.aspx?Name=Shipping%20Label", all.Body);
+                Assert.True(File.Exists(Path.Combine(site.Root, "Thumbnails", "file_Shipping Label.png")));
+
+                Page found = browser.Submit(all, new Dictionary<string, string> { { "documentSelectionPanel$txtSearch", "ship" } });
+                Assert.Contains("Name=Shipping%20Label", found.Body);
+                Assert.DoesNotContain("Name=Product%20Label", found.Body);
+
+                Page none = browser.Get("/Default.aspx?search=nothing");
+                Assert.Contains(string.Format(Resources.resource.NoFormatsFound, "nothing"), none.Body);
+            }
+        }
+
+        [Fact]
+        public void AdminSavesTheEngineCountWhileHoldingTheLock()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser first = site.NewBrowser();
+                Browser second = site.NewBrowser();
+
+                Page admin = first.Get("/Admin.aspx");
+                Page refused = second.Get("/Admin.aspx");
+                Assert.Contains(Resources.resource.AdminLocked, refused.Body);
+                Page saved = first.Submit(admin, new Dictionary<string, string> {
+                    { "adminPanel$btProcessSpinner", "2" }, { "adminPanel$btnLeaveSave", "Save" } });
+
+                Assert.Equal(302, saved.Status);
+                XmlDocument config = new XmlDocument();
+                config.Load(Path.Combine(site.Root, "config.xml"));
+                Assert.Equal("2", config.SelectSingleNode("//NUM_BT_PROCESSES").InnerText);
+                Assert.DoesNotContain("divLockedError", second.Get("/Admin.aspx").Body);
+            }
+        }
+    }
+}
