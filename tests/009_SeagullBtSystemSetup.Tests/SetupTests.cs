@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Seagull.BtSystem;
+using Seagull.BtSystem.BtStringResources;
+using Seagull.BtSystem.Client;
+using Seagull.BtSystem.Setup;
+using Seagull.BtSystem.Wizard.LogDb;
+using Xunit;
+
+// A data service whose system database the wizard has set up (run behind its licence check).
+public class SetUpDataService : IDisposable
+{
+    public const string Database = "BtSetupTabs";
+
+    public SetUpDataService()
+    {
+        Service = new DataServiceProcess();
+        LogDBWizardProgram wizard = new LogDBWizardProgram();
+        wizard.EvaluateBaseParameters(new[] { "/Silent", "/Log:" + Path.Combine(Service.Folder, "wizard.log"), "/Type:Connect", "/Server:localhost", "/Database:" + Database });
+        MethodInfo evaluate = typeof(LogDBWizardProgram).GetMethod("EvaluateBss", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo initialize = typeof(LogDBWizardProgram).GetMethod("InitializeWizardValues", BindingFlags.NonPublic | BindingFlags.Instance);
+        evaluate.Invoke(wizard, null);
+        initialize.Invoke(wizard, null);
+        WizardEngine.Instance.RunInSilentMode();
+        WizardEngine.Instance.Shutdown();
+        if (!WizardConfiguration.Instance.SetupSuccess)
+            throw new InvalidOperationException(File.ReadAllText(Path.Combine(Service.Folder, "wizard.log")));
+    }
+
+    public DataServiceProcess Service { get; private set; }
+
+    public void Dispose()
+    {
+        Service.Dispose();
+    }
+}
+
+public class SetupTests : IClassFixture<SetUpDataService>
+{
+    private readonly SetUpDataService m_setUp;
+
+    public SetupTests(SetUpDataService setUp)
+    {
+        m_setUp = setUp;
+    }
+
+    private static T Find<T>(Control parent, string name) where T : Control
+    {
+        return (T)parent.Controls.Find(name, true)[0];
+    }
+
+    // Shows the setup dialog through its start and records the text of every window that opens
+    // (closing each).
+    private static List<string> ShowSetupDialog()
+    {
+        return CloseWindowsWhile(delegate { Seagull.BtSystem.Setup.Program.ShowDialog(IntPtr.Zero, ""); }, null);
+    }
+
+    // Runs the action while a timer records and closes every window but the one kept open.
+    private static List<string> CloseWindowsWhile(MethodInvoker action, Form keep)
+    {
+        List<string> seen = new List<string>();
+        Timer timer = new Timer();
+        timer.Interval = 500;
+        timer.Tick += delegate
+        {
+            foreach (Form form in new List<Form>(OpenForms()))
+            {
+                if (form == keep)
+                    continue;
+                string text = form.Text;
+                foreach (Control c in form.Controls)
+                    text += "|" + c.Text;
+                seen.Add(text);
+                form.Close();
+            }
+        };
+        timer.Start();
+        try
+        {
+            action();
+        }
+        finally
+        {
+            timer.Dispose();
+        }
+        return seen;
+    }
+
+    private static IEnumerable<Form> OpenForms()
+    {
+        foreach (Form form in Application.OpenForms)
+            yield return form;
+    }
+
+    [Fact]
+    public void StartShowsTheSetupTabsWhenTheSettingsAllowAdminister()
+    {
+        List<string> seen = ShowSetupDialog();
+        Assert.Contains(seen, s => s.StartsWith(BtStrings.IDS_SYSTEM_DB_SETUP_NAME));
+    }
+
+    [Fact]
+    public void StartRefusesWithoutTheAdministerPermission()
+    {
+        string settings = Path.Combine(m_setUp.Service.Folder, "security.xml");
+        File.WriteAllText(settings, "<SecuritySettings><Security SecurityEnabled=\"true\" /></SecuritySettings>");
+        Environment.SetEnvironmentVariable("SEAGULL_SECURITY_SETTINGS", settings);
+        try
+        {
+            List<string> seen = ShowSetupDialog();
+            Assert.NotEmpty(seen);
+            Assert.DoesNotContain(seen, s => s.StartsWith(BtStrings.IDS_SYSTEM_DB_SETUP_NAME));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SEAGULL_SECURITY_SETTINGS", null);
+        }
+    }
+
+    [Fact]
+    public void DatabaseTabShowsTheConnectionTheServiceReports()
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            ConnectionInformation info = new ConnectionInformation();
+            form.GetConnectionInfo(info);
+
+            Assert.Equal(SetUpDataService.Database, info.Database);
+            Assert.True(info.IsConnected);
+            Assert.Equal(BtStrings.IDS_CONNECTED, info.Status);
+            Assert.Equal("True", info.DBIsSet);
+        }
+    }
+
+    [Fact]
+    public void SavedCacheSettingsAreWhatTheServiceReportsAfterwards()
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            Find<CheckBox>(form, "m_CacheLog").Checked = true;
+            Find<NumericUpDown>(form, "m_MinFreeSpace").Value = 1234;
+            PressApply(form);
+        }
+
+        ServiceClientHelper client = new ServiceClientHelper();
+        Assert.True(client.Connect());
+        Assert.True(client.CacheEnabled);
+        Assert.Equal(1234, client.CacheMinSize);
+        Assert.Contains("Initial Catalog=" + SetUpDataService.Database, client.GetConnectionString());
+    }
+
+    [Fact]
+    public void FreeSpacePastTheDriveSizeIsRefusedAndNotSaved()
+    {
+        ServiceClientHelper before = new ServiceClientHelper();
+        Assert.True(before.Connect());
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            NumericUpDown freeSpace = Find<NumericUpDown>(form, "m_MinFreeSpace");
+            Find<CheckBox>(form, "m_CacheLog").Checked = true;
+            foreach (Control box in freeSpace.Controls)
+                if (box is TextBox)
+                    box.Text = (freeSpace.Maximum + 1).ToString();
+            List<string> seen = CloseWindowsWhile(delegate { PressApply(form); }, form);
+
+            Assert.NotEmpty(seen);
+            Assert.Equal(freeSpace.Maximum, freeSpace.Value);
+        }
+        ServiceClientHelper after = new ServiceClientHelper();
+        Assert.True(after.Connect());
+        Assert.Equal(before.CacheMinSize, after.CacheMinSize);
+    }
+
+    private static void PressApply(Form form)
+    {
+        foreach (Control c in form.Controls)
+            if (c is Button && c.Text == "&Apply")
+                ((Button)c).PerformClick();
+    }
+
+    [Fact]
+    public void ServiceTabReportsTheRunningService()
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            ServiceInformation info = new ServiceInformation();
+            form.GetServiceInfo(info);
+            Assert.Equal(ServiceStatus.Running, info.Status);
+            Assert.Equal("IDS_DATASERVICE_NAME", info.ServiceNameId);
+        }
+    }
+
+    [Fact]
+    public void BackupThroughTheMaintenanceHelperLeavesABackupFile()
+    {
+        string backup = Path.Combine(m_setUp.Service.Folder, "setup.bak");
+        MaintenanceHelper helper = new MaintenanceHelper();
+        helper.BackupPath = backup;
+        helper.SleepIntervalMillisecs = 200;
+
+        int planId = helper.Backup();
+        Assert.False(DbMaintenanceInfo.IsUninitializedId(planId) || planId == int.MaxValue, helper.LastException == null ? "" : helper.LastException.Message);
+        Assert.True(helper.WaitForPlanToComplete(planId, TimeSpan.FromSeconds(60)));
+        Assert.True(File.Exists(backup), backup);
+    }
+}
