@@ -581,6 +581,7 @@ namespace BatchMaker
             this.Controls.Add(this.splitContainer1);
             this.Controls.Add(this.toolStrip);
             this.Controls.Add(this.menuStrip);
+            this.Icon = BatchMaker.Properties.Resources.BatchMakerDoc;
             this.MainMenuStrip = this.menuStrip;
             this.MinimumSize = new System.Drawing.Size(600, 450);
             this.Name = "MainForm";

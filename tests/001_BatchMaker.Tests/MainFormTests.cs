@@ -29,6 +29,11 @@ namespace BatchMaker.Tests
                 driver.Get<NumericUpDown>("identicalCopiesNumeric").Value = 3;
                 driver.SaveAs(batch, SubmitType.ExistingVersion);
                 Assert.False((bool)driver.Property("Modified"));
+
+                driver.Click("new_Click");
+                Assert.Equal(0, driver.Formats.Items.Count);
+                driver.Get<MruStripMenuInline>("m_mruMenu").MenuItems[0].PerformClick();
+                Assert.Equal(2, driver.Formats.Items.Count);
             }
 
             using (FormDriver driver = new FormDriver(batch))
@@ -40,6 +45,23 @@ namespace BatchMaker.Tests
                 driver.Select(0);
                 Assert.False(driver.Get<CheckBox>("identicalCopiesCheck").Checked);
                 Assert.Contains(batch, driver.Get<MruStripMenuInline>("m_mruMenu").GetFiles());
+            }
+        }
+
+        [Fact]
+        public void FormatsAreOrderedRemovedAndPastedInTheList()
+        {
+            string[] formats = { FormDriver.WriteFormat("one.btw"), FormDriver.WriteFormat("two.btw"), FormDriver.WriteFormat("three.btw") };
+            using (FormDriver driver = new FormDriver())
+            {
+                foreach (string format in formats)
+                    driver.AddFormat(format);
+                driver.Click("moveUp_Click");
+                driver.Select(0);
+                driver.Click("cut_Click");
+                driver.Select(1);
+                driver.Click("paste_Click");
+                Assert.Equal(new[] { formats[2], formats[1], formats[0] }, driver.Formats.Items.Cast<ListViewItem>().Select(i => i.Text));
             }
         }
 
