@@ -69,5 +69,22 @@ namespace MobilePrinting.Tests
                 Assert.DoesNotContain("divLockedError", second.Get("/Admin.aspx").Body);
             }
         }
+
+        [Fact]
+        public void LanguageChosenInAdminIsUsedByThePages()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+
+                Page admin = browser.Get("/Admin.aspx");
+                Assert.Contains("<option value=\"de\">", admin.Body);
+                browser.Submit(admin, new Dictionary<string, string> {
+                    { "adminPanel$lstCulture", "de" }, { "adminPanel$btnLeaveSave", "Save" } });
+
+                Assert.Contains("Etikettenformat", site.NewBrowser().Get("/Default.aspx").Body);
+            }
+        }
     }
 }
