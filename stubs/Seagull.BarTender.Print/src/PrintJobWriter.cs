@@ -111,7 +111,8 @@ namespace Seagull.BarTender.Print
             int number = Interlocked.Increment(ref s_jobNumber);
             result.JobId = number;
             string fileName = String.Format(CultureInfo.InvariantCulture, "job-{0:yyyyMMdd-HHmmss-fff}-{1}-{2}.xml", DateTime.Now, System.Diagnostics.Process.GetCurrentProcess().Id, number);
-            result.OutputFile = Path.Combine(StandInSettings.OutputFolder, fileName);
+            result.OutputFile = format.PrintSetup.PrintToFile && !String.IsNullOrEmpty(format.PrintSetup.PrintToFileName)
+                ? format.PrintSetup.PrintToFileName : Path.Combine(StandInSettings.OutputFolder, fileName);
 
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;

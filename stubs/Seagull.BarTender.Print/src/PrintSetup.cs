@@ -24,6 +24,10 @@ namespace Seagull.BarTender.Print
         public int NumberOfSerializedLabels { get; set; }
         /// <summary>The label position on the first page where printing starts.</summary>
         public int StartingPosition { get; set; }
+        /// <summary>With PrintToFile, the job goes to the file PrintToFileName instead of the
+        /// output folder (the print file a browser's print client or the PDF distiller takes).</summary>
+        public bool PrintToFile { get; set; }
+        public string PrintToFileName { get; set; }
     }
 
     [Serializable]
