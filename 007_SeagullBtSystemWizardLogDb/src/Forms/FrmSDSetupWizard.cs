@@ -24,6 +24,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
         private readonly Button m_cancel;
         private WizardPaginator m_paginator;
         private bool m_bForwardIsFinish;
+        private bool m_bSurrendered;
 
         public FrmSDSetupWizard()
         {
@@ -148,6 +149,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
 
         public void SurrenderControl()
         {
+            m_bSurrendered = true;
             m_back.Enabled = false;
             m_next.Enabled = false;
             m_cancel.Enabled = false;
@@ -155,6 +157,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
 
         public void ResumeControl(ENavigation direction)
         {
+            m_bSurrendered = false;
             if (direction == ENavigation.Forward)
             {
                 GoNext();
@@ -171,6 +174,10 @@ namespace Seagull.BtSystem.Wizard.LogDb
 
         public void ResetNavigationButtons()
         {
+            if (m_bSurrendered)
+            {
+                return;
+            }
             bool bAtEnd = m_paginator == null || m_paginator.AtEnd;
             m_bForwardIsFinish = bAtEnd;
             m_back.Enabled = m_paginator != null && !m_paginator.AtBegin && !bAtEnd;
