@@ -38,6 +38,7 @@ namespace Seagull.BtSystem.DataAccess.Tests
         {
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "logins.txt"),
                               "reader secret - " + m_db.Name + ":SELECT+INSERT\n");
+            SystemDatabase.Create("Other" + Guid.NewGuid().ToString("N").Substring(0, 6), "CREATE DATABASE [$(dbname)]");
             List<int> errors = new List<int>();
             SqlClassifier classifier = new SqlClassifier(SystemDatabase.Server.Replace("Integrated Security=SSPI", "User ID=reader;Password=secret"));
             classifier.OnError += (number, message) => errors.Add(number);
