@@ -558,6 +558,7 @@ namespace Seagull.BtSystem.Server
                 m_planInfo.FileNameSerialized = dsPlan.SerializeFiles;
                 m_planInfo.StaleCount = dsPlan.OlderThan;
                 m_planInfo.StaleUnits = (EMaintenancePeriods)dsPlan.OlderThanUnits;
+                m_planInfo.Categories = dsPlan.Categories;
                 // Both flags false maps to OnlyPurge. OnlyPurgeHistory is never produced here,
                 // because it is saved with the same flags as OnlyPurge.
                 if (dsPlan.DoBackup && dsPlan.DoPurge)
@@ -661,6 +662,20 @@ namespace Seagull.BtSystem.Server
             return bFound;
         }
         /// <summary>
+        /// The codes of the selected categories, comma separated, as the delete procedures take
+        /// them.
+        /// </summary>
+        private string GetCategoryNames()
+        {
+            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+            for (int cat = 0; cat < (int)EMaintenanceCategoryBits.Max; cat++)
+            {
+                if (m_categories.Test(cat))
+                    names.Add(GetCategoryName((EMaintenanceCategoryBits)cat));
+            }
+            return string.Join(",", names.ToArray());
+        }
+        /// <summary>
         /// Any value without its own case, including AllCategories, yields "ALLR".
         /// </summary>
         private string GetCategoryName(EMaintenanceCategoryBits cat)
@@ -731,6 +746,7 @@ namespace Seagull.BtSystem.Server
 
             //Always refresh categories in case a user broke something.            
             m_categories.Toggle(10, true);
+            lock (m_planInfo) { m_planInfo.Categories = GetCategoryNames(); }
             // Only the primary maintenance host writes the settings back, so other hosts never
             // overwrite the shared rows.
             if (dbOwner.IsPrimaryMaintenanceHost)

@@ -35,9 +35,13 @@ namespace Seagull.BtSystem.Server
         {
             DataServiceSettings settings = new DataServiceSettings();
             settings.Load(values);
+            if (!string.IsNullOrEmpty(settings.TempFormatDirectory))
+                settings.TempFormatDirectory = FromBaseDirectory(settings.TempFormatDirectory);
+            if (!string.IsNullOrEmpty(settings.XmlRequestDirectory))
+                settings.XmlRequestDirectory = FromBaseDirectory(settings.XmlRequestDirectory);
             string optionsFile = values["OptionsFile"];
             if (!string.IsNullOrEmpty(optionsFile))
-                optionsFile = Path.GetFullPath(Environment.ExpandEnvironmentVariables(optionsFile));
+                optionsFile = FromBaseDirectory(optionsFile);
             XmlDataService options;
             if (!string.IsNullOrEmpty(optionsFile) && File.Exists(optionsFile))
             {
@@ -56,6 +60,12 @@ namespace Seagull.BtSystem.Server
             m_options = options;
             m_optionsFile = optionsFile;
             ApplyConnectionString();
+        }
+
+        /// <summary>A folder or file setting; a relative one is taken from the program's folder.</summary>
+        private static string FromBaseDirectory(string path)
+        {
+            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.ExpandEnvironmentVariables(path)));
         }
 
         /// <summary>Takes new options and writes them to the options file (when one is named).</summary>

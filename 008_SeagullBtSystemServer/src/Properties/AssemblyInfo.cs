@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the service's internal loggers and commands.
+[assembly: InternalsVisibleTo("008_SeagullBtSystemServer.Tests")]

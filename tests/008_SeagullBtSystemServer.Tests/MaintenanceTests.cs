@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Threading;
+using Seagull.BtSystem.Client;
+using Xunit;
+
+namespace Seagull.BtSystem.Server.Tests
+{
+    [Collection("Service")]
+    public class MaintenanceTests
+    {
+        private readonly ServiceFixture m_service;
+
+        public MaintenanceTests(ServiceFixture service)
+        {
+            m_service = service;
+        }
+
+        private DbMaintenanceInfo WaitForPlan(ServerStatelessConnection dsc, int planId)
+        {
+            Assert.True(int.MaxValue != planId, "the service is busy with maintenance");
+            Assert.False(DbMaintenanceInfo.IsUninitializedId(planId), "no plan was queued");
+            Exception ex = null;
+            IMaintainDb maint = m_service.Services().GetMaintenance();
+            for (int i = 0; i < 300 && !maint.IsPlanComplete(planId); i++)
+                Thread.Sleep(100);
+            Assert.True(maint.IsPlanComplete(planId), "the plan did not complete");
+            DbMaintenanceInfo info = dsc.GetQueuedPlanInfo(planId, ref ex);
+            Assert.Null(ex);
+            return info;
+        }
+
+        private static long Ticks(DateTime utc)
+        {
+            return utc.Ticks;
+        }
+
+        [Fact]
+        public void BackupWritesTheBackupFile()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            string file = Path.Combine(m_service.WorkFolder, "Backup.bak");
+            Exception ex = null;
+            int id = dsc.Backup(string.Empty, file, false, ref ex);
+            DbMaintenanceInfo info = WaitForPlan(dsc, id);
+            Assert.True(info.Passed, info.ErrorMessage);
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void RunNowDeletesTheRecordsOlderThanThePlanAge()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            DateTime old = DateTime.UtcNow.AddDays(-60);
+            DateTime recent = DateTime.UtcNow.AddDays(-1);
+            string insert = "INSERT INTO [dbo].[ScSecurityEvents] ([Application], [Permission], [EventDateTime], [EventUTC]) VALUES (@p0, 1, @p1, @p1)";
+            m_service.Query(insert, 901, Ticks(old));
+            m_service.Query(insert, 902, Ticks(recent));
+            Exception ex = null;
+            int id = dsc.RunMaintenanceImmediate(ref ex);
+            Assert.True(ex == null, ex == null ? "" : ex.ToString());
+            DbMaintenanceInfo info = WaitForPlan(dsc, id);
+            Assert.True(info.Passed, info.ErrorMessage);
+            Assert.Equal(0, Convert.ToInt32(m_service.Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents] WHERE [Application] = 901")));
+            Assert.Equal(1, Convert.ToInt32(m_service.Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents] WHERE [Application] = 902")));
+        }
+
+        [Fact]
+        public void RestoreOfAMissingBackupFails()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            Exception ex = null;
+            int id = dsc.Restore(Path.Combine(m_service.WorkFolder, "NoSuchBackup.bak"), ref ex);
+            DbMaintenanceInfo info = WaitForPlan(dsc, id);
+            Assert.False(info.Passed);
+        }
+
+        [Fact]
+        public void UnknownPlanHasNoQueuedInfo()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            Exception ex = null;
+            Assert.Null(dsc.GetQueuedPlanInfo(123456, ref ex));
+            Assert.False(m_service.Services().GetMaintenance().IsPlanComplete(123456));
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Seagull.BtSystem.Client;
+using Seagull.BtSystem.Network;
+using Seagull.BtSystem.Server;
+using Xunit;
+
+namespace Seagull.BtSystem.Server.Tests
+{
+    [Collection("Service")]
+    public class ServiceTests
+    {
+        private readonly ServiceFixture m_service;
+
+        public ServiceTests(ServiceFixture service)
+        {
+            m_service = service;
+        }
+
+        [Fact]
+        public void RemoteFacadeAnswersOverLoopbackTcp()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            XmlDataService options = dsc.GetDataServiceOptions(true, -1);
+            Assert.Equal(ServiceFixture.Port, options.Settings.ServerPort);
+            Assert.Equal(m_service.ConnectionString, options.Database.ConnectionString.Value);
+            IDataServices services = m_service.Services();
+            Assert.NotNull(services.GetMaintenance());
+            Assert.NotNull(services.GetBtGlobalData());
+            Assert.NotNull(services.GetSecurityLog());
+            Assert.NotNull(services.GetMessageLog());
+            Assert.NotNull(services.GetBtPrintJob());
+        }
+
+        [Fact]
+        public void FacadeHandsOutNothingUnlessRunning()
+        {
+            ServerState.State = ServerState.States.Stopping;
+            try
+            {
+                DataService facade = new DataService();
+                Assert.Null(facade.GetMaintenance());
+                Assert.Null(facade.GetBtPrintJob());
+            }
+            finally
+            {
+                ServerState.State = ServerState.States.Running;
+            }
+        }
+
+        [Fact]
+        public void DiscoveryServerAnswersOnTheServerPort()
+        {
+            using (UdpClient udp = new UdpClient(0))
+            {
+                udp.Client.ReceiveTimeout = 5000;
+                byte[] ask = System.Text.Encoding.UTF8.GetBytes(PeerDiscoveryServer.DiscoverRequest);
+                udp.Send(ask, ask.Length, "127.0.0.1", ServiceFixture.Port);
+                System.Net.IPEndPoint from = null;
+                string answer = System.Text.Encoding.UTF8.GetString(udp.Receive(ref from));
+                Assert.EndsWith("|" + ServiceFixture.Port, answer);
+                Assert.StartsWith(Seagull.BtSystem.BtStringResources.BtStrings.IDS_DATASERVICE_NAME + "|", answer);
+            }
+        }
+    }
+
+    /// <summary>The service program under mono-service: it starts, serves its facade, and ends on SIGTERM.</summary>
+    public class ServiceProgramTests
+    {
+        [Fact]
+        public void MonoServiceStartsAndStopsTheService()
+        {
+            const int port = 15170;
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.Combine(baseDir, "ServiceProgram", Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(baseDir))
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if (ext == ".dll" || ext == ".exe")
+                    File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            File.WriteAllText(Path.Combine(dir, "Seagull.BtSystem.Server.exe.config"),
+                "<?xml version=\"1.0\"?><configuration><appSettings>" +
+                "<add key=\"ServerPort\" value=\"" + port + "\"/><add key=\"ClientPort\" value=\"" + (port + 1) + "\"/>" +
+                "<add key=\"SystemDbIsSetup\" value=\"false\"/></appSettings></configuration>");
+            string lockFile = Path.Combine(dir, "service.lock");
+            ProcessStartInfo start = new ProcessStartInfo("mono-service", "-l:" + lockFile + " -d:" + dir + " Seagull.BtSystem.Server.exe");
+            start.UseShellExecute = false;
+            using (Process.Start(start)) { }
+            Assert.True(WaitForPort(port), "the service did not open its port");
+            int pid = int.Parse(File.ReadAllText(lockFile).Trim());
+            try
+            {
+                ServiceClientHelper helper = new ServiceClientHelper();
+                helper.Host = new Peer("127.0.0.1");
+                helper.Port = port;
+                Assert.True(helper.Connect());
+                Assert.Equal(port, helper.Settings.ServerPort);
+            }
+            finally
+            {
+                using (Process kill = Process.Start("kill", "-TERM " + pid))
+                    kill.WaitForExit();
+            }
+            Assert.True(WaitForExit(pid), "the service did not end");
+            for (int i = 0; i < 50 && File.Exists(lockFile); i++)
+                Thread.Sleep(100);
+            Assert.False(File.Exists(lockFile));
+        }
+
+        private static bool WaitForExit(int pid)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                try
+                {
+                    using (Process service = Process.GetProcessById(pid))
+                    {
+                        if (service.HasExited)
+                            return true;
+                    }
+                }
+                catch (ArgumentException)
+                {
+                    return true;
+                }
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        private static bool WaitForPort(int port)
+        {
+            for (int i = 0; i < 150; i++)
+            {
+                try
+                {
+                    using (TcpClient client = new TcpClient("127.0.0.1", port))
+                        return true;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+            return false;
+        }
+    }
+}
