@@ -117,3 +117,10 @@ public sealed class DataServiceProcess : IDisposable
         }
     }
 }
+
+// The tests that talk to the data service share one (it listens on one port).
+[Xunit.CollectionDefinition(DataServiceCollection.Name)]
+public class DataServiceCollection : Xunit.ICollectionFixture<DataServiceProcess>
+{
+    public const string Name = "data service";
+}

@@ -10,7 +10,8 @@ using Xunit;
 
 // The wizard runs through its own code; the licence check (in force, it refuses on this machine)
 // is the one step of Run that the tests skip: they make the calls that come after it.
-public class WizardTests : IClassFixture<DataServiceProcess>
+[Collection(DataServiceCollection.Name)]
+public class WizardTests
 {
     private readonly DataServiceProcess m_service;
 
@@ -47,11 +48,29 @@ public class WizardTests : IClassFixture<DataServiceProcess>
         }
     }
 
-    private static DbCharacteristic FindDatabase(string name)
+    // The schema version the database's SpGetDBVersion answers.
+    private static int SchemaVersion(string database)
     {
-        SqlClassifier classifier = new SqlClassifier("Data Source=localhost;Integrated Security=True");
-        Assert.True(classifier.ClassifyAll(string.Empty));
-        return classifier.Facets.FindDatabase(name, true);
+        using (DbConnection conn = SqlClassifier.CreateConnection("Data Source=localhost;Initial Catalog=" + database + ";Integrated Security=True"))
+        using (DbCommand cmd = conn.CreateCommand())
+        {
+            conn.Open();
+            cmd.CommandText = "[dbo].[SpGetDBVersion]";
+            cmd.CommandType = System.Data.CommandType.StoredProcedure;
+            DbParameter version = cmd.CreateParameter();
+            version.ParameterName = "@Version";
+            version.DbType = System.Data.DbType.Int32;
+            version.Direction = System.Data.ParameterDirection.Output;
+            cmd.Parameters.Add(version);
+            DbParameter description = cmd.CreateParameter();
+            description.ParameterName = "@DbDescription";
+            description.DbType = System.Data.DbType.String;
+            description.Size = 100;
+            description.Direction = System.Data.ParameterDirection.Output;
+            cmd.Parameters.Add(description);
+            cmd.ExecuteNonQuery();
+            return Convert.ToInt32(version.Value);
+        }
     }
 
     private static void Execute(string database, string sql)
@@ -71,9 +90,7 @@ public class WizardTests : IClassFixture<DataServiceProcess>
         string log = NewLog();
         Assert.True(RunSilent("/Silent", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:BtWizardNew"), File.ReadAllText(log));
 
-        DbCharacteristic db = FindDatabase("BtWizardNew");
-        Assert.True(db != null, File.ReadAllText(log) + string.Join(",", Directory.GetFiles(m_service.DataFolder)));
-        Assert.Equal(150, db.BtVersion);
+        Assert.Equal(150, SchemaVersion("BtWizardNew"));
         Assert.Contains(BtStrings.IDS_SETUPSUCCESS, File.ReadAllText(log));
 
         ServiceClientHelper client = new ServiceClientHelper();
@@ -87,11 +104,11 @@ public class WizardTests : IClassFixture<DataServiceProcess>
     {
         Assert.True(RunSilent("/Silent", "/Log:" + NewLog(), "/Type:Connect", "/Server:localhost", "/Database:BtWizardOld"));
         Execute("BtWizardOld", "DELETE FROM [dbo].[DbSchemaUpdates]; INSERT INTO [dbo].[DbSchemaUpdates] ([Version]) VALUES (100)");
-        Assert.Equal(100, FindDatabase("BtWizardOld").BtVersion);
+        Assert.Equal(100, SchemaVersion("BtWizardOld"));
 
         string log = NewLog();
         Assert.True(RunSilent("/Silent", "/Upgrade", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:BtWizardOld"));
-        Assert.Equal(150, FindDatabase("BtWizardOld").BtVersion);
+        Assert.Equal(150, SchemaVersion("BtWizardOld"));
         Assert.Contains("Upgrading the database BtWizardOld", File.ReadAllText(log));
     }
 
@@ -104,7 +121,7 @@ public class WizardTests : IClassFixture<DataServiceProcess>
         Assert.NotEqual(0, exitCode);
         string text = File.ReadAllText(log);
         Assert.Contains("needs the Automation edition or better", text);
-        Assert.Null(FindDatabase("BtWizardStart"));
+        Assert.False(File.Exists(Path.Combine(m_service.DataFolder, "BtWizardStart.sqlite")));
     }
 
     [Fact]

@@ -10,7 +10,8 @@ using Xunit;
 
 // The interactive wizard, behind the licence check: connecting shows the progress form, then the
 // window walks its pages as a user pressing Next would.
-public class WizardWindowTests : IClassFixture<DataServiceProcess>
+[Collection(DataServiceCollection.Name)]
+public class WizardWindowTests
 {
     private readonly DataServiceProcess m_service;
 
