@@ -572,6 +572,11 @@ namespace SqlServerStandIn
         private void ExecStatement(List<TSqlToken> t, int pos, int end, Dictionary<string, Variable> scope)
         {
             string returnVariable = null;
+            if (t[pos].IsSymbol("("))
+            {
+                RunBatch(Convert.ToString(Eval(t, pos + 1, MatchParen(t, pos), scope)), new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase));
+                return;
+            }
             if (t[pos].Kind == TokenKind.Variable && t[pos + 1].IsSymbol("="))
             {
                 returnVariable = t[pos].Text;
@@ -1160,6 +1165,7 @@ namespace SqlServerStandIn
                 case "NEWID": sql.Append("standin_newid()"); break;
                 case "SCOPE_IDENTITY": sql.Append("last_insert_rowid()"); break;
                 case "SUBSTRING": sql.Append("substr(").Append(inner).Append(')'); break;
+                case "QUOTENAME": sql.Append("('[' || replace(").Append(inner).Append(", ']', ']]') || ']')"); break;
                 case "LEFT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", 1, ").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append(')'); break;
                 case "RIGHT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", -(").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append("))"); break;
                 case "ERROR_NUMBER": bind["@__error_number"] = m_lastError == null ? (object)null : m_lastError.Number; sql.Append("@__error_number"); break;
