@@ -516,6 +516,15 @@ CREATE TABLE [dbo].[BtPrintJobNames] (
 GO
 CREATE INDEX [IX_BtPrintJobNames_SecondaryKey] ON [dbo].[BtPrintJobNames] ([SecondaryKey])
 GO
+-- The strings that the log tables point at (severities, categories, event types ...), by category.
+CREATE TABLE [dbo].[StringResources] (
+    [StringID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Category] int NOT NULL,
+    [Name] nvarchar(256) NULL
+)
+GO
+CREATE INDEX [IX_StringResources_Category_Name] ON [dbo].[StringResources] ([Category], [Name])
+GO
 CREATE TABLE [dbo].[BtGlobalDataFolders] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Name] nvarchar(262) NOT NULL,
