@@ -29,6 +29,7 @@ namespace Seagull.BtSystem.Server.Tests
         {
             WorkFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceWork", Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(WorkFolder);
+            Environment.SetEnvironmentVariable("BARTENDER_STANDIN_OUTPUT", EngineOutput);
             DbName = "BtSvc" + Guid.NewGuid().ToString("N").Substring(0, 8);
             CreateDatabase(DbName);
             NameValueCollection settings = new NameValueCollection();
@@ -54,6 +55,8 @@ namespace Seagull.BtSystem.Server.Tests
 
         public string WorkFolder { get; private set; }
         public string DbName { get; private set; }
+        /// <summary>Where the label engine stand-in writes its print jobs.</summary>
+        public string EngineOutput { get { return Path.Combine(WorkFolder, "EngineOutput"); } }
         public string ConnectionString { get { return Server + ";Initial Catalog=" + DbName; } }
         public DataServiceHost Host { get; private set; }
 
