@@ -1,5 +1,6 @@
 // Thrown when a system database's schema version is older than the program needs.
 using System;
+using System.Runtime.Serialization;
 
 namespace Seagull.BtSystem.Support
 {
@@ -11,5 +12,7 @@ namespace Seagull.BtSystem.Support
         public DbSchemaVersionException(string message) : base(message) { }
 
         public DbSchemaVersionException(string message, Exception inner) : base(message, inner) { }
+
+        protected DbSchemaVersionException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }
