@@ -1,9 +1,9 @@
 <%@ Control Language="C#" Inherits="AdminPanel" %>
 <%@ Register TagPrefix="dxe" Namespace="DevExpress.Web.ASPxEditors" Assembly="DevExpress.Web.ASPxEditors.v11.1" %>
 <div class="admin">
-  <h1><%= Resources.resource.AdminPageTitle %></h1>
-  <div id="divLockedError" runat="server" visible="false" class="error"><%= Resources.resource.AdminLocked %></div>
-  <div id="divReloadedImages" runat="server" visible="false" class="info"><%= Resources.resource.ImagesReloaded %></div>
+  <h1><%# Resources.resource.AdminPageTitle %></h1>
+  <div id="divLockedError" runat="server" visible="false" class="error"><%# Resources.resource.AdminLocked %></div>
+  <div id="divReloadedImages" runat="server" visible="false" class="info"><%# Resources.resource.ImagesReloaded %></div>
   <asp:HiddenField ID="hfTabNum" runat="server" Value="0" />
   <asp:HiddenField ID="hfLastTabNum" runat="server" Value="0" />
   <asp:HiddenField ID="hfCompatiblePrinters" runat="server" />

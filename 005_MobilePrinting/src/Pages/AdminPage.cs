@@ -16,9 +16,9 @@ public class AdminPage : CulturePage
             Response.Redirect("Error.aspx");
             return;
         }
-        // The tab texts are bound here: the panel clears the tabs' controls when the lock is held by
-        // another session, so they hold no render code.
-        adminPanel.FindControl("tabContent").DataBind();
+        // The panel's texts are bound here: the panel adds controls to itself and clears the tabs'
+        // controls when another session holds the lock, so its markup holds no render code.
+        adminPanel.DataBind();
         // The panel formats this text with the engine maximum, so it is set before the panel loads.
         ((Label)adminPanel.FindControl("lblBtProcessTip")).Text = Resources.resource.BtProcessesTip;
         ((Button)adminPanel.FindControl("btnLeaveSave")).Text = Resources.resource.ReturnToFormat;

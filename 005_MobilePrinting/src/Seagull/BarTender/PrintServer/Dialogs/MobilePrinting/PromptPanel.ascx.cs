@@ -539,8 +539,9 @@ namespace Seagull.BarTender.PrintServer.Dialogs.MobilePrinting
                     promptNewValue = Request.Form.Get(promptControlRawName);
 
                     // Checkboxes are the exception because an unchecked box posts nothing, and
-                    // that absence itself carries the value.
-                    if (promptNewValue == null && objectType != "CHECKBOX")
+                    // that absence itself carries the value; the editor controls post under a
+                    // prefixed name, which is looked up below.
+                    if (promptNewValue == null && (objectType == "EDITBOX" || objectType == "LISTBOX" || objectType == "RADIOBUTTONGROUP"))
                         continue;
 
                     // Since a (typical, you know, run of the mill) checkbox isn't even

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Xunit;
+
+namespace MobilePrinting.Tests
+{
+    /// <summary>Issue 12: the labeling page with its panels, printing and preview.</summary>
+    public class LabelingTests
+    {
+        [Fact]
+        public void LabelingPageRefusesShortValuesAndPrintsToTheServerPrinter()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+                Page page = browser.Get("/LabelingPage.aspx?Name=Shipping%20Label");
+                Assert.Contains("name=\"promptControl1\"", page.Body);
+
+                Page refused = browser.Submit(page, new Dictionary<string, string> {
+                    { "promptControl1", "ab" }, { "btnPrint", "Print" } });
+                Assert.Contains(Resources.resource.Error_MinimumNotMet, refused.Body);
+
+                Page printed = browser.Submit(refused, new Dictionary<string, string> {
+                    { "promptControl1", "Gadget" }, { "promptPanel$promptControl2", "5" }, { "promptPanel_promptControl2_Raw", "5" },
+                    { "txtCopies", "2" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
+
+                string job = Directory.GetFiles(site.Output, "*.xml").Single();
+                XmlDocument output = new XmlDocument();
+                output.Load(job);
+                Assert.Equal("Label Printer", output.DocumentElement.GetAttribute("Printer"));
+                Assert.Equal("2", output.DocumentElement.GetAttribute("IdenticalCopies"));
+                Assert.Equal("Gadget", output.SelectSingleNode("//SubString[@Name='ProductName']/@Value").Value);
+                Assert.Equal("5", output.SelectSingleNode("//SubString[@Name='QuantityText']/@Value").Value);
+            }
+        }
+
+        [Fact]
+        public void PrintingToPdfLeavesAPdfAndThePreviewShowsAnImage()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+                Page page = browser.Get("/LabelingPage.aspx?Name=Product%20Label");
+
+                string preview = Regex.Match(page.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
+                Assert.True(File.Exists(Path.Combine(site.Root, "Temp", preview)));
+
+                Page printed = browser.Submit(page, new Dictionary<string, string> {
+                    { "lstPrinter", "PDF\npdf\nAdobe PDF" }, { "btnPrint", "Print" } });
+                string pdf = Regex.Match(printed.Body, "href=\"\\.\\./Temp/([^\"]+\\.pdf)\"").Groups[1].Value;
+                Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(site.Root, "Temp", pdf)));
+            }
+        }
+    }
+}
