@@ -136,12 +136,17 @@ public class WizardTests
         Assert.Contains("could not communicate with the System Database Service on nohost.invalid", File.ReadAllText(log));
     }
 
-    [Fact]
-    public void MissingSqlExpressInstallerFailsTheInstall()
+    [Theory]
+    [InlineData("none.exe", false, "installer for instance")]
+    [InlineData("SQLEXPR.exe", true, "cannot run the SQL Server installer")]
+    public void SqlExpressInstallThatCannotRunFailsWithTheEnginesMessage(string installer, bool exists, string message)
     {
         string log = NewLog();
-        Assert.False(RunSilent("/Silent", "/Log:" + log, "/Type:InstallSQLExpress", "/SQLExpressInstaller:" + Path.Combine(m_service.Folder, "none.exe")));
-        Assert.Contains("installer for instance", File.ReadAllText(log));
+        string path = Path.Combine(m_service.Folder, installer);
+        if (exists)
+            File.WriteAllText(path, string.Empty);
+        Assert.False(RunSilent("/Silent", "/Log:" + log, "/Type:InstallSQLExpress", "/SQLExpressInstaller:" + path));
+        Assert.Contains(message, File.ReadAllText(log));
     }
 
     [Theory]

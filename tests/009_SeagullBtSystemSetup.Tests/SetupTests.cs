@@ -122,6 +122,21 @@ public class SetupTests : IClassFixture<SetUpDataService>
     }
 
     [Fact]
+    public void WizardButtonLaunchesTheWizardWhichStopsAtItsLicenceCheck()
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            Button wizard = Find<Button>(form, "m_LogDBWizard");
+            List<string> seen = CloseWindowsWhile(delegate { wizard.PerformClick(); }, form);
+
+            // The wizard's message (its caption is the wizard's name); its window does not open.
+            Assert.Contains(seen, s => s.StartsWith(BtStrings.IDS_SYSTEM_DATABASE_WIZARD_FULLNAME));
+            Assert.DoesNotContain(seen, s => s.Contains("&Next >"));
+        }
+    }
+
+    [Fact]
     public void DatabaseTabShowsTheConnectionTheServiceReports()
     {
         using (LogDBSetupForm form = new LogDBSetupForm())
