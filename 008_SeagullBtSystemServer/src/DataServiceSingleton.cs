@@ -199,7 +199,8 @@ namespace Seagull.BtSystem.Server
                     PerformancePublisher.Instance.Stop();
                     // If any earlier step throws, the remaining steps are skipped and the error is
                     // only traced.
-                    m_peerServerMonitor.Stop();
+                    if (m_peerServerMonitor != null)
+                        m_peerServerMonitor.Stop();
                     m_peerServerMonitor = null;
                     ImageFileCache.Clear();
                 } catch (Exception e) {

@@ -526,14 +526,14 @@ namespace Seagull.BtSystem.Server
                     }
                     break;
                 case OpType.OpBecomePrimary:
-                    host = ParseStringParam(parameters[(int)ParamPos.InfoLockHostPos]);
+                    host = ParseStringParam(parameters[(int)ParamPos.HostPos]);
                     if (parameters.Count > (int)ParamPos.BcPrimaryLockSuccessPos && ParseIntParam(parameters[(int)ParamPos.BcPrimaryLockSuccessPos], out _result))
                     {
                         num++;
                     }
                     break;
                 case OpType.OpLock:
-                    host = ParseStringParam(parameters[(int)ParamPos.InfoLockHostPos]);
+                    host = ParseStringParam(parameters[(int)ParamPos.HostPos]);
                     if (parameters.Count > (int)ParamPos.BcPrimaryLockSuccessPos && ParseIntParam(parameters[(int)ParamPos.BcPrimaryLockSuccessPos], out _result))
                     {
                         num++;

@@ -76,6 +76,16 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void HostThatTakesOverMaintenanceIsThePrimary()
+        {
+            IMaintainDb maint = m_service.Services().GetMaintenance();
+            Assert.True(maint.BecomeMaintenancePrimary(true));
+            Assert.True(maint.IsPrimaryMaintenanceHost);
+            Assert.True(maint.InitializeAsMaintenancePrimary(true));
+            Assert.True(maint.IsMaintenanceEnabled());
+        }
+
+        [Fact]
         public void UnknownPlanHasNoQueuedInfo()
         {
             ServerStatelessConnection dsc = m_service.Connect();
