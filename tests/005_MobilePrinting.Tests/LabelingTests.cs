@@ -26,20 +26,21 @@ namespace MobilePrinting.Tests
 
                 Page printed = browser.Submit(refused, new Dictionary<string, string> {
                     { "promptControl1", "Gadget" }, { "promptPanel$promptControl2", "5" }, { "promptPanel_promptControl2_Raw", "5" },
-                    { "txtCopies", "2" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
+                    { "txtCopies", "2" }, { "startingPositionPanel$startingPositionSpinner", "4" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
 
                 string job = Directory.GetFiles(site.Output, "*.xml").Single();
                 XmlDocument output = new XmlDocument();
                 output.Load(job);
                 Assert.Equal("Label Printer", output.DocumentElement.GetAttribute("Printer"));
                 Assert.Equal("2", output.DocumentElement.GetAttribute("IdenticalCopies"));
+                Assert.Equal("4", output.DocumentElement.GetAttribute("StartingPosition"));
                 Assert.Equal("Gadget", output.SelectSingleNode("//SubString[@Name='ProductName']/@Value").Value);
                 Assert.Equal("5", output.SelectSingleNode("//SubString[@Name='QuantityText']/@Value").Value);
             }
         }
 
         [Fact]
-        public void PrintingToPdfLeavesAPdfAndThePreviewShowsAnImage()
+        public void PreviewAndPrintPreviewShowImagesAndPrintingToPdfLeavesAPdf()
         {
             using (Site site = new Site())
             {
@@ -49,6 +50,9 @@ namespace MobilePrinting.Tests
 
                 string preview = Regex.Match(page.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
                 Assert.True(File.Exists(Path.Combine(site.Root, "Temp", preview)));
+                Page pages = browser.Get("/" + Regex.Match(page.Body, "href=\"(PrintPreview\\.aspx\\?guid=\\w+)\"").Groups[1].Value);
+                string pageImage = Regex.Match(pages.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
+                Assert.True(File.Exists(Path.Combine(site.Root, "Temp", pageImage)));
 
                 Page printed = browser.Submit(page, new Dictionary<string, string> {
                     { "lstPrinter", "PDF\npdf\nAdobe PDF" }, { "btnPrint", "Print" } });
