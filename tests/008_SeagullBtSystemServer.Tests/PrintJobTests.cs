@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Seagull.BtSystem.Server.Tests
@@ -81,6 +83,32 @@ namespace Seagull.BtSystem.Server.Tests
             Assert.Equal(formats, Count("SELECT COUNT(*) FROM [dbo].[BtFormats]"));
             Assert.Equal(printers, Count("SELECT COUNT(*) FROM [dbo].[Printers]"));
             Assert.False(m_service.Services().GetReprintJob().HasDuplexLabels(jobId));
+        }
+    
+        [Fact]
+        public void LoggedJobsArePublishedToThePerformanceCounters()
+        {
+            ServiceProperties.DataServiceSettings.PerformancePublish = true;
+            try
+            {
+                m_service.Services().GetBtPrintJob().Execute(PrintScript(MakeFormat("Counted"), "Figs", "L1", 1));
+                m_service.WaitForQueues();
+                long logged = 0;
+                for (int i = 0; i < 50 && logged == 0; i++)
+                {
+                    Thread.Sleep(100);
+                    if (PerformanceCounterCategory.Exists("BtSystem.Service"))
+                    {
+                        using (PerformanceCounter counter = new PerformanceCounter("BtSystem.Service", "Print Job: Total Logged", true))
+                            logged = counter.RawValue;
+                    }
+                }
+                Assert.True(logged >= 1);
+            }
+            finally
+            {
+                ServiceProperties.DataServiceSettings.PerformancePublish = false;
+            }
         }
     }
 }
