@@ -1,4 +1,6 @@
 using System;
+using System.Data.Common;
+using System.IO;
 using Seagull.BtSystem.Client;
 
 namespace Seagull.BtSystem.Wizard.LogDb
@@ -7,8 +9,9 @@ namespace Seagull.BtSystem.Wizard.LogDb
     //
     //  Class:  BackupHelper
     //
-    //  Has the data service back up a database (the backup runs on the
-    //  service's side) and follows the backup plan until it is done.
+    //  Has the data service back up a database into the database server's
+    //  backup folder (the backup runs on the service's side) and follows the
+    //  backup plan until it is done.
     //
     // *************************************************************************
     internal class BackupHelper
@@ -39,7 +42,17 @@ namespace Seagull.BtSystem.Wizard.LogDb
             {
                 return false;
             }
-            m_nPlanId = dsc.Backup(ConnectionString, string.Empty, false, ref ex);
+            string sFolder = dsc.GetBackupPath(ConnectionString, ref ex);
+            if (string.IsNullOrEmpty(sFolder))
+            {
+                ErrorMessage = ex == null ? string.Empty : ex.Message;
+                return false;
+            }
+            DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+            builder.ConnectionString = ConnectionString;
+            object database;
+            string sName = builder.TryGetValue("Initial Catalog", out database) ? Convert.ToString(database) : "BtSystem";
+            m_nPlanId = dsc.Backup(ConnectionString, Path.Combine(sFolder, sName + ".bak"), false, ref ex);
             if (ex != null)
             {
                 ErrorMessage = ex.Message;

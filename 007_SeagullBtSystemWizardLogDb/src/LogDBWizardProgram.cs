@@ -354,7 +354,8 @@ namespace Seagull.BtSystem.Wizard.LogDb
 
                 Cursor.Current = Cursors.WaitCursor;
 
-                bool runTheApp = true;
+                // A silent run has no window to end it, so without permission it does not run.
+                bool runTheApp = !m_config.SilentMode;
                 if (hasPermission)
                 {
                     runTheApp = StartupInitialization();

@@ -14,12 +14,13 @@ namespace Seagull.BtSystem.Wizard.LogDb
     //
     //  Upgrades a system database from its schema version to the one the
     //  data service expects: the update scripts of each version in between
-    //  (the data access library's), in one transaction, each version then
-    //  recorded in the update table.
+    //  (the data access library's), in one transaction in the database that
+    //  $(dbname) names, each version then recorded in the update table.
     //
     // *************************************************************************
     internal class UpgradeHelper
     {
+        private const string cnsDatabaseToken = "$(dbname)";
         private readonly int m_nCurrentVersion;
         private readonly int m_nExpectedVersion;
         private readonly List<int> m_versions = new List<int>();
@@ -67,7 +68,9 @@ namespace Seagull.BtSystem.Wizard.LogDb
                 return false;
             }
 
-            bool bSuccess = Run(command, m_scripts.UpdateTableCreationScript, 0);
+            // The connection names the server; the updates run in the database the tokens name.
+            bool bSuccess = !Replacements.ContainsKey(cnsDatabaseToken) || Run(command, "USE [" + cnsDatabaseToken + "]", 0);
+            bSuccess = bSuccess && Run(command, m_scripts.UpdateTableCreationScript, 0);
             foreach (int nVersion in m_versions)
             {
                 List<DbUpdateSql> updates;

@@ -107,6 +107,9 @@ public sealed class DataServiceProcess : IDisposable
         catch (InvalidOperationException)
         {
         }
+        catch (IOException)
+        {
+        }
         try
         {
             if (Environment.GetEnvironmentVariable("KEEP_DATASERVICE_FOLDER") == null)

@@ -107,7 +107,7 @@ public class WizardTests
         Assert.Equal(100, SchemaVersion("BtWizardOld"));
 
         string log = NewLog();
-        Assert.True(RunSilent("/Silent", "/Upgrade", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:BtWizardOld"));
+        Assert.True(RunSilent("/Silent", "/Upgrade", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:BtWizardOld"), File.ReadAllText(log));
         Assert.Equal(150, SchemaVersion("BtWizardOld"));
         Assert.Contains("Upgrading the database BtWizardOld", File.ReadAllText(log));
     }
@@ -122,6 +122,25 @@ public class WizardTests
         string text = File.ReadAllText(log);
         Assert.Contains("needs the Automation edition or better", text);
         Assert.False(File.Exists(Path.Combine(m_service.DataFolder, "BtWizardStart.sqlite")));
+    }
+
+    [Fact]
+    public void SilentRunWithoutTheWizardPermissionDoesNothing()
+    {
+        string log = NewLog();
+        string settings = Path.Combine(m_service.Folder, "security.xml");
+        File.WriteAllText(settings, "<SecuritySettings><Security SecurityEnabled=\"true\" /></SecuritySettings>");
+        Environment.SetEnvironmentVariable("SEAGULL_SECURITY_SETTINGS", settings);
+        try
+        {
+            Assert.NotEqual(0, Program.Main(new[] { "/Silent", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:BtWizardDenied" }));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SEAGULL_SECURITY_SETTINGS", null);
+        }
+        Assert.Contains("does not hold the permission \"AdminDatabaseWizard\"", File.ReadAllText(log));
+        Assert.False(File.Exists(Path.Combine(m_service.DataFolder, "BtWizardDenied.sqlite")));
     }
 
     [Fact]

@@ -81,6 +81,12 @@ namespace Seagull.BtSystem.Wizard.LogDb
             {
                 SeagullMessage.Show(this, config.InitializationErrorMsg.Value, config.InitializationErrors);
             }
+            // Without the data service (no permission, or it did not answer) there is nothing to set up.
+            if (WizardEngine.Instance.ClientHelper == null)
+            {
+                Close();
+                return;
+            }
 
             m_paginator = new WizardPaginator(WizardEngine.Instance.CreateFirstStep());
             m_paginator.Begin();

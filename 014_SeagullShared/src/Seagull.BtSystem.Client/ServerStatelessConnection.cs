@@ -208,6 +208,22 @@ namespace Seagull.BtSystem.Client
             }
         }
 
+        /// <summary>
+        /// The folder the database server writes backups to; null when it can't be read.
+        /// </summary>
+        public string GetBackupPath(string sConnectionString, ref Exception ex)
+        {
+            try
+            {
+                return Maintenance.GetBackupPath(sConnectionString);
+            }
+            catch (Exception e)
+            {
+                ex = e;
+                return null;
+            }
+        }
+
         public int Restore(string sBackupFile, ref Exception ex)
         {
             try

@@ -86,7 +86,7 @@ namespace Seagull.BtSystem.UI
             { MsgNum.IDSM_WIZARD_INVALID_OPTION_COMBINATION, new MessageInfo("The command-line option {0} cannot be used with {1}.", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDSM_WIZARD_MISSED_LOGFILE_OPTION, new MessageInfo("A silent run needs the /Log option. {0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDSM_WIZARD_MISSED_OPTION_COMBINATION, new MessageInfo("The command-line option {0} needs the option {1}.", MessageBoxButtons.OK, MessageBoxIcon.Error) },
-            { MsgNum.IDSM_WIZARD_MISSED_TYPE_OPTION, new MessageInfo("A silent run needs the /Type option. {0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.IDSM_WIZARD_MISSED_TYPE_OPTION, new MessageInfo("A silent run needs the /Type option (/Type=Connect or /Type=InstallSQLExpress).", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDSM_WIZARD_SETUP_CANCELED, new MessageInfo("{0} was canceled: {1}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDSM_WIZARD_UNEXPECTED_CONFIG_ARG, new MessageInfo("Unexpected command-line arguments: {0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDS_ARCHIVE_MSG, new MessageInfo("Database {0} on {1} was backed up to {2}.", MessageBoxButtons.OK, MessageBoxIcon.Information) },
