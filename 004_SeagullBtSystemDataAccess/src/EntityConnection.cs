@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using Seagull.BtSystem.Support;
 
 namespace Seagull.BtSystem.DataAccess
 {
@@ -44,7 +45,11 @@ namespace Seagull.BtSystem.DataAccess
                 return;
             m_connection.Open();
             if (TestSchemaVersion)
-                VersionHelper.CheckVersion(m_connection);
+            {
+                int version = VersionHelper.CheckVersion(m_connection);
+                if (version < EntityFactory.UpdateScripts.MinSchemaVersion)
+                    throw new DbSchemaVersionException(string.Format("The database schema version {0} is older than {1}", version, EntityFactory.UpdateScripts.MinSchemaVersion));
+            }
         }
 
         public void Close()

@@ -4,13 +4,12 @@ using Seagull.BtSystem.Support;
 namespace Seagull.BtSystem.DataAccess
 {
     /// <summary>
-    /// Schema version checks against the oldest version the update scripts start from.
+    /// Reads a database's schema version for the checks of its callers.
     /// </summary>
     public static class VersionHelper
     {
         /// <summary>
-        /// Returns the schema version; throws DbSchemaVersionException when it can't be read or is
-        /// older than EntityFactory.UpdateScripts.MinSchemaVersion.
+        /// Returns the schema version; throws DbSchemaVersionException when it can't be read.
         /// </summary>
         public static int CheckVersion(DbConnection connection)
         {
@@ -18,9 +17,6 @@ namespace Seagull.BtSystem.DataAccess
             string errMsg;
             if (!DbSchemaVersion.GetVersion(connection, out version, out errMsg))
                 throw new DbSchemaVersionException(errMsg);
-            int minVersion = EntityFactory.UpdateScripts.MinSchemaVersion;
-            if (version < minVersion)
-                throw new DbSchemaVersionException(string.Format("The database schema version {0} is older than {1}", version, minVersion));
             return version;
         }
 

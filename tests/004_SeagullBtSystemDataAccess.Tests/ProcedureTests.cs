@@ -92,6 +92,55 @@ namespace Seagull.BtSystem.DataAccess.Tests
         }
 
         [Fact]
+        public void BackupProcedureCopiesTheDatabaseUnlessLockedElsewhere()
+        {
+            string folder;
+            using (DbStoredProcedure proc = new DbStoredProcedure())
+            {
+                proc.Name = "[dbo].[SpGetBackupPath]";
+                DbParameter path = DbCommandHelper.CreateAddParam(proc, "@BackupPath", ParameterDirection.Output, null, DbType.String, 300);
+                DbParameter code = DbCommandHelper.CreateAddParam(proc, "@returncode", ParameterDirection.Output, null, DbType.Int32, 4);
+                proc.Execute();
+                Assert.Equal(1, code.Value);
+                folder = DbCommandHelper.ParseStringParam(path);
+            }
+            string device = System.IO.Path.Combine(folder, m_db.Name + ".bak");
+            Assert.Equal(1, Backup(device, null));
+            Assert.True(System.IO.File.Exists(device));
+
+            using (DbStoredProcedure proc = new DbStoredProcedure())
+            {
+                proc.Name = "[dbo].[SpDsLockMaintenance]";
+                DbCommandHelper.CreateAddParam(proc, "@host", ParameterDirection.InputOutput, "hostA", DbType.String, 1024);
+                DbCommandHelper.CreateAddParam(proc, "@force", ParameterDirection.Input, 0, DbType.Int32, 4);
+                DbCommandHelper.CreateAddParam(proc, "@success", ParameterDirection.Output, null, DbType.Int32, 4);
+                proc.Execute();
+            }
+            Assert.Equal(-9, Backup(device, "hostB"));
+            Assert.Equal(1, Backup(device, "hostA"));
+        }
+
+        private int Backup(string device, string lockHost)
+        {
+            using (DbStoredProcedure proc = new DbStoredProcedure())
+            {
+                proc.Name = "[dbo].[SpBackupDatabase]";
+                DbCommandHelper.CreateAddParam(proc, "@databaseName", ParameterDirection.Input, m_db.Name);
+                DbCommandHelper.CreateAddParam(proc, "@deviceName", ParameterDirection.Input, device);
+                DbCommandHelper.CreateAddParam(proc, "@bUseTape", ParameterDirection.Input, 0);
+                DbCommandHelper.CreateAddParam(proc, "@bDifferential", ParameterDirection.Input, 0);
+                if (lockHost != null)
+                {
+                    DbCommandHelper.CreateAddParam(proc, "@useLock", ParameterDirection.Input, 1);
+                    DbCommandHelper.CreateAddParam(proc, "@lockHost", ParameterDirection.InputOutput, lockHost, DbType.String, 1024);
+                }
+                DbParameter result = DbCommandHelper.CreateAddParam(proc, "@result", ParameterDirection.Output, null, DbType.Int32, 4);
+                proc.Execute();
+                return (int)result.Value;
+            }
+        }
+
+        [Fact]
         public void MissingProcedureAndMissingParameterFail()
         {
             using (DbStoredProcedure proc = new DbStoredProcedure())
