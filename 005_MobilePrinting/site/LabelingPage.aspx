@@ -29,12 +29,14 @@
         <wps:PrintOptionsPanel ID="printOptionsPanel" runat="server" />
         <asp:Button ID="btnPrint" runat="server" OnClick="btnPrint_Click" Text="<%# Resources.resource.PrintButton %>" />
         <asp:HyperLink ID="hlPdf" runat="server" Visible="false" Target="_blank" Text="PDF" />
+        <asp:HyperLink ID="hlPrintFile" runat="server" Visible="false" Text="<%# Resources.resource.BarTenderPrintClient %>" />
         <asp:HyperLink ID="hlPrintPreview" runat="server" Target="_blank" Text="<%# Resources.resource.PrintPreview %>" />
         <a href="Default.aspx"><%# Resources.resource.ReturnToFormat %></a>
       </div>
     </td><td style="vertical-align:top">
       <wps:PreviewPanel ID="previewPanel" runat="server" ErrorURL="Error.aspx" />
     </td></tr></table>
+    <input type="hidden" id="clientPrinters" name="clientPrinters" />
     <asp:PlaceHolder ID="plcPrintClient" runat="server" />
   </form>
 </body>

@@ -60,5 +60,26 @@ namespace MobilePrinting.Tests
                 Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(site.Root, "Temp", pdf)));
             }
         }
+
+        [Fact]
+        public void PrintingToAClientPrinterMakesAPrintFileForThePrintClient()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+                Page page = browser.Submit(browser.Get("/LabelingPage.aspx?Name=Product%20Label"),
+                    new Dictionary<string, string> { { "clientPrinters", "My Labels,Label Printer Model\n" } });
+                Assert.Contains("My Labels\nclient\nLabel Printer", page.Body);
+
+                Page printed = browser.Submit(page, new Dictionary<string, string> {
+                    { "lstPrinter", "My Labels\nclient\nLabel Printer" }, { "btnPrint", "Print" } });
+
+                Assert.Contains("PrintFileToClient(\"../Temp/", printed.Body);
+                XmlDocument job = new XmlDocument();
+                job.Load(Directory.GetFiles(Path.Combine(site.Root, "Temp"), "*.prn").Single());
+                Assert.Equal("Label Printer", job.DocumentElement.GetAttribute("Printer"));
+            }
+        }
     }
 }

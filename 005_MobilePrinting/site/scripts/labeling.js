@@ -43,6 +43,29 @@ function OnGetClientPorts(newTcpText, selected, showNewTcp, comEnabled, lptEnabl
         if (list.options[i].value == selected) list.selectedIndex = i;
 }
 
+// The print client's printers ("name,driver" lines) are posted once so that the page lists them.
+function PostClientPrinters() {
+    var client = PrintClient();
+    if (!client || typeof client.GetPrinterAndModelNames == "undefined" || sessionStorage.getItem("wpsClientPrinters")) return;
+    byId("clientPrinters").value = client.GetPrinterAndModelNames();
+    sessionStorage.setItem("wpsClientPrinters", "posted");
+    document.forms[0].submit();
+}
+
 window.onload = function () {
     if (typeof OnPageGetClientPorts == "function") OnPageGetClientPorts();
+    PostClientPrinters();
 };
+
+// The print client embedded by the page (ActiveX object or Java applet), if the browser runs one.
+function PrintClient() {
+    return byId("BarTenderPrintClientWPS.Printers") || byId("BarTenderPrintClient");
+}
+
+// Hands a print file that the server made to the print client, which sends it to the client
+// printer or port; without a client the file stays available through the page's link.
+function PrintFileToClient(url, printer, port) {
+    var client = PrintClient();
+    if (client && typeof client.PrintFile != "undefined")
+        client.PrintFile(new URL(url, location.href).href, printer, port);
+}

@@ -11,7 +11,8 @@ using Seagull.BarTender.PrintServer.Dialogs.MobilePrinting;
 /// <summary>
 /// The labeling page (LabelingPage.aspx?Name=format): opens the format through the engine, keeps
 /// it in the session under a GUID, hands it to the panels, and prints it to a server printer or to
-/// PDF through the Distiller.
+/// PDF through the Distiller, or into a print file that the browser's print client sends to a
+/// client printer or port (the client script posts the client's printers as "name,driver" lines).
 /// </summary>
 public class LabelingPage : CulturePage
 {
@@ -30,6 +31,7 @@ public class LabelingPage : CulturePage
     protected TextBox txtCopies;
     protected Button btnPrint;
     protected HyperLink hlPdf;
+    protected HyperLink hlPrintFile;
     protected HyperLink hlPrintPreview;
     protected PlaceHolder plcPrintClient;
 
@@ -85,7 +87,15 @@ public class LabelingPage : CulturePage
         if (!IsPostBack)
             txtCopies.Text = format.PrintSetup.IdenticalCopiesOfLabel.ToString();
         FillPrinters(config);
-        printOptionsPanel.ShowOptions(PrintOptionsPanel.OptionVisibility.Server);
+        if (config.IsClientPrintEnabled || config.IsDirectPortEnabled)
+        {
+            PrintClientType clientType = PrintClientSupport.GetPrintClientType(config, Request);
+            if (PrintClientSupport.SupportsPrintClient(Request, clientType))
+                PrintClientSupport.CreatePrintClientControl(clientType, plcPrintClient, (string)Application["ServerPath"]);
+        }
+        PrinterItem chosen = new PrinterItem(lstPrinter.SelectedValue);
+        printOptionsPanel.ShowOptions(chosen.PrintMethod != PrintMethod.Client ? PrintOptionsPanel.OptionVisibility.Server
+            : (chosen.PrintToPort ? PrintOptionsPanel.OptionVisibility.Client_DiretToPort : PrintOptionsPanel.OptionVisibility.Client_Queue));
         hlPrintPreview.NavigateUrl = "PrintPreview.aspx?guid=" + guid;
 
         previewPanel.PreviewFilename = Common.getPreviewName(config, Session, Server.MapPath(config.TempFolder));
@@ -128,6 +138,25 @@ public class LabelingPage : CulturePage
                     lstPrinter.Items.Add(new ListItem(printer.FriendlyName, printer.FriendlyName + "\nasynch\n" + printer.FriendlyName));
             }
         }
+        string clientPrinters = Request.Form.Get("clientPrinters");
+        if (!string.IsNullOrEmpty(clientPrinters))
+            Session["ClientPrinters"] = clientPrinters;
+        if (config.IsClientPrintEnabled && Session["ClientPrinters"] != null)
+        {
+            printerList.SetClientPrintersWithModels((string)Session["ClientPrinters"], config);
+            foreach (PrinterList.PrinterInfo printer in printerList.GetClientPrinters())
+                lstPrinter.Items.Add(new ListItem(printer.FriendlyName, printer.FriendlyName + "\nclient\n" + printer.CompatiblePrinterName));
+        }
+        if (config.IsDirectPortEnabled)
+        {
+            lstPrinter.Items.Add(new ListItem(Resources.resource.DirectToPort, Resources.resource.DirectToPort + "\nclient\nport"));
+            DropDownList queues = (DropDownList)printOptionsPanel.PrinterQueueControl;
+            string queue = queues.SelectedValue;
+            queues.Items.Clear();
+            foreach (PrinterList.PrinterInfo printer in printerList.ServerPrinters)
+                queues.Items.Add(printer.FriendlyName);
+            Common.SelectListItemByValue(queues, queue);
+        }
         string distiller = printerList.GetDistillerPrinterFriendlyName(config.AcrobatPrinterDriverName);
         if (config.IsPDFEnabled && !string.IsNullOrEmpty(distiller))
             lstPrinter.Items.Add(new ListItem("PDF", "PDF\npdf\n" + distiller));
@@ -167,6 +196,9 @@ public class LabelingPage : CulturePage
                 break;
             case PrintMethod.Client_PDF:
                 PrintToPdf(config, format, printer.ServerPrinter);
+                break;
+            case PrintMethod.Client:
+                PrintForClient(config, format, printer);
                 break;
         }
     }
@@ -211,6 +243,28 @@ public class LabelingPage : CulturePage
         }
         hlPdf.NavigateUrl = "../" + config.TempFolder.Replace("\\", "/") + name + ".pdf";
         hlPdf.Visible = true;
+    }
+
+    /// <summary>Prints into a print file of the session with the client printer's compatible server
+    /// printer (or, to a port, with the chosen queue) and hands the file to the print client.</summary>
+    private void PrintForClient(Config config, LabelFormat format, PrinterItem printer)
+    {
+        string message;
+        if (!printOptionsPanel.Validate(out message))
+        {
+            ShowError(message, false);
+            return;
+        }
+        printOptionsPanel.OnPrint(true, printer.PrintToPort);
+        string serverPrinter = printer.PrintToPort ? printOptionsPanel.Queue : printer.ServerPrinter;
+        string name = Session.SessionID + "_" + Guid.NewGuid().ToString("N") + ".prn";
+        if (!Print(config, format, serverPrinter, Path.Combine(Server.MapPath(config.TempFolder), name)))
+            return;
+        string url = "../" + config.TempFolder.Replace("\\", "/") + name;
+        hlPrintFile.NavigateUrl = url;
+        hlPrintFile.Visible = true;
+        ClientScript.RegisterStartupScript(GetType(), "PrintFileToClient", string.Format("PrintFileToClient(\"{0}\", \"{1}\", \"{2}\");",
+            Common.JavascriptEscape(url), Common.JavascriptEscape(printer.PrinterName), Common.JavascriptEscape(printer.PrintToPort ? printOptionsPanel.Port : "")), true);
     }
 
     private void ShowError(string error, bool disablePrint)
