@@ -39,6 +39,18 @@ namespace Seagull.BtSystem.Server
             }
         }
 
+        /// <summary>The version of the service program.</summary>
+        public string GetServiceVersion()
+        {
+            return typeof(ServerProperties).Assembly.GetName().Version.ToString();
+        }
+
+        /// <summary>The account the service runs as (domain\user).</summary>
+        public string GetServiceAccount()
+        {
+            return Environment.UserDomainName + "\\" + Environment.UserName;
+        }
+
         public int ExpectedSchemaVersion()
         {
             return EntityFactory.UpdateScripts.MinSchemaVersion;
@@ -49,7 +61,7 @@ namespace Seagull.BtSystem.Server
             using (EntityConnection connection = EntityFactory.CreateConnection(connectionString, false))
             {
                 connection.Open();
-                return VersionHelper.CheckVersion(connection.Connection) < ExpectedSchemaVersion();
+                return VersionHelper.TryCheckVersion(connection.Connection) < ExpectedSchemaVersion();
             }
         }
     }

@@ -13,5 +13,9 @@ namespace Seagull.BtSystem
         int ExpectedSchemaVersion();
         /// <summary>True when the database's schema is older than the service expects.</summary>
         bool IsDbUpgradeRequired(string connectionString);
+        /// <summary>The version of the service program.</summary>
+        string GetServiceVersion();
+        /// <summary>The account the service runs as (domain\user).</summary>
+        string GetServiceAccount();
     }
 }
