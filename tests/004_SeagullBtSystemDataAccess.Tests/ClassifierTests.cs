@@ -34,6 +34,26 @@ namespace Seagull.BtSystem.DataAccess.Tests
         }
 
         [Fact]
+        public void DatabaseWithoutVersionRowIsClassifiedWithoutVersion()
+        {
+            using (System.Data.Common.DbConnection conn = EntityFactory.DbFactory.CreateConnection())
+            {
+                conn.ConnectionString = m_db.ConnectionString;
+                conn.Open();
+                using (System.Data.Common.DbCommand command = conn.CreateCommand())
+                {
+                    command.CommandText = "DELETE FROM [dbo].[DbSchemaUpdates]";
+                    command.ExecuteNonQuery();
+                    SqlClassifier classifier = new SqlClassifier(SystemDatabase.Server);
+                    Assert.True(classifier.ClassifyAll(m_db.Name));
+                    Assert.Equal(0, Assert.Single(classifier.Facets.Characteristics).BtVersion);
+                    command.CommandText = "INSERT INTO [dbo].[DbSchemaUpdates] ([Version]) VALUES (150)";
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        [Fact]
         public void LimitedLoginGetsItsGrantedRightsOnly()
         {
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "logins.txt"),

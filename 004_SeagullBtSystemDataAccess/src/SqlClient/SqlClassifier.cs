@@ -543,9 +543,7 @@ namespace Seagull.BtSystem.DataAccess.SqlClient
                     try
                     {
                         command.ExecuteNonQuery();
-                        // A DBNull value is not null, so ToString gives "" and int.Parse throws
-                        // FormatException, which is not caught here.
-                        if (command.Parameters[0].Value != null)
+                        if (command.Parameters[0].Value != null && command.Parameters[0].Value != DBNull.Value)
                         {
                             int outvalue = int.Parse(command.Parameters[0].Value.ToString());
                             if (outvalue > 0)

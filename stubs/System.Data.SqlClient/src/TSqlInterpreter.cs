@@ -1453,10 +1453,7 @@ namespace SqlServerStandIn
         private int NonQuery(string sql, Dictionary<string, object> bind)
         {
             using (SqliteCommand command = NewCommand(sql, bind))
-            {
-                if (Environment.GetEnvironmentVariable("STANDIN_TRACE") != null) Console.Error.WriteLine("SQL: " + sql);
                 return command.ExecuteNonQuery();
-            }
         }
 
         private object Scalar(string sql, Dictionary<string, object> bind)
