@@ -1,9 +1,10 @@
 // SQL Server stand-in: the "server" itself. Its databases are the SQLite files <name>.sqlite in
-// one data folder, set by the appSetting SqlServerStandIn.DataFolder (or the environment variable
-// SQLSERVER_STANDIN_DATA; default <LocalApplicationData>/SqlServerStandIn; a relative folder is
-// under the program's own folder). Its logins are the
-// file logins.txt there, one "login password server-roles db:PERM+PERM,..." line each ("-" for
-// none); the Windows (integrated) login of the current user is sysadmin unless listed there.
+// one data folder: the environment variable SQLSERVER_STANDIN_DATA (one folder for every program
+// on this machine), else the program's appSetting SqlServerStandIn.DataFolder, else
+// <LocalApplicationData>/SqlServerStandIn; a relative folder is under the program's own folder.
+// Its logins are the file logins.txt there, one "login password server-roles db:PERM+PERM,..."
+// line each ("-" for none); the Windows (integrated) login of the current user is sysadmin unless
+// listed there.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -37,9 +38,9 @@ namespace SqlServerStandIn
         {
             get
             {
-                string folder = ConfigurationManager.AppSettings[DataFolderSetting];
+                string folder = Environment.GetEnvironmentVariable(DataFolderVariable);
                 if (string.IsNullOrEmpty(folder))
-                    folder = Environment.GetEnvironmentVariable(DataFolderVariable);
+                    folder = ConfigurationManager.AppSettings[DataFolderSetting];
                 if (string.IsNullOrEmpty(folder))
                     folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SqlServerStandIn");
                 folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
