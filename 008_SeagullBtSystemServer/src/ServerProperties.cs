@@ -14,13 +14,35 @@ namespace Seagull.BtSystem.Server
             return ServiceProperties.DataServiceOptions;
         }
 
-        /// <summary>Takes the new options; a changed connection string is used from now on.</summary>
+        /// <summary>
+        /// Takes the new options. For a changed connection string the job queues are suspended,
+        /// the caches of the old database cleared, and the queues resumed on the new database.
+        /// </summary>
         public bool SetDataServiceOptions(XmlDataService options)
         {
-            if (!ServiceProperties.SaveOptions(options))
+            if (options == null)
                 return false;
-            DbMaintenanceManager.Instance.RefreshPlans(true);
-            return true;
+            string oldConnection = EntityFactory.ConnectionString ?? string.Empty;
+            string newConnection = options.Database == null || options.Database.ConnectionString == null
+                ? string.Empty : options.Database.ConnectionString.Value ?? string.Empty;
+            bool reconnect = !string.Equals(oldConnection, newConnection, StringComparison.OrdinalIgnoreCase);
+            if (reconnect)
+                DataServiceSingleton.SuspendAllThreads();
+            bool saved;
+            try
+            {
+                saved = ServiceProperties.SaveOptions(options);
+                if (saved && reconnect)
+                    DataServiceSingleton.ClearAllCaches();
+            }
+            finally
+            {
+                if (reconnect)
+                    DataServiceSingleton.ResumeAllThreads();
+            }
+            if (saved)
+                DbMaintenanceManager.Instance.RefreshPlans(true);
+            return saved;
         }
 
         public string TestDatabaseConnection(string connectionString)

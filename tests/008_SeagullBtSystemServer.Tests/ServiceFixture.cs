@@ -107,32 +107,53 @@ namespace Seagull.BtSystem.Server.Tests
         /// <summary>Runs a query on the system database (values as parameters @p0, @p1 ...).</summary>
         public DataTable Query(string sql, params object[] values)
         {
-            using (DbConnection connection = EntityFactory.DbFactory.CreateConnection())
-            {
-                connection.ConnectionString = ConnectionString;
-                connection.Open();
-                using (DbCommand command = connection.CreateCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter p = command.CreateParameter();
-                        p.ParameterName = "@p" + i;
-                        p.Value = values[i];
-                        command.Parameters.Add(p);
-                    }
-                    DataTable table = new DataTable();
-                    using (DbDataReader reader = command.ExecuteReader())
-                        table.Load(reader);
-                    return table;
-                }
-            }
+            return new Database(DbName).Query(sql, values);
         }
 
         public object Scalar(string sql, params object[] values)
         {
-            DataTable table = Query(sql, values);
-            return table.Rows.Count == 0 ? null : table.Rows[0][0];
+            return new Database(DbName).Scalar(sql, values);
+        }
+
+        /// <summary>A database of the stand-in server, queried directly.</summary>
+        public class Database
+        {
+            private readonly string m_connectionString;
+
+            public Database(string name)
+            {
+                m_connectionString = Server + ";Initial Catalog=" + name;
+            }
+
+            public DataTable Query(string sql, params object[] values)
+            {
+                using (DbConnection connection = EntityFactory.DbFactory.CreateConnection())
+                {
+                    connection.ConnectionString = m_connectionString;
+                    connection.Open();
+                    using (DbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            DbParameter p = command.CreateParameter();
+                            p.ParameterName = "@p" + i;
+                            p.Value = values[i];
+                            command.Parameters.Add(p);
+                        }
+                        DataTable table = new DataTable();
+                        using (DbDataReader reader = command.ExecuteReader())
+                            table.Load(reader);
+                        return table;
+                    }
+                }
+            }
+
+            public object Scalar(string sql, params object[] values)
+            {
+                DataTable table = Query(sql, values);
+                return table.Rows.Count == 0 ? null : table.Rows[0][0];
+            }
         }
 
         /// <summary>Waits until the service's job queues have done all their work.</summary>

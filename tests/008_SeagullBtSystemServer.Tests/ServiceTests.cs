@@ -36,6 +36,31 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void SubmittedConnectionStringMovesTheServiceToTheNewDatabase()
+        {
+            string other = "BtSvc" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ServiceFixture.CreateDatabase(other);
+            ServiceClientHelper helper = new ServiceClientHelper();
+            helper.Host = new Peer("127.0.0.1");
+            helper.Port = ServiceFixture.Port;
+            Assert.True(helper.Connect());
+            Assert.True(helper.SetConnectionString(ServiceFixture.Server + ";Initial Catalog=" + other));
+            Assert.True(helper.SubmitServiceProperties());
+            try
+            {
+                m_service.Services().GetSecurityLog().LogSecurityEvent(SecurityEvent.Allowed, 1, 4711, "carol", false, false, null, null);
+                m_service.WaitForQueues();
+                Assert.Equal(0, Convert.ToInt32(m_service.Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents] WHERE [Application] = 4711")));
+                Assert.Equal(1, Convert.ToInt32(new ServiceFixture.Database(other).Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents] WHERE [Application] = 4711")));
+            }
+            finally
+            {
+                Assert.True(helper.SetConnectionString(m_service.ConnectionString));
+                Assert.True(helper.SubmitServiceProperties());
+            }
+        }
+
+        [Fact]
         public void FacadeHandsOutNothingUnlessRunning()
         {
             ServerState.State = ServerState.States.Stopping;
