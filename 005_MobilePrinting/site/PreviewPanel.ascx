@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="PreviewPanel" %>
 <div id="divImgPreview" runat="server" class="panel preview">
-  <img id="imgPreview" runat="server" alt="" src="images/blank.png" /><br />
+  <img id="imgPreview" runat="server" alt="" /><br />
   <asp:Button ID="btnUpdate" runat="server" Text="<%# Resources.resource.UpdateButton %>" />
 </div>

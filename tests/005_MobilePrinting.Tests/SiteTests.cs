@@ -36,7 +36,7 @@ namespace MobilePrinting.Tests
                 Page all = browser.Get("/Default.aspx");
                 Assert.Contains("LabelingPage.aspx?Name=Product%20Label", all.Body);
                 Assert.Contains("LabelingPage.aspx?Name=Shipping%20Label", all.Body);
-                Assert.True(File.Exists(Path.Combine(site.Root, "Thumbnails", "file_Shipping Label.png")));
+                Assert.Equal(200, browser.Get("/Thumbnails/file_Shipping Label.png").Status);
 
                 Page found = browser.Submit(all, new Dictionary<string, string> { { "documentSelectionPanel$txtSearch", "ship" } });
                 Assert.Contains("Name=Shipping%20Label", found.Body);

@@ -100,6 +100,15 @@ namespace XspHost
         }
 
         public override string GetHttpVerbName() { return m_request.Method; }
+        public override string GetUriPath() { return m_request.Path; }
+        public override string GetFilePath() { return m_request.Path; }
+        public override string GetPathInfo() { return string.Empty; }
+        public override string GetRawUrl() { return m_request.Query.Length > 0 ? m_request.Path + "?" + m_request.Query : m_request.Path; }
+
+        public override string GetFilePathTranslated()
+        {
+            return System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, m_request.Path.TrimStart('/').Replace('/', System.IO.Path.DirectorySeparatorChar));
+        }
         public override string GetRemoteAddress() { return m_request.RemoteAddress; }
         public override int GetLocalPort() { return m_request.LocalPort; }
         public override string GetServerName() { return "127.0.0.1"; }
