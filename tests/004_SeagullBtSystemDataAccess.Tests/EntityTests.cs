@@ -91,6 +91,41 @@ namespace Seagull.BtSystem.DataAccess.Tests
             }
         }
 
+        private class StatusCache : StringIdCache
+        {
+            public StatusCache() : base(ECacheLoadMethod.LoadAllOnInit) { }
+
+            protected override StringKeyInfo CopyItem(IDataEntity iEntity)
+            {
+                PrinterStatusEntity entity = (PrinterStatusEntity)iEntity;
+                return new StringKeyInfo(entity.PrinterStatusID, entity.Status);
+            }
+
+            protected override void ItemToEntity(StringKeyInfo item, string sText, IDataEntity iEntity)
+            {
+                PrinterStatusEntity entity = (PrinterStatusEntity)iEntity;
+                entity.SecondaryKey = item.Key;
+                entity.FlagSelectedForSubKey(true);
+                entity.Status = sText;
+            }
+        }
+
+        [Fact]
+        public void StringCacheAddsATextOnceAndFindsItAgain()
+        {
+            using (EntityConnection conn = EntityFactory.CreateConnection(true))
+            {
+                PrinterStatusEntity entity = EntityFactory.CreateEntity<PrinterStatusEntity>(conn);
+                int id = new StatusCache().FindId("Paper out", entity);
+                Assert.True(id > 0);
+                Assert.Equal(id, new StatusCache().FindId("Paper out", EntityFactory.CreateEntity<PrinterStatusEntity>(conn)));
+                Assert.NotEqual(id, new StatusCache().FindId("Ribbon out", entity));
+                PrinterStatusEntity count = EntityFactory.CreateEntity<PrinterStatusEntity>(conn);
+                count.Status = "Paper out";
+                Assert.Equal(1, count.Count(false, true));
+            }
+        }
+
         [Fact]
         public void CompositeKeyRowInsertsWithoutIdentity()
         {
