@@ -48,7 +48,7 @@ namespace MobilePrinting.Tests
         }
 
         [Fact]
-        public void AdminSavesTheEngineCountWhileHoldingTheLock()
+        public void AdminSavesTheEngineCountAcrossTabsWhileHoldingTheLock()
         {
             using (Site site = new Site())
             {
@@ -59,8 +59,11 @@ namespace MobilePrinting.Tests
                 Page admin = first.Get("/Admin.aspx");
                 Page refused = second.Get("/Admin.aspx");
                 Assert.Contains(Resources.resource.AdminLocked, refused.Body);
-                Page saved = first.Submit(admin, new Dictionary<string, string> {
-                    { "adminPanel$btProcessSpinner", "2" }, { "adminPanel$btnLeaveSave", "Save" } });
+                Page printing = first.Submit(admin, new Dictionary<string, string> {
+                    { "adminPanel$btProcessSpinner", "2" }, { "adminPanel$hfTabNum", "2" } });
+                Assert.Contains("name=\"adminPanel$server_Label Printer\"", printing.Body);
+                Assert.Contains("name=\"adminPanel$client_Label Printer Model\"", printing.Body);
+                Page saved = first.Submit(printing, new Dictionary<string, string> { { "adminPanel$btnLeaveSave", "Save" } });
 
                 Assert.Equal(302, saved.Status);
                 XmlDocument config = new XmlDocument();
