@@ -18,9 +18,10 @@ namespace Seagull.BtSystem.DataAccess
         public string ConnectionString { get; set; }
 
         /// <summary>
-        /// The provider factory that the program's .config registers for the invariant name
-        /// (system.data/DbProviderFactories, its own rows before machine.config's); Mono's
-        /// DbProviderFactories.GetFactory(string) keeps its built-in factory for its own providers.
+        /// The provider factory registered for the invariant name in the configuration
+        /// (system.data/DbProviderFactories, where a program's .config can replace machine.config's
+        /// row); Mono's DbProviderFactories.GetFactory(string) keeps its built-in factories for
+        /// the framework's own invariant names whatever the configuration says.
         /// </summary>
         public static DbProviderFactory GetFactory(string invariantName)
         {
