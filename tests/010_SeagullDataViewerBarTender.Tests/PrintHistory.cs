@@ -15,7 +15,7 @@ using Seagull.XpoDataAccess;
 
 internal static class PrintHistory
 {
-    public const int SimplexJob = 1;   // labels 1, 2 on page 1
+    public const int SimplexJob = 1;   // labels 1, 2 on page 1 (IsBlank left NULL, as the data service logs them)
     public const int DuplexJob = 2;    // front page 1: labels 10, 11; back page 2: label 12 (back of 10), 13 (blank)
     public const int PurgedJob = 3;    // no labels left
 
@@ -38,7 +38,7 @@ internal static class PrintHistory
         "INSERT INTO BtFormatFileNames VALUES (1, 'Shipping.btw'), (2, 'Duplex.btw')",
         "INSERT INTO BtPrintJobs VALUES (1, 1, 1, 5, 1, NULL, 2), (2, 1, 1, 6, 2, 1, 3), (3, 1, 1, 5, 1, NULL, 4)",
         "INSERT INTO BtPrintJobNames VALUES (1, 'Duplex run')",
-        "INSERT INTO BtPrintedLabels VALUES (1, 1, 1, 1, 1, 0, 0), (2, 1, 1, 2, 2, 0, 0), " +
+        "INSERT INTO BtPrintedLabels VALUES (1, 1, 1, 1, 1, 0, NULL), (2, 1, 1, 2, 2, 0, NULL), " +
             "(10, 2, 1, 1, 1, 0, 0), (11, 2, 1, 2, 2, 0, 0), (12, 2, 2, 1, 3, 1, 0), (13, 2, 2, 2, 4, 1, 1)",
         "INSERT INTO BtObjectNames VALUES (1, 'Text 1'), (2, 'Serial')",
         "INSERT INTO BtObjects VALUES (1, 1, 1), (2, 2, 1), (10, 10, 1), (11, 11, 1), (12, 12, 1)",

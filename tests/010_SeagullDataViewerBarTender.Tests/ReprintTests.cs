@@ -148,7 +148,7 @@ public class ReprintTests : IDisposable
         ReprintJob job = new ReprintJob(m_viewer);
         job.AddReprint(gone);
         job.AddReprint(XpoCollectionUtility.GetObjectByKey<LabelObject>(2));
-        Assert.Equal(1, job.Requests.Count);
+        Assert.Single(job.Requests);
 
         using (DialogAnswerer answerer = new DialogAnswerer())
         {

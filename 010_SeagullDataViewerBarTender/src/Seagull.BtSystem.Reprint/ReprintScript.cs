@@ -99,12 +99,13 @@ namespace Seagull.BtSystem.Reprint
                 while (reader.Read())
                 {
                     PrintedLabel label = new PrintedLabel();
+                    // The columns other than the key may be NULL (the logger leaves what it doesn't know).
                     label.Id = Convert.ToInt32(reader.GetValue(0), CultureInfo.InvariantCulture);
-                    label.PageNumber = Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture);
-                    label.LabelNumber = Convert.ToInt32(reader.GetValue(2), CultureInfo.InvariantCulture);
-                    label.JobLabelNumber = Convert.ToInt32(reader.GetValue(3), CultureInfo.InvariantCulture);
-                    label.Back = Convert.ToBoolean(reader.GetValue(4), CultureInfo.InvariantCulture);
-                    label.Blank = Convert.ToBoolean(reader.GetValue(5), CultureInfo.InvariantCulture);
+                    label.PageNumber = reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture);
+                    label.LabelNumber = reader.IsDBNull(2) ? 0 : Convert.ToInt32(reader.GetValue(2), CultureInfo.InvariantCulture);
+                    label.JobLabelNumber = reader.IsDBNull(3) ? 0 : Convert.ToInt32(reader.GetValue(3), CultureInfo.InvariantCulture);
+                    label.Back = !reader.IsDBNull(4) && Convert.ToBoolean(reader.GetValue(4), CultureInfo.InvariantCulture);
+                    label.Blank = !reader.IsDBNull(5) && Convert.ToBoolean(reader.GetValue(5), CultureInfo.InvariantCulture);
                     if (request.LabelIds == null || Array.IndexOf(request.LabelIds, label.Id) >= 0)
                         labels.Add(label);
                 }

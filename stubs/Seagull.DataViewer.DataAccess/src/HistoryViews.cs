@@ -20,7 +20,7 @@ namespace Seagull.DataViewer.DataAccess
 
         public const string PrintJobSummaries =
             "(SELECT j.PrintJobID AS PrintJobID, COALESCE(jn.Name, f.Name) AS JobName, p.Name AS PrinterName, " +
-            "(SELECT COUNT(*) FROM BtPrintedLabels l WHERE l.PrintJobID = j.PrintJobID AND l.IsBlank = 0) AS TotalLabels " +
+            "(SELECT COUNT(*) FROM BtPrintedLabels l WHERE l.PrintJobID = j.PrintJobID AND COALESCE(l.IsBlank, 0) = 0) AS TotalLabels " +
             "FROM BtPrintJobs j " +
             "LEFT JOIN Printers p ON p.PrinterID = j.PrinterID " +
             "LEFT JOIN BtFormatFileNames f ON f.FileNameID = j.FormatFileNameID " +
