@@ -66,6 +66,17 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void PurgeRemovesAllLoggedRecords()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            m_service.Query("INSERT INTO [dbo].[ScSecurityEvents] ([Application], [Permission], [EventDateTime], [EventUTC]) VALUES (903, 1, @p0, @p0)", DateTime.UtcNow.Ticks);
+            Exception ex = null;
+            DbMaintenanceInfo info = WaitForPlan(dsc, dsc.Purge(ref ex));
+            Assert.True(info.Passed, info.ErrorMessage);
+            Assert.Equal(0, Convert.ToInt32(m_service.Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents]")));
+        }
+
+        [Fact]
         public void RestoreOfAMissingBackupFails()
         {
             ServerStatelessConnection dsc = m_service.Connect();

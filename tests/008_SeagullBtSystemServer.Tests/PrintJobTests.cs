@@ -58,6 +58,21 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void SdkEngineRunsTheScriptToo()
+        {
+            BtEnginesSdk engine = new BtEnginesSdk();
+            try
+            {
+                BtRequestResult result = engine.Execute(PrintScript(MakeFormat("Sdk"), "Limes", "L9", 2), Guid.NewGuid());
+                Assert.Equal(2, XmlResponse.Deserialize(result.Response).Commands[0].Prints[0].PrintData.Summary.TotalLabels);
+            }
+            finally
+            {
+                engine.StopAndAbortAll();
+            }
+        }
+
+        [Fact]
         public void PrintedJobIsLoggedWithItsLabelsAndReusesFormatAndPrinter()
         {
             string format = MakeFormat("Logged");
