@@ -29,8 +29,6 @@ namespace Seagull.BtSystem.Server
 
         public static XmlDataService DataServiceOptions { get { return m_options; } }
 
-        public static string OptionsFile { get { return m_optionsFile; } }
-
         public static void Load(NameValueCollection values)
         {
             DataServiceSettings settings = new DataServiceSettings();

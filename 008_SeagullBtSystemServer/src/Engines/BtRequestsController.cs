@@ -22,11 +22,6 @@ namespace Seagull.BtSystem.Server
             m_timer = new Timer(OnTimer, null, Timeout.Infinite, Timeout.Infinite);
         }
 
-        public int Count
-        {
-            get { lock (m_requests) { return m_requests.Count; } }
-        }
-
         public void Add(Guid guid, T item)
         {
             lock (m_requests)

@@ -26,12 +26,10 @@ namespace Seagull.BtSystem.Server
         [NonSerialized]
         protected ResponseCommandPrintPrintDataSummary m_xmlSummary;
 
-        public int PrintJobID { get { return m_printJobID; } }
         public Exception OpException { get { return m_opException; } }
         public bool IsRetry { get { return m_bRetry; } }
         internal EntityConnection Connection { get { return m_connection; } }
         internal XmlResponse Response { get { return m_xmlResponse; } }
-        internal ResponseCommandPrint Submission { get { return m_xmlSubmission; } }
         internal ResponseCommandPrintPrintDataSummary Summary { get { return m_xmlSummary; } }
 
         /// <summary>The response to store and the print (or reprint) of it that is logged.</summary>
