@@ -178,7 +178,7 @@ public partial class DocumentSelectionPanel : System.Web.UI.UserControl
 
         // To avoid thumbnail file name changes
         String thumbname = doc.ThumbnailFileName;
-        int pos = thumbname.LastIndexOf('\\');
+        int pos = thumbname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
         if (pos > 0)
            thumbname = thumbname.Substring(pos + 1);
 

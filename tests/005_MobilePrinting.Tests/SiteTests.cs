@@ -36,6 +36,7 @@ namespace MobilePrinting.Tests
                 Page all = browser.Get("/Default.aspx");
                 Assert.Contains("LabelingPage.aspx?Name=Product%20Label", all.Body);
                 Assert.Contains("LabelingPage.aspx?Name=Shipping%20Label", all.Body);
+                Assert.Contains("src=\"../Thumbnails/file_Shipping%20Label.png?rand=", all.Body);
                 Assert.Equal(200, browser.Get("/Thumbnails/file_Shipping Label.png").Status);
 
                 Page found = browser.Submit(all, new Dictionary<string, string> { { "documentSelectionPanel$txtSearch", "ship" } });
