@@ -79,18 +79,6 @@ namespace SqlServerStandIn
             }
         }
 
-        [SqliteFunction(Name = "standin_datalength", Arguments = 1, FuncType = FunctionType.Scalar)]
-        private class DataLength : SqliteFunction
-        {
-            public override object Invoke(object[] args)
-            {
-                if (IsNull(args, 1))
-                    return null;
-                byte[] bytes = args[0] as byte[];
-                return bytes != null ? (long)bytes.Length : 2L * Convert.ToString(args[0], CultureInfo.InvariantCulture).Length;
-            }
-        }
-
         /// <summary>
         /// DATEADD(part, number, date) and DATEDIFF(part, start, end) with the part as text.
         /// </summary>
@@ -162,39 +150,6 @@ namespace SqlServerStandIn
             public override object Invoke(object[] args)
             {
                 return IsNull(args, 1) ? null : Session(s => TSqlInterpreter.Current.ObjectId(Convert.ToString(args[0])));
-            }
-        }
-
-        [SqliteFunction(Name = "standin_db_name", Arguments = -1, FuncType = FunctionType.Scalar)]
-        private class DbName : SqliteFunction
-        {
-            public override object Invoke(object[] args) { return Session(s => s.DatabaseName); }
-        }
-
-        [SqliteFunction(Name = "standin_login", Arguments = -1, FuncType = FunctionType.Scalar)]
-        private class LoginName : SqliteFunction
-        {
-            public override object Invoke(object[] args) { return Session(s => s.Login.Name); }
-        }
-
-        [SqliteFunction(Name = "standin_host", Arguments = 0, FuncType = FunctionType.Scalar)]
-        private class HostName : SqliteFunction
-        {
-            public override object Invoke(object[] args) { return Environment.MachineName; }
-        }
-
-        [SqliteFunction(Name = "standin_serverproperty", Arguments = 1, FuncType = FunctionType.Scalar)]
-        private class ServerProperty : SqliteFunction
-        {
-            public override object Invoke(object[] args)
-            {
-                switch (Convert.ToString(args[0]).ToLowerInvariant())
-                {
-                    case "productversion": return "10.50.0.0";
-                    case "edition": return "Express Edition";
-                    case "machinename": case "servername": return Environment.MachineName;
-                    default: return null;
-                }
             }
         }
 

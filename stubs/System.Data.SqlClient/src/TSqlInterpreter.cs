@@ -59,7 +59,7 @@ namespace SqlServerStandIn
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "ELSE", "WHILE", "BEGIN", "END", "RETURN",
             "EXEC", "EXECUTE", "USE", "CREATE", "DROP", "ALTER", "PRINT", "RAISERROR", "COMMIT", "ROLLBACK", "BACKUP",
-            "RESTORE", "BREAK", "CONTINUE", "GRANT", "DENY", "REVOKE", "GO", "TRUNCATE", "WAITFOR"
+            "RESTORE", "BREAK", "CONTINUE", "GRANT", "DENY", "REVOKE", "GO"
         };
 
         private static readonly HashSet<string> s_hints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -73,7 +73,6 @@ namespace SqlServerStandIn
 
         private readonly StandInSession m_session;
         private object m_returnValue;
-        private System.Data.SqlClient.SqlException m_lastError;
 
         public readonly List<DataTable> Results = new List<DataTable>();
         public int RowsAffected = -1;
@@ -243,7 +242,6 @@ namespace SqlServerStandIn
                 case "INSERT":
                 case "UPDATE":
                 case "DELETE":
-                case "TRUNCATE":
                     end = StatementEnd(t, pos);
                     DataStatement(t, pos, end, scope);
                     break;
@@ -286,11 +284,6 @@ namespace SqlServerStandIn
                         throw SqlErrors.Create(SqlErrors.User, severity, message, null);
                     break;
                 }
-                case "WAITFOR":
-                    end = StatementEnd(t, pos);
-                    if (t[pos + 1].Is("DELAY"))
-                        System.Threading.Thread.Sleep(TimeSpan.Parse(Convert.ToString(Eval(t, pos + 2, end, scope)), CultureInfo.InvariantCulture));
-                    break;
                 case "PRINT":
                 case "GRANT":
                 case "DENY":
@@ -439,12 +432,6 @@ namespace SqlServerStandIn
                 AssignSelect(t, pos, end, scope);
                 return;
             }
-            if (t[pos].Is("TRUNCATE"))
-            {
-                int n = NonQuery("DELETE FROM " + Translate(t, pos + 2, end, scope, bind), bind);
-                m_session.RowCount = n;
-                return;
-            }
             string limit = null;
             int from = pos + 1;
             if (t[pos].Is("SELECT"))
@@ -490,7 +477,7 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// BEGIN TRY ... END TRY BEGIN CATCH ... END CATCH: an error in the first block runs the
-        /// second, where ERROR_NUMBER() and ERROR_MESSAGE() report it.
+        /// second.
         /// </summary>
         private Flow TryCatch(List<TSqlToken> t, ref int pos, Dictionary<string, Variable> scope)
         {
@@ -513,11 +500,8 @@ namespace SqlServerStandIn
             }
             catch (Exception ex)
             {
-                System.Data.SqlClient.SqlException sqlEx = ex as System.Data.SqlClient.SqlException
-                                                           ?? (ex is SqliteException ? SqlErrors.FromSqlite((SqliteException)ex) : null);
-                if (sqlEx == null)
+                if (!(ex is System.Data.SqlClient.SqlException) && !(ex is SqliteException))
                     throw;
-                m_lastError = sqlEx;
                 int p = catchStart + 2;
                 while (p < catchClose)
                 {
@@ -1074,9 +1058,6 @@ namespace SqlServerStandIn
                 case "@@TRANCOUNT": bind[param] = m_session.TranCount; return param;
                 case "@@ERROR": return "0";
                 case "@@IDENTITY": return "last_insert_rowid()";
-                case "@@SERVERNAME": bind[param] = Environment.MachineName; return param;
-                case "@@VERSION": bind[param] = "SQL Server stand-in 10.50.0.0 (SQLite)"; return param;
-                case "@@SPID": bind[param] = m_session.GetHashCode() & 0x7fff; return param;
             }
             Variable variable;
             if (!scope.TryGetValue(name, out variable))
@@ -1123,8 +1104,6 @@ namespace SqlServerStandIn
             }
             if (t[i].Kind == TokenKind.Quoted)
                 sql.Append(Quote(t[i].Text));
-            else if (t[i].Is("CURRENT_TIMESTAMP"))
-                sql.Append("standin_getdate()");
             else
                 sql.Append(t[i].Text);
             return j;
@@ -1166,16 +1145,10 @@ namespace SqlServerStandIn
                 case "SCOPE_IDENTITY": sql.Append("last_insert_rowid()"); break;
                 case "SUBSTRING": sql.Append("substr(").Append(inner).Append(')'); break;
                 case "QUOTENAME": sql.Append("('[' || replace(").Append(inner).Append(", ']', ']]') || ']')"); break;
-                case "LEFT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", 1, ").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append(')'); break;
-                case "RIGHT": sql.Append("substr(").Append(Translate(t, args[0][0], args[0][1], scope, bind)).Append(", -(").Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append("))"); break;
-                case "ERROR_NUMBER": bind["@__error_number"] = m_lastError == null ? (object)null : m_lastError.Number; sql.Append("@__error_number"); break;
-                case "ERROR_MESSAGE": bind["@__error_message"] = m_lastError == null ? null : m_lastError.Errors[0].Message; sql.Append("@__error_message"); break;
-                case "CHARINDEX": case "DATALENGTH": case "OBJECT_ID": case "DB_NAME": case "SERVERPROPERTY":
+                case "CHARINDEX": case "OBJECT_ID":
                 case "IS_SRVROLEMEMBER": case "IS_ROLEMEMBER": case "HAS_PERMS_BY_NAME":
                     sql.Append("standin_").Append(name.ToLowerInvariant()).Append('(').Append(inner).Append(')');
                     break;
-                case "SUSER_SNAME": case "SUSER_NAME": case "USER_NAME": sql.Append("standin_login()"); break;
-                case "HOST_NAME": sql.Append("standin_host()"); break;
                 case "DATEADD": case "DATEDIFF":
                     sql.Append("standin_").Append(name.ToLowerInvariant()).Append("('").Append(t[args[0][0]].Text).Append("', ")
                        .Append(Translate(t, args[1][0], args[1][1], scope, bind)).Append(", ")
@@ -1323,7 +1296,7 @@ namespace SqlServerStandIn
                     rows.Add(new object[] { name, id, id++ });
                 return TempTable("sysdatabases", new[] { "name", "dbid", "database_id" }, rows);
             }
-            if (schema == "information_schema" && (last == "tables" || last == "routines"))
+            if (schema == "information_schema" && last == "tables")
             {
                 if (!StandInServer.DatabaseExists(database))
                     throw SqlErrors.Create(SqlErrors.DatabaseNotFound, string.Format("Database '{0}' does not exist.", database));
@@ -1335,9 +1308,8 @@ namespace SqlServerStandIn
                     using (SqliteConnection db = StandInSession.OpenFile(database))
                     using (SqliteCommand command = db.CreateCommand())
                     {
-                        command.CommandText = last == "tables"
-                            ? "SELECT name, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_standin%' ESCAPE '\\'"
-                            : "SELECT name, CASE type WHEN 'FN' THEN 'FUNCTION' ELSE 'PROCEDURE' END FROM __standin_objects WHERE type IN ('P', 'FN')";
+                        command.CommandText = "SELECT name, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END FROM sqlite_master " +
+                                              "WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_standin%' ESCAPE '\\'";
                         using (SqliteDataReader reader = command.ExecuteReader())
                         {
                             while (reader.Read())
@@ -1345,19 +1317,7 @@ namespace SqlServerStandIn
                         }
                     }
                 }
-                return last == "tables"
-                    ? TempTable("information_schema_tables", new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE" }, rows)
-                    : TempTable("information_schema_routines", new[] { "ROUTINE_CATALOG", "ROUTINE_SCHEMA", "ROUTINE_NAME", "ROUTINE_TYPE" }, rows);
-            }
-            if (schema == "sys" && (last == "objects" || last == "tables" || last == "procedures"))
-            {
-                List<object[]> rows = new List<object[]>();
-                foreach (object[] row in Objects())
-                {
-                    if (last == "objects" || (last == "tables" && (string)row[2] == "U") || (last == "procedures" && (string)row[2] == "P"))
-                        rows.Add(row);
-                }
-                return TempTable("sys_" + last, new[] { "name", "object_id", "type" }, rows);
+                return TempTable("information_schema_tables", new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE" }, rows);
             }
             if (schema == "sys" && last == "dm_db_partition_stats")
             {
@@ -1382,19 +1342,6 @@ namespace SqlServerStandIn
                 return TempTable("database_files", new[] { "file_id", "type", "name", "size", "physical_name" }, rows);
             }
             return null;
-        }
-
-        private List<object[]> Objects()
-        {
-            List<object[]> rows = new List<object[]>();
-            foreach (DataRow row in Query("SELECT name, 'U' FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_standin%' ESCAPE '\\' " +
-                                          "UNION ALL SELECT name, 'V' FROM sqlite_master WHERE type = 'view' " +
-                                          "UNION ALL SELECT name, type FROM __standin_objects WHERE type IN ('P', 'FN')", null).Rows)
-            {
-                string name = Convert.ToString(row[0]);
-                rows.Add(new object[] { name, ObjectId(name), Convert.ToString(row[1]) });
-            }
-            return rows;
         }
 
         /// <summary>
