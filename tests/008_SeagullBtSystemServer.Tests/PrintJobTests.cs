@@ -99,6 +99,23 @@ namespace Seagull.BtSystem.Server.Tests
             Assert.Equal(printers, Count("SELECT COUNT(*) FROM [dbo].[Printers]"));
             Assert.False(m_service.Services().GetReprintJob().HasDuplexLabels(jobId));
         }
+
+        [Fact]
+        public void ReprintIsLoggedAsAChildOfItsJob()
+        {
+            string format = MakeFormat("Reprinted");
+            m_service.Services().GetBtPrintJob().Execute(PrintScript(format, "Cherries", "L5", 1));
+            m_service.WaitForQueues();
+            int jobId = Count("SELECT j.[PrintJobID] FROM [dbo].[BtPrintJobs] j JOIN [dbo].[BtFormatFileNames] f ON f.[FileNameID] = j.[FormatFileNameID] WHERE f.[Name] = @p0", format);
+            int formatId = Count("SELECT [FormatID] FROM [dbo].[BtPrintJobs] WHERE [PrintJobID] = @p0", jobId);
+            string script = "<XMLScript Version=\"2.0\"><Command><Reprint JobName=\"Again\" ReturnPrintData=\"true\"><Format>" + format + "</Format>" +
+                "<PrintSetup><Printer>Label Printer</Printer></PrintSetup><Pages><Page><Label><Object Name=\"Product\">" +
+                "<SubString Sharename=\"Product\"><Value>Cherries</Value></SubString></Object></Label></Page></Pages></Reprint>" +
+                "<BtSystem><ReprintInfo><PrintJobID>" + jobId + "</PrintJobID><FormatID>" + formatId + "</FormatID></ReprintInfo></BtSystem></Command></XMLScript>";
+            m_service.Services().GetReprintJob().Reprint(script);
+            m_service.WaitForQueues();
+            Assert.Equal(formatId, Count("SELECT [FormatID] FROM [dbo].[BtPrintJobs] WHERE [PrintJobParentID] = @p0", jobId));
+        }
     
         [Fact]
         public void LoggedJobsArePublishedToThePerformanceCounters()
