@@ -63,7 +63,9 @@ function PrintClient() {
 }
 
 // Hands a print file that the server made to the print client, which sends it to the client
-// printer or port; without a client the file stays available through the page's link.
+// printer or port. The print client's own interface is not part of this project: a client that
+// offers PrintFile(url, printer, port) gets the file; otherwise it stays available through the
+// page's link.
 function PrintFileToClient(url, printer, port) {
     var client = PrintClient();
     if (client && typeof client.PrintFile != "undefined")

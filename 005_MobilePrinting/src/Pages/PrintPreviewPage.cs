@@ -7,8 +7,8 @@ using Seagull.BarTender.PrintServer.Tasks;
 
 /// <summary>
 /// The print-preview page (PrintPreview.aspx?guid=format&amp;page=n): pages through the pages the
-/// session's format prints (at most MaxNumberOfPrintPreviewImages), each exported by the engine
-/// at the preview resolution.
+/// session's format prints (at most MaxNumberOfPrintPreviewImages); each page shows the format's
+/// image, exported by the engine at the preview resolution of the paper size.
 /// </summary>
 public class PrintPreviewPage : CulturePage
 {
