@@ -79,6 +79,19 @@ namespace BatchMaker.Tests
         }
 
         [Fact]
+        public void FormatNamedWithoutAFileShowsWhyThereIsNoPreview()
+        {
+            using (FormDriver driver = new FormDriver())
+            {
+                driver.AddFormat(FormDriver.WriteFormat("renamed.btw"));
+                PreviewControl preview = driver.Get<PreviewControl>("previewControl");
+                driver.Get<TextBox>("btFormatNameText").Text = Path.Combine(FormDriver.Root, "missing.btw");
+                Assert.True(driver.Pump(() => preview.StatusText.Contains("missing.btw' was not found")), preview.StatusText);
+                Assert.Null(preview.Image);
+            }
+        }
+
+        [Fact]
         public void EditedSubstringBecomesAnOverrideOfTheBatch()
         {
             using (FormDriver driver = new FormDriver())

@@ -123,6 +123,9 @@ namespace Seagull.BarTender.PrintServer.Tasks
 
         protected override bool OnRun()
         {
+            if (!File.Exists(LabelFormat.LocalFileName))
+                throw new FileNotFoundException(String.Format("The label format '{0}' was not found.", LabelFormat.FileName), LabelFormat.FileName);
+
             PrintJobWriter.ExportImage(m_fileName, m_imageType, m_resolution.Width, m_resolution.Height, m_colorDepth, m_overwrite);
             if (CloseFormatAfterCompletion)
                 Engine.Documents.Close(LabelFormat.FileName);
