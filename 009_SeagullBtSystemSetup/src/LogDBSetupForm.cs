@@ -126,9 +126,29 @@ namespace Seagull.BtSystem.Setup
         /// </summary>
         public void GetServiceInfo(ServiceInformation serviceInfo)
         {
-            bool bRunning = m_clientHelper.DataServiceConnection != null && m_clientHelper.Settings != null;
-            serviceInfo.UpdateValues("IDS_DATASERVICE_NAME", string.Empty,
-                                     bRunning ? ServiceStatus.Running : ServiceStatus.Stopped, string.Empty);
+            string sVersion = string.Empty;
+            string sAccount = string.Empty;
+            bool bRunning = false;
+            if (m_clientHelper.DataServiceConnection != null)
+            {
+                Exception ex = null;
+                IServerProperties props = m_clientHelper.DataServiceConnection.GetProperties(ref ex);
+                try
+                {
+                    if (props != null)
+                    {
+                        sVersion = props.GetServiceVersion();
+                        sAccount = props.GetServiceAccount();
+                        bRunning = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    bRunning = false;
+                }
+            }
+            serviceInfo.UpdateValues("IDS_DATASERVICE_NAME", sVersion,
+                                     bRunning ? ServiceStatus.Running : ServiceStatus.Stopped, sAccount);
         }
 
         protected override void OnShown(EventArgs e)

@@ -208,6 +208,8 @@ public class SetupTests : IClassFixture<SetUpDataService>
             form.GetServiceInfo(info);
             Assert.Equal(ServiceStatus.Running, info.Status);
             Assert.Equal("IDS_DATASERVICE_NAME", info.ServiceNameId);
+            Assert.False(string.IsNullOrEmpty(info.Version));
+            Assert.Contains(Environment.UserName, info.LogOnAs);
         }
     }
 
