@@ -107,7 +107,6 @@ namespace DevExpress.XtraGrid.Views.Base
                     {
                         GridColumn column = new GridColumn();
                         column.FieldName = dataColumn.ColumnName;
-                        column.VisibleIndex = m_columns.Count;
                         m_columns.Add(column);
                     }
                 }

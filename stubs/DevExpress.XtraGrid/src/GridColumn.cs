@@ -35,8 +35,6 @@ namespace DevExpress.XtraGrid.Columns
             set { m_visible = value; Changed(); }
         }
 
-        public int VisibleIndex { get; set; }
-
         /// <summary>The column's level in the grouping; -1 when the rows are not grouped by it.</summary>
         public int GroupIndex
         {

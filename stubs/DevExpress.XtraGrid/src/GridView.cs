@@ -59,11 +59,6 @@ namespace DevExpress.XtraGrid.Views.Grid
                 Grid.Rows[rowHandle].Selected = true;
         }
 
-        public void ClearSelection()
-        {
-            Grid.ClearSelection();
-        }
-
         /// <summary>
         /// Builds the context menu of a row, lets the handlers fill it, and returns it.
         /// </summary>

@@ -54,12 +54,6 @@ public class MruStripMenu
         UpdateMenu();
     }
 
-    public void RemoveAll()
-    {
-        m_files.Clear();
-        UpdateMenu();
-    }
-
     public void SaveToRegistry()
     {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey(m_registryKeyName))
