@@ -7,8 +7,8 @@ namespace Seagull.BtSystem.Server
 {
     /// <summary>
     /// Restores the system database from a backup device, on a connection to the server's master
-    /// database; with ResetMultiUserMode the database is set to single user for the restore and
-    /// back to multi user after it.
+    /// database: the database is set to single user for the restore and back to multi user after
+    /// it. With ResetMultiUserMode only the multi user mode is set again (after a failed restore).
     /// </summary>
     internal class DbRestoreCommand : BaseDbCommand
     {
@@ -25,7 +25,7 @@ namespace Seagull.BtSystem.Server
 
         public override bool Execute()
         {
-            if (string.IsNullOrEmpty(DatabaseName) || string.IsNullOrEmpty(DeviceName))
+            if (string.IsNullOrEmpty(DatabaseName))
                 return false;
             DbConnectionStringBuilder b = new DbConnectionStringBuilder();
             b.ConnectionString = DbProviderProperties.Instance.ConnectionString;
@@ -35,28 +35,32 @@ namespace Seagull.BtSystem.Server
             using (DbStoredProcedure proc = new DbStoredProcedure(b.ConnectionString, false, false))
             {
                 proc.SqlCommandType = CommandType.Text;
-                if (ResetMultiUserMode)
+                if (!ResetMultiUserMode)
                 {
+                    if (string.IsNullOrEmpty(DeviceName))
+                        return false;
                     proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE";
                     proc.Execute();
-                }
-                try
-                {
-                    proc.Name = "RESTORE DATABASE " + db + " FROM DISK = " + cnsDeviceParam + " WITH REPLACE";
-                    CreateAddParam(proc, cnsDeviceParam, ParameterDirection.Input, DeviceName);
-                    proc.Execute();
-                    proc.Parameters.Clear();
-                }
-                finally
-                {
-                    if (ResetMultiUserMode)
+                    try
+                    {
+                        proc.Name = "RESTORE DATABASE " + db + " FROM DISK = " + cnsDeviceParam + " WITH REPLACE";
+                        CreateAddParam(proc, cnsDeviceParam, ParameterDirection.Input, DeviceName);
+                        proc.Execute();
+                    }
+                    finally
                     {
                         proc.Parameters.Clear();
                         proc.Name = "ALTER DATABASE " + db + " SET MULTI_USER";
                         proc.Execute();
                     }
                 }
+                else
+                {
+                    proc.Name = "ALTER DATABASE " + db + " SET MULTI_USER";
+                    proc.Execute();
+                }
             }
+            EntityFactory.ClearConnectionPool();
             return true;
         }
     }

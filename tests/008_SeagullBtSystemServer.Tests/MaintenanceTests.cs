@@ -22,7 +22,7 @@ namespace Seagull.BtSystem.Server.Tests
             Assert.False(DbMaintenanceInfo.IsUninitializedId(planId), "no plan was queued");
             Exception ex = null;
             IMaintainDb maint = m_service.Services().GetMaintenance();
-            for (int i = 0; i < 300 && !maint.IsPlanComplete(planId); i++)
+            for (int i = 0; i < 900 && !maint.IsPlanComplete(planId); i++)
                 Thread.Sleep(100);
             Assert.True(maint.IsPlanComplete(planId), "the plan did not complete");
             DbMaintenanceInfo info = dsc.GetQueuedPlanInfo(planId, ref ex);

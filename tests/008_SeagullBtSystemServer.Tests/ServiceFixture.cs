@@ -29,6 +29,10 @@ namespace Seagull.BtSystem.Server.Tests
         {
             WorkFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceWork", Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(WorkFolder);
+            // The service traces to its error output; here it goes to a log in the work folder.
+            StreamWriter log = new StreamWriter(Path.Combine(WorkFolder, "service.log"));
+            log.AutoFlush = true;
+            Console.SetError(log);
             Environment.SetEnvironmentVariable("BARTENDER_STANDIN_OUTPUT", EngineOutput);
             DbName = "BtSvc" + Guid.NewGuid().ToString("N").Substring(0, 8);
             CreateDatabase(DbName);

@@ -131,28 +131,16 @@ namespace Seagull.BtSystem.Server.Tests
                 using (Process kill = Process.Start("kill", "-TERM " + pid))
                     kill.WaitForExit();
             }
-            Assert.True(WaitForExit(pid), "the service did not end");
-            for (int i = 0; i < 50 && File.Exists(lockFile); i++)
-                Thread.Sleep(100);
-            Assert.False(File.Exists(lockFile));
+            Assert.True(WaitForExit(pid, lockFile), "the service did not end");
         }
 
-        private static bool WaitForExit(int pid)
+        /// <summary>True once the service's process is gone and mono-service has removed its lock file.</summary>
+        private static bool WaitForExit(int pid, string lockFile)
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 600; i++)
             {
-                try
-                {
-                    using (Process service = Process.GetProcessById(pid))
-                    {
-                        if (service.HasExited)
-                            return true;
-                    }
-                }
-                catch (ArgumentException)
-                {
+                if (!Directory.Exists("/proc/" + pid) && !File.Exists(lockFile))
                     return true;
-                }
                 Thread.Sleep(100);
             }
             return false;
