@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Seagull.Framework.Controls
 {
     /// <summary>
-    /// The base of the program's main windows: a form whose text follows the program's culture.
+    /// The base of the program's main windows.
     /// </summary>
     public class FrameworkForm : Form
     {
