@@ -244,8 +244,17 @@ namespace Seagull.BtSystem.DataAccess
             return bUseSelectedAsKey ? DbFlags.Selected : DbFlags.Key;
         }
 
+        /// <summary>
+        /// With no field flagged keyFlag (a row keyed on its key fields alone, such as
+        /// BtLicenseServerCheck), the key fields set find the row, not the whole table.
+        /// </summary>
         private int FindKeyBy(int keyFlag, bool bUseLock, bool bFindLast)
         {
+            bool bFlagged = false;
+            foreach (IDbField field in m_dbFields)
+                bFlagged |= field.Test(keyFlag);
+            if (!bFlagged)
+                keyFlag = DbFlags.Key;
             string sql = SqlAssistant.EmitSelect(this, bFindLast ? ESqlSelect.Max : ESqlSelect.Min,
                 bUseLock ? ETableLockType.Exclusive : ETableLockType.None, DbFlags.Key, keyFlag);
             object id = ExecuteScalar(sql);

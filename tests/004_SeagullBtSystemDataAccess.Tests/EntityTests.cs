@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Seagull.BtSystem.DataAccess;
 using Xunit;
 
@@ -49,6 +51,44 @@ namespace Seagull.BtSystem.DataAccess.Tests
                 Assert.Equal(1, byKey.Delete(false));
                 Assert.Equal(0, byKey.Count(false, false));
             }
+        }
+
+        [Fact]
+        public void EveryEntityIsSavedAndFoundInItsTable()
+        {
+            MethodInfo create = typeof(EntityFactory).GetMethod("CreateEntity");
+            List<string> failed = new List<string>();
+            using (EntityConnection conn = EntityFactory.CreateConnection(true))
+            {
+                foreach (Type type in typeof(BaseDataEntity).Assembly.GetTypes())
+                {
+                    if (!type.IsSubclassOf(typeof(BaseDataEntity)) || type == typeof(BtLicenseServerCheckEntity))
+                        continue;
+                    try
+                    {
+                        BaseDataEntity entity = (BaseDataEntity)create.MakeGenericMethod(type).Invoke(null, new object[] { conn });
+                        foreach (IDbField field in entity)
+                            field.Selected = !field.Key;
+                        entity.SaveEntity();
+                        BaseDataEntity found = (BaseDataEntity)create.MakeGenericMethod(type).Invoke(null, new object[] { conn });
+                        IEnumerator<IDbField> keys = found.GetEnumerator(), saved = entity.GetEnumerator();
+                        keys.MoveNext();
+                        saved.MoveNext();
+                        keys.Current.SetValue(BaseDataEntity.GetDbValue(saved.Current));
+                        if (found.Find(false, false) != 1)
+                            failed.Add(type.Name);
+                    }
+                    catch (TargetInvocationException ex)
+                    {
+                        failed.Add(type.Name + ": " + ex.InnerException.Message);
+                    }
+                    catch (EntityException ex)
+                    {
+                        failed.Add(type.Name + ": " + ex.Message);
+                    }
+                }
+            }
+            Assert.Empty(failed);
         }
 
         [Fact]
@@ -138,6 +178,12 @@ namespace Seagull.BtSystem.DataAccess.Tests
                 check.Retries = 2;
                 check.ToggleAllSelected(true);
                 Assert.Equal(1, check.InsertNoKey());
+                BtLicenseServerCheckEntity again = EntityFactory.CreateEntity<BtLicenseServerCheckEntity>(conn);
+                again.LicenseServerID = 9;
+                again.PrintJobID = 8;
+                Assert.Equal(0, again.FindKey(true, false));
+                again.PrintJobID = 7;
+                Assert.Equal(9, again.FindKey(true, false));
                 conn.RollbackTransaction();
                 Assert.Equal(0, check.Count(false, true));
             }
@@ -154,6 +200,14 @@ namespace Seagull.BtSystem.DataAccess.Tests
                 Assert.True(EntityException.IsDuplicateRecord(ex));
                 Assert.False(EntityException.IsConnectionBroken(ex));
                 Assert.Equal("JobStates", ex.TableName);
+            }
+            using (EntityConnection conn = EntityFactory.CreateConnection(SystemDatabase.Server + ";Initial Catalog=NoSuchDatabase", false))
+            {
+                JobStatesEntity state = EntityFactory.CreateEntity<JobStatesEntity>(conn);
+                state.Code = "CREA";
+                EntityException ex = Assert.Throws<EntityException>(() => state.LookupKey(true, false));
+                Assert.True(EntityException.IsConnectionBroken(ex));
+                Assert.False(EntityException.IsDuplicateRecord(ex));
             }
         }
     }

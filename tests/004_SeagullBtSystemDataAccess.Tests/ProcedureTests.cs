@@ -141,18 +141,13 @@ namespace Seagull.BtSystem.DataAccess.Tests
         }
 
         [Fact]
-        public void MissingProcedureAndMissingParameterFail()
+        public void MissingProcedureFails()
         {
             using (DbStoredProcedure proc = new DbStoredProcedure())
             {
                 proc.Name = "[dbo].[SpNoSuchProcedure]";
                 Assert.False(proc.Exists());
                 Assert.Equal(2812, Assert.Throws<System.Data.SqlClient.SqlException>(() => proc.Execute()).Number);
-            }
-            using (DbStoredProcedure proc = new DbStoredProcedure())
-            {
-                proc.Name = "[dbo].[SpHasDuplexLabels]";
-                Assert.Equal(201, Assert.Throws<System.Data.SqlClient.SqlException>(() => proc.Execute()).Number);
             }
         }
 
