@@ -1193,9 +1193,10 @@ namespace BatchMaker
         {
             if (m_currentFileName != null)
             {
-                if (RepositoryClientSupport.GetPathType(fileName) == RepositoryClientSupport.PathType.Absolute)
+                RepositoryClientSupport.PathType pathType = RepositoryClientSupport.GetPathType(fileName);
+                if (pathType == RepositoryClientSupport.PathType.Absolute || pathType == RepositoryClientSupport.PathType.VaultBased)
                 {
-                    // We know how to open files outside the repository.
+                    // We know how to open files outside the repository, and library paths are opened as they are.
                     return fileName;
                 }
                 else

@@ -22,6 +22,7 @@ namespace BatchMaker.Tests
 
         static FormDriver()
         {
+            Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("BARTENDER_STANDIN_PRINTERS", "Label Printer");
             Environment.SetEnvironmentVariable("BARTENDER_STANDIN_OUTPUT", OutputFolder);
             Environment.SetEnvironmentVariable("LIBRARY_STANDIN_FOLDER", Path.Combine(Root, "library"));
@@ -30,7 +31,6 @@ namespace BatchMaker.Tests
 
         public FormDriver(string fileToOpen = null)
         {
-            Directory.CreateDirectory(Root);
             m_timer.Interval = 50;
             m_timer.Tick += delegate { AnswerDialogs(); };
             m_timer.Start();

@@ -163,6 +163,28 @@ namespace BatchMaker.Tests
         }
 
         [Fact]
+        public void LibraryFormatOfASavedBatchIsReadFromTheLibrary()
+        {
+            bool isNewVersion = false;
+            LibrarianSupport.Instance.Submit("lib://formats/shared.btw", FormDriver.WriteFormat("shared.btw", Serial), IntPtr.Zero, SubmitType.CheckIn, ref isNewVersion);
+            string batch = Path.Combine(FormDriver.Root, "shared.btbat");
+            using (FormDriver driver = new FormDriver())
+            {
+                driver.AddFormat("lib://formats/shared.btw");
+                driver.SaveAs(batch, SubmitType.ExistingVersion);
+            }
+
+            using (FormDriver driver = new FormDriver(batch))
+            {
+                driver.Select(0);
+                PreviewControl preview = driver.Get<PreviewControl>("previewControl");
+                Assert.True(driver.Pump(() => preview.Image != null), preview.StatusText);
+                DataTable subStrings = ((DataView)driver.Get<GridControl>("subStringsGridControl").DataSource).Table;
+                Assert.Equal("0001", subStrings.Rows.Find("Serial")["Value"]);
+            }
+        }
+
+        [Fact]
         public void ToolsMenuOffersOnlyInstalledProgramsAndReportsOneThatCannotStart()
         {
             string commander = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cmdr.exe");
