@@ -450,7 +450,19 @@ namespace BatchMaker
         /// <returns>Whether the engine ran the whole batch.</returns>
         internal bool RunScript()
         {
-            string script = GetScriptText();
+            // the engine gets the formats' full paths: a relative one is relative to the batch file
+            XmlScript runScript = XmlScript.Deserialize(GetScriptText());
+            foreach (XmlScriptCommand command in runScript.Commands)
+            {
+                foreach (XmlScriptCommandPrint print in command.Prints ?? new XmlScriptCommandPrint[0])
+                {
+                    if (print.Format != null && !String.IsNullOrEmpty(print.Format.Value))
+                    {
+                        print.Format.Value = GetAbsoluteFileName(print.Format.Value);
+                    }
+                }
+            }
+            string script = XmlScript.Serialize(runScript);
 
             TaskManager taskManager = TaskManagerSingleton.GetInstance();
             if (taskManager == null)

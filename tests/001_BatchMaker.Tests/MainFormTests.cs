@@ -127,6 +127,19 @@ namespace BatchMaker.Tests
         }
 
         [Fact]
+        public void FormatNamedRelativeToTheBatchFileIsPrintedFromItsFolder()
+        {
+            FormDriver.WriteFormat("relative.btw");
+            string batch = Path.Combine(FormDriver.Root, "relative.btbat");
+            File.WriteAllText(batch, "<XMLScript Version=\"2.0\"><Command><Print><Format>relative.btw</Format></Print></Command></XMLScript>");
+            using (FormDriver driver = new FormDriver(batch))
+            {
+                Assert.True((bool)driver.Call("RunScript"), String.Join("\n", driver.Dialogs));
+                Assert.Contains(Directory.GetFiles(FormDriver.OutputFolder).Select(File.ReadAllText), j => j.Contains(Path.Combine(FormDriver.Root, "relative.btw")));
+            }
+        }
+
+        [Fact]
         public void ViewSourceShowsTheBatchScript()
         {
             using (FormDriver driver = new FormDriver())
