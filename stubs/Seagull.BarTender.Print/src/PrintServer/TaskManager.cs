@@ -146,8 +146,9 @@ namespace Seagull.BarTender.PrintServer
         }
     }
 
-    /// <summary>A task manager for programs that need a licence for the engine. The stand-in
-    /// holds no licence, so starting one is refused.</summary>
+    /// <summary>A task manager for programs that need a licence for the engine. The engine's own
+    /// licence is not the project's to check: the stand-in starts its engines as the plain task
+    /// manager does (the project's own licence and edition checks stay with its callers).</summary>
     public class LicensedTaskManager
     {
         private readonly TaskManager m_taskManager = new TaskManager();
@@ -163,7 +164,7 @@ namespace Seagull.BarTender.PrintServer
 
         public void Start(int engineCount, EngineSettings settings)
         {
-            throw new UnauthorizedAccessException("The label engine is not licensed on this machine.");
+            m_taskManager.Start(engineCount, settings);
         }
 
         public bool IsVersionOrBetter(string version)
