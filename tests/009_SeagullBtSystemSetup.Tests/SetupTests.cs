@@ -7,6 +7,8 @@ using Seagull.BtSystem;
 using Seagull.BtSystem.BtStringResources;
 using Seagull.BtSystem.Client;
 using Seagull.BtSystem.Setup;
+using Seagull.BtSystem.Support;
+using Seagull.BtSystem.UI;
 using Seagull.BtSystem.Wizard.LogDb;
 using Xunit;
 
@@ -157,16 +159,24 @@ public class SetupTests : IClassFixture<SetUpDataService>
         using (LogDBSetupForm form = new LogDBSetupForm())
         {
             form.Show();
-            Find<CheckBox>(form, "m_CacheLog").Checked = true;
+            Find<CheckBox>(form, "m_CacheLog").Checked = false;
             Find<NumericUpDown>(form, "m_MinFreeSpace").Value = 1234;
             PressApply(form);
         }
 
         ServiceClientHelper client = new ServiceClientHelper();
         Assert.True(client.Connect());
-        Assert.True(client.CacheEnabled);
+        Assert.False(client.CacheEnabled);
         Assert.Equal(1234, client.CacheMinSize);
         Assert.Contains("Initial Catalog=" + SetUpDataService.Database, client.GetConnectionString());
+
+        // The tab opened again shows what was saved.
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            Assert.False(Find<CheckBox>(form, "m_CacheLog").Checked);
+            Assert.Equal(1234, Find<NumericUpDown>(form, "m_MinFreeSpace").Value);
+        }
     }
 
     [Fact]
@@ -225,5 +235,56 @@ public class SetupTests : IClassFixture<SetUpDataService>
         Assert.False(DbMaintenanceInfo.IsUninitializedId(planId) || planId == int.MaxValue, helper.LastException == null ? "" : helper.LastException.Message);
         Assert.True(helper.WaitForPlanToComplete(planId, TimeSpan.FromSeconds(60)));
         Assert.True(File.Exists(backup), backup);
+    }
+
+    [Fact]
+    public void PurgeFromTheMaintenanceTabPurgesTheDatabase()
+    {
+        Assert.Contains((int)SeagullMessage.MsgNum.IDS_PURGE_MSG, PressMaintenanceButton(BtStrings.IDS_PURGE));
+    }
+
+    [Fact]
+    public void RunPlanNowFromTheMaintenanceTabRunsTheConfiguredPlan()
+    {
+        // The plan backs up into the file its task names (a setting of the service's options).
+        ServiceClientHelper client = new ServiceClientHelper();
+        Assert.True(client.Connect());
+        DataServiceMaintenanceTasksTask task = client.GetTask(0);
+        task.BackupFile = Path.Combine(m_setUp.Service.Folder, "plan.bak");
+        Assert.True(client.SetTask(0, task) && client.SubmitServiceProperties());
+
+        Assert.Contains((int)SeagullMessage.MsgNum.IDS_COMMANDED_MSG, PressMaintenanceButton("Run Plan Now"));
+        Assert.NotEmpty(Directory.GetFiles(m_setUp.Service.Folder, "plan*.bak"));
+    }
+
+    // Presses a button of the maintenance tab; returns the ids of the messages the setup publishes.
+    private static List<int> PressMaintenanceButton(string text)
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            TabControl tabs = (TabControl)form.Controls[0];
+            tabs.SelectedIndex = 2;
+            foreach (Control c in tabs.SelectedTab.Controls[0].Controls)
+                if (c is Button && c.Text == text)
+                    return Published(delegate { ((Button)c).PerformClick(); });
+        }
+        throw new InvalidOperationException("No button " + text);
+    }
+
+    private static List<int> Published(MethodInvoker action)
+    {
+        List<int> ids = new List<int>();
+        LogPublisher.PublishHandler record = delegate(int id, string message, bool bError) { ids.Add(id); };
+        LogPublisher.Published += record;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            LogPublisher.Published -= record;
+        }
+        return ids;
     }
 }

@@ -47,6 +47,13 @@ namespace Seagull.BtSystem.UI
             IDS_RESTORE_MSG,
             IDS_UNAVAILABLE,
             IDS_VALIDATE_1010,
+            // The database classifier's error numbers (004 SqlClassifier), which the wizard shows as messages.
+            ERR_CLASSIFIER_PROCEDURE_NOT_FOUND = 1052,
+            ERR_CLASSIFIER_PROVIDER_NOT_FOUND = 1053,
+            ERR_CLASSIFIER_DB_EXCEPTION = 1054,
+            ERR_CLASSIFIER_BAD_CONNECTION_STRING = 1055,
+            ERR_CLASSIFIER_BAD_DB_READER = 1056,
+            ERR_CLASSIFIER_DATABASE_NOT_FOUND = 1147,
         }
 
         private class MessageInfo
@@ -102,6 +109,12 @@ namespace Seagull.BtSystem.UI
             { MsgNum.IDS_RESTORE_MSG, new MessageInfo("Database {0} on {1} was restored from {2}.", MessageBoxButtons.OK, MessageBoxIcon.Information) },
             { MsgNum.IDS_UNAVAILABLE, new MessageInfo("{0} is not available: the {1} on {2} does not answer.", MessageBoxButtons.OK, MessageBoxIcon.Error) },
             { MsgNum.IDS_VALIDATE_1010, new MessageInfo("Enter a number from 1 to {0}.", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_PROCEDURE_NOT_FOUND, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_PROVIDER_NOT_FOUND, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_DB_EXCEPTION, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_BAD_CONNECTION_STRING, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_BAD_DB_READER, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
+            { MsgNum.ERR_CLASSIFIER_DATABASE_NOT_FOUND, new MessageInfo("{0}", MessageBoxButtons.OK, MessageBoxIcon.Error) },
         };
 
         /// <summary>The caption of the message boxes: the program's name.</summary>
