@@ -143,13 +143,25 @@ public class SetupTests : IClassFixture<SetUpDataService>
     {
         using (LogDBSetupForm form = new LogDBSetupForm())
         {
-            ConnectionInformation info = new ConnectionInformation();
-            form.GetConnectionInfo(info);
+            form.Show();
+            Control tab = ((TabControl)form.Controls[0]).TabPages[0];
+            Label status = Find<Label>(tab, "m_Status");
+            PumpUntil(delegate { return status.Text != BtStrings.IDS_CHECKING; });
 
-            Assert.Equal(SetUpDataService.Database, info.Database);
-            Assert.True(info.IsConnected);
-            Assert.Equal(BtStrings.IDS_CONNECTED, info.Status);
-            Assert.Equal("True", info.DBIsSet);
+            Assert.Equal(BtStrings.IDS_CONNECTED, status.Text);
+            Assert.Equal(SetUpDataService.Database, Find<Label>(tab, "m_DB").Text);
+            Assert.StartsWith("150", Find<Label>(tab, "m_LogDBVer").Text);
+        }
+    }
+
+    // Lets the window's timers run until the condition holds (at most ten seconds).
+    private static void PumpUntil(Func<bool> done)
+    {
+        DateTime end = DateTime.Now.AddSeconds(10);
+        while (!done() && DateTime.Now < end)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(50);
         }
     }
 
@@ -214,12 +226,17 @@ public class SetupTests : IClassFixture<SetUpDataService>
     {
         using (LogDBSetupForm form = new LogDBSetupForm())
         {
-            ServiceInformation info = new ServiceInformation();
-            form.GetServiceInfo(info);
-            Assert.Equal(ServiceStatus.Running, info.Status);
-            Assert.Equal("IDS_DATASERVICE_NAME", info.ServiceNameId);
-            Assert.False(string.IsNullOrEmpty(info.Version));
-            Assert.Contains(Environment.UserName, info.LogOnAs);
+            form.Show();
+            TabControl tabs = (TabControl)form.Controls[0];
+            tabs.SelectedIndex = 1;
+            Control tab = tabs.TabPages[1];
+            Label status = Find<Label>(tab, "m_Status");
+            PumpUntil(delegate { return status.Text.Length > 0; });
+
+            Assert.Equal(BtStrings.IDS_RUNNING, status.Text);
+            Assert.Equal(BtStrings.IDS_DATASERVICE_NAME, Find<Label>(tab, "m_Name").Text);
+            Assert.NotEmpty(Find<Label>(tab, "m_Version").Text);
+            Assert.Contains(Environment.UserName, Find<Label>(tab, "m_Logon").Text);
         }
     }
 
