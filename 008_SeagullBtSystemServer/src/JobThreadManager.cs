@@ -19,6 +19,7 @@ namespace Seagull.BtSystem.Server
         private bool m_suspended;
         private int m_busy;
         private int m_waitingRetries;
+        private int m_running;
 
         public JobThreadManager(string name, int threads)
         {
@@ -38,6 +39,7 @@ namespace Seagull.BtSystem.Server
                 m_suspended = false;
                 for (int i = 0; i < m_threadCount; i++)
                 {
+                    m_running++;
                     Thread t = new Thread(Run);
                     t.Name = m_name + " " + i;
                     t.IsBackground = true;
@@ -50,16 +52,15 @@ namespace Seagull.BtSystem.Server
         /// <summary>Ends the threads after the items they run; items still queued stay queued.</summary>
         public void StopAll()
         {
-            Thread[] threads;
             lock (m_lock)
             {
                 m_stopping = true;
-                Monitor.PulseAll(m_lock);
-                threads = m_threads.ToArray();
                 m_threads.Clear();
+                Monitor.PulseAll(m_lock);
+                DateTime limit = DateTime.UtcNow.AddSeconds(30);
+                while (m_running > 0 && DateTime.UtcNow < limit)
+                    Monitor.Wait(m_lock, TimeSpan.FromMilliseconds(100));
             }
-            foreach (Thread t in threads)
-                t.Join(TimeSpan.FromSeconds(30));
         }
 
         /// <summary>Holds the queue: returns when no item runs any more.</summary>
@@ -111,7 +112,11 @@ namespace Seagull.BtSystem.Server
                     while (!m_stopping && (m_suspended || m_queue.Count == 0))
                         Monitor.Wait(m_lock);
                     if (m_stopping)
+                    {
+                        m_running--;
+                        Monitor.PulseAll(m_lock);
                         return;
+                    }
                     item = m_queue.First.Value;
                     m_queue.RemoveFirst();
                     m_busy++;

@@ -3,6 +3,8 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Seagull.BtSystem.Client;
@@ -22,7 +24,8 @@ namespace Seagull.BtSystem.Server.Tests
     /// </summary>
     public class ServiceFixture : IDisposable
     {
-        public const int Port = 15160;
+        /// <summary>A loopback port that is free for the remoting channel (TCP) and the discovery server (UDP).</summary>
+        public static readonly int Port = FreePort();
         public const string Server = "Data Source=127.0.0.1;Integrated Security=True";
 
         public ServiceFixture()
@@ -55,6 +58,29 @@ namespace Seagull.BtSystem.Server.Tests
             Host.StartService();
             for (int i = 0; i < 100 && DataServiceSingleton.PrintEventsMonitor == null; i++)
                 Thread.Sleep(100);
+        }
+
+        public static int FreePort()
+        {
+            while (true)
+            {
+                TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+                tcp.Start();
+                int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+                try
+                {
+                    using (new UdpClient(new IPEndPoint(IPAddress.Loopback, port)))
+                    using (new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 1)))
+                        return port;
+                }
+                catch (SocketException)
+                {
+                }
+                finally
+                {
+                    tcp.Stop();
+                }
+            }
         }
 
         public string WorkFolder { get; private set; }

@@ -98,7 +98,7 @@ namespace Seagull.BtSystem.Server.Tests
         [Fact]
         public void MonoServiceStartsAndStopsTheService()
         {
-            const int port = 15170;
+            int port = ServiceFixture.FreePort();
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
             string dir = Path.Combine(baseDir, "ServiceProgram", Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(dir);
@@ -113,7 +113,9 @@ namespace Seagull.BtSystem.Server.Tests
                 "<add key=\"ServerPort\" value=\"" + port + "\"/><add key=\"ClientPort\" value=\"" + (port + 1) + "\"/>" +
                 "<add key=\"SystemDbIsSetup\" value=\"false\"/></appSettings></configuration>");
             string lockFile = Path.Combine(dir, "service.lock");
-            ProcessStartInfo start = new ProcessStartInfo("mono-service", "-l:" + lockFile + " -d:" + dir + " Seagull.BtSystem.Server.exe");
+            // The service's output goes to a file: the daemon outlives this test's output pipes.
+            ProcessStartInfo start = new ProcessStartInfo("sh", "-c \"mono-service -l:" + lockFile + " -d:" + dir + " Seagull.BtSystem.Server.exe > " +
+                Path.Combine(dir, "service.out") + " 2>&1\"");
             start.UseShellExecute = false;
             using (Process.Start(start)) { }
             Assert.True(WaitForPort(port), "the service did not open its port");

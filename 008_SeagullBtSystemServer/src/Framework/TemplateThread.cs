@@ -13,6 +13,7 @@ namespace Seagull.Framework.Threading
         private IThreadWorker m_worker;
         private TimeSpan m_syncroTimeout = TimeSpan.FromSeconds(1);
         private readonly ManualResetEvent m_shutdownEvent = new ManualResetEvent(false);
+        private readonly ManualResetEvent m_exitedEvent = new ManualResetEvent(true);
         private readonly List<WaitHandle> m_waitHandles = new List<WaitHandle>();
         private WaitHandle m_triggeredHandle;
 
@@ -44,6 +45,7 @@ namespace Seagull.Framework.Threading
             if (m_worker == null || IsAlive)
                 return false;
             m_shutdownEvent.Reset();
+            m_exitedEvent.Reset();
             m_thread = new Thread(Run);
             m_thread.Name = m_name;
             m_thread.IsBackground = true;
@@ -58,7 +60,7 @@ namespace Seagull.Framework.Threading
             Thread thread = m_thread;
             if (thread == null || thread == Thread.CurrentThread)
                 return true;
-            return thread.Join(timeout);
+            return m_exitedEvent.WaitOne(timeout);
         }
 
         private void Run()
@@ -116,6 +118,7 @@ namespace Seagull.Framework.Threading
                 {
                     worker.OnException(ex);
                 }
+                m_exitedEvent.Set();
             }
         }
     }

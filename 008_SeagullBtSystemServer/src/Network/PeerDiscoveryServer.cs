@@ -22,6 +22,7 @@ namespace Seagull.BtSystem.Network
         private UdpClient m_udp;
         private Thread m_thread;
         private volatile bool m_stopping;
+        private readonly ManualResetEvent m_listening = new ManualResetEvent(true);
 
         public PeerDiscoveryServer(string serviceName, int serverPort, int clientPort)
         {
@@ -50,6 +51,7 @@ namespace Seagull.BtSystem.Network
         {
             m_stopping = false;
             m_udp = new UdpClient(new IPEndPoint(BindAddress, m_serverPort));
+            m_listening.Reset();
             m_thread = new Thread(Listen);
             m_thread.Name = "Peer discovery";
             m_thread.IsBackground = true;
@@ -73,7 +75,7 @@ namespace Seagull.BtSystem.Network
             if (udp != null)
                 udp.Close();
             if (m_thread != null && m_thread != Thread.CurrentThread)
-                m_thread.Join(TimeSpan.FromSeconds(2));
+                m_listening.WaitOne(TimeSpan.FromSeconds(2));
             m_thread = null;
         }
 
@@ -81,23 +83,30 @@ namespace Seagull.BtSystem.Network
         {
             UdpClient udp = m_udp;
             byte[] answer = Encoding.UTF8.GetBytes(Announcement);
-            while (!m_stopping && udp != null)
+            try
             {
-                try
+                while (!m_stopping && udp != null)
                 {
-                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
-                    udp.Receive(ref from);
-                    udp.Send(answer, answer.Length, from);
-                }
-                catch (SocketException)
-                {
-                    if (m_stopping)
+                    try
+                    {
+                        IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                        udp.Receive(ref from);
+                        udp.Send(answer, answer.Length, from);
+                    }
+                    catch (SocketException)
+                    {
+                        if (m_stopping)
+                            return;
+                    }
+                    catch (ObjectDisposedException)
+                    {
                         return;
+                    }
                 }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
+            }
+            finally
+            {
+                m_listening.Set();
             }
         }
     }
