@@ -59,6 +59,10 @@ namespace Seagull.BtSystem.Server.Tests
             List<string> folders = new List<string>();
             data.ListFolders(ref folders);
             Assert.Contains("Plant/Line1", folders);
+
+            List<GlobalDataInfo> loaded = new List<GlobalDataInfo>();
+            Assert.True(data.LoadAllFieldData(ref loaded) > 0);
+            Assert.Equal("2", Encoding.UTF8.GetString(loaded.Find(f => f.Name == "Counter").Blob));
         }
 
         [Fact]
