@@ -12,6 +12,7 @@ namespace Seagull.BtSystem.Server
     /// </summary>
     internal class DbRestoreCommand : BaseDbCommand
     {
+        private const string cnsDatabaseParam = "@database";
         private const string cnsDeviceParam = "@device";
 
         public DbRestoreCommand()
@@ -39,11 +40,12 @@ namespace Seagull.BtSystem.Server
                 {
                     if (string.IsNullOrEmpty(DeviceName))
                         return false;
-                    proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE";
+                    proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER";
                     proc.Execute();
                     try
                     {
-                        proc.Name = "RESTORE DATABASE " + db + " FROM DISK = " + cnsDeviceParam + " WITH REPLACE";
+                        proc.Name = "RESTORE DATABASE " + cnsDatabaseParam + " FROM DISK = " + cnsDeviceParam + " WITH REPLACE";
+                        CreateAddParam(proc, cnsDatabaseParam, ParameterDirection.Input, DatabaseName);
                         CreateAddParam(proc, cnsDeviceParam, ParameterDirection.Input, DeviceName);
                         proc.Execute();
                     }
