@@ -154,7 +154,7 @@ namespace Seagull.BarTender.Print
             XmlElement prompts = root["Prompts"];
             if (prompts != null)
             {
-                foreach (XmlElement element in prompts.GetElementsByTagName("Prompt"))
+                foreach (XmlElement element in prompts.SelectNodes("Prompt"))
                     m_prompts.Add(new Prompt(Text(element, "Name", ""), Text(element, "Value", ""), Text(element, "SubString", null)));
                 XmlElement layout = prompts["Layout"];
                 m_prompts.LayoutXML = layout != null ? layout.InnerXml : String.Empty;
@@ -163,7 +163,7 @@ namespace Seagull.BarTender.Print
             XmlElement queryPrompts = root["QueryPrompts"];
             if (queryPrompts != null)
             {
-                foreach (XmlElement element in queryPrompts.GetElementsByTagName("QueryPrompt"))
+                foreach (XmlElement element in queryPrompts.SelectNodes("QueryPrompt"))
                     m_databaseConnections.QueryPrompts.Add(new QueryPrompt(Text(element, "Name", ""), Text(element, "Value", ""), Text(element, "DefaultReply", "")));
                 XmlElement validation = queryPrompts["Validation"];
                 m_databaseConnections.QueryPrompts.ValidationXML = validation != null ? validation.InnerXml : String.Empty;

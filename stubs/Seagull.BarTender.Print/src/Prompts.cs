@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml;
 
 namespace Seagull.BarTender.Print
 {
@@ -28,6 +29,7 @@ namespace Seagull.BarTender.Print
     {
         private readonly List<Prompt> m_items = new List<Prompt>();
         private readonly LabelFormat m_format;
+        private string m_layoutXml;
 
         internal Prompts(LabelFormat format)
         {
@@ -35,8 +37,38 @@ namespace Seagull.BarTender.Print
             LayoutXML = String.Empty;
         }
 
-        /// <summary>The XML that lays out the prompt dialog, as the format file holds it.</summary>
-        public string LayoutXML { get; set; }
+        /// <summary>The XML that lays out the prompt dialog, as the format file holds it, with the
+        /// prompts' current values as the VALUE of the objects that name them.</summary>
+        public string LayoutXML
+        {
+            get { return WithCurrentValues(m_layoutXml); }
+            set { m_layoutXml = value; }
+        }
+
+        private string WithCurrentValues(string layoutXml)
+        {
+            if (String.IsNullOrEmpty(layoutXml) || m_items.Count == 0)
+                return layoutXml;
+            XmlDocument document = new XmlDocument();
+            document.PreserveWhitespace = true;
+            try
+            {
+                document.LoadXml(layoutXml);
+            }
+            catch (XmlException)
+            {
+                return layoutXml;
+            }
+            foreach (XmlElement name in document.SelectNodes("//NAME"))
+            {
+                Prompt prompt = m_items.Find(p => String.Equals(p.Name, name.InnerText, StringComparison.OrdinalIgnoreCase));
+                if (prompt == null)
+                    continue;
+                XmlElement value = name.ParentNode["VALUE"] ?? (XmlElement)name.ParentNode.AppendChild(document.CreateElement("VALUE"));
+                value.InnerText = prompt.Value ?? String.Empty;
+            }
+            return document.OuterXml;
+        }
 
         public int Count
         {

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml;
 
 namespace Seagull.BarTender.Print.Database
 {
@@ -25,14 +26,43 @@ namespace Seagull.BarTender.Print.Database
     public class QueryPrompts : IEnumerable<QueryPrompt>
     {
         private readonly List<QueryPrompt> m_items = new List<QueryPrompt>();
+        private string m_validationXml;
 
         internal QueryPrompts()
         {
             ValidationXML = String.Empty;
         }
 
-        /// <summary>The XML that describes the query prompts' validation, as the format file holds it.</summary>
-        public string ValidationXML { get; set; }
+        /// <summary>The XML that describes the query prompts' validation, as the format file holds it,
+        /// with each query prompt's current value as the Value of the QueryPrompt elements naming it.</summary>
+        public string ValidationXML
+        {
+            get { return WithCurrentValues(m_validationXml); }
+            set { m_validationXml = value; }
+        }
+
+        private string WithCurrentValues(string validationXml)
+        {
+            if (String.IsNullOrEmpty(validationXml) || m_items.Count == 0)
+                return validationXml;
+            XmlDocument document = new XmlDocument();
+            document.PreserveWhitespace = true;
+            try
+            {
+                document.LoadXml(validationXml);
+            }
+            catch (XmlException)
+            {
+                return validationXml;
+            }
+            foreach (XmlElement element in document.SelectNodes("//QueryPrompt[@Name]"))
+            {
+                QueryPrompt item = Find(element.GetAttribute("Name"));
+                if (item != null)
+                    element.SetAttribute("Value", item.Value ?? String.Empty);
+            }
+            return document.OuterXml;
+        }
 
         public int Count
         {
