@@ -31,7 +31,7 @@
         <asp:HyperLink ID="hlPdf" runat="server" Visible="false" Target="_blank" Text="PDF" />
         <asp:HyperLink ID="hlPrintFile" runat="server" Visible="false" Text="<%# Resources.resource.BarTenderPrintClient %>" />
         <asp:HyperLink ID="hlPrintPreview" runat="server" Target="_blank" Text="<%# Resources.resource.PrintPreview %>" />
-        <a href="Default.aspx"><%# Resources.resource.ReturnToFormat %></a>
+        <a href="Default.aspx"><%# Resources.resource.BackToStart %></a>
       </div>
     </td><td style="vertical-align:top">
       <wps:PreviewPanel ID="previewPanel" runat="server" ErrorURL="Error.aspx" />

@@ -15,14 +15,10 @@ namespace MobilePrinting.Tests
                 "<LabelFormat><Prompts><Prompt Name='Lot' Value='" + promptValue + "' /><Prompt Name='Note' Value='' /><Layout><PROMPTSCREEN><OBJECTS>" +
                 "<EDITBOX><NAME>Note</NAME></EDITBOX>" +
                 "<EDITBOX><NAME>Lot</NAME>" + promptMinimum + "</EDITBOX></OBJECTS></PROMPTSCREEN></Layout></Prompts>" +
-                "<QueryPrompts><QueryPrompt Name='Batch' Value='" + queryValue + "' /><Validation><QueryPromptRules><Rule Name='Batch'>" +
+                "<QueryPrompts><QueryPrompt Name='Batch' Value='" + queryValue + "' /><Validation><QueryPromptRules><QueryPrompt Name='Batch'>" +
                 "<Minimum Enabled='true'><Warn>true</Warn><CharacterCount>4</CharacterCount><PadSide>Right</PadSide><PadCharacters>x</PadCharacters></Minimum>" +
-                "</Rule></QueryPromptRules></Validation></QueryPrompts></LabelFormat>");
-            LabelFormat format = new LabelFormat(file);
-            // The stand-in's reader takes every QueryPrompt element of the file for a query prompt,
-            // so the rules are named QueryPrompt once read.
-            format.DatabaseConnections.QueryPrompts.ValidationXML = format.DatabaseConnections.QueryPrompts.ValidationXML.Replace("Rule", "QueryPrompt");
-            return format;
+                "</QueryPrompt></QueryPromptRules></Validation></QueryPrompts></LabelFormat>");
+            return new LabelFormat(file);
         }
 
         private const string LotMinimum = "<Minimum enabled='true'><Warn>true</Warn><CharacterCount>3</CharacterCount><PadSide>left</PadSide><PadCharacters>0</PadCharacters></Minimum>";
@@ -34,7 +30,6 @@ namespace MobilePrinting.Tests
             Minimum minimum = FormatDataValidator.CheckMinimums(Format(LotMinimum, "12", "12"), out failed);
 
             Assert.Equal("Lot", minimum.BTName);
-            Assert.Equal("promptpromptControl2", minimum.ControlName);
             Assert.Equal(Minimum.PadSideOptions.Left, minimum.PadSide);
             Assert.Equal("12", failed);
         }

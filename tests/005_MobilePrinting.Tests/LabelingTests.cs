@@ -8,78 +8,74 @@ using Xunit;
 namespace MobilePrinting.Tests
 {
     /// <summary>Issue 12: the labeling page with its panels, printing and preview.</summary>
-    public class LabelingTests
+    public class LabelingTests : IClassFixture<SiteBehindTheCheck>
     {
+        private readonly Site site;
+
+        public LabelingTests(SiteBehindTheCheck site)
+        {
+            this.site = site;
+        }
+
         [Fact]
         public void LabelingPageRefusesShortValuesAndPrintsToTheServerPrinter()
         {
-            using (Site site = new Site())
-            {
-                site.BehindTheCheck();
-                Browser browser = site.NewBrowser();
-                Page page = browser.Get("/LabelingPage.aspx?Name=Shipping%20Label");
-                Assert.Contains("name=\"promptControl1\"", page.Body);
+            Browser browser = site.NewBrowser();
+            Page page = browser.Get("/LabelingPage.aspx?Name=Shipping%20Label");
+            Assert.Contains("name=\"promptControl1\"", page.Body);
 
-                Page refused = browser.Submit(page, new Dictionary<string, string> {
-                    { "promptControl1", "ab" }, { "btnPrint", "Print" } });
-                Assert.Contains(Resources.resource.Error_MinimumNotMet, refused.Body);
+            Page refused = browser.Submit(page, new Dictionary<string, string> {
+                { "promptControl1", "ab" }, { "btnPrint", "Print" } });
+            Assert.Contains(Resources.resource.Error_MinimumNotMet, refused.Body);
+            Assert.Contains("name=\"promptControl1\" id=\"promptControl1\" value=\"ab\"", refused.Body);
 
-                Page printed = browser.Submit(refused, new Dictionary<string, string> {
-                    { "promptControl1", "Gadget" }, { "promptPanel$promptControl2", "5" }, { "promptPanel_promptControl2_Raw", "5" },
-                    { "txtCopies", "2" }, { "startingPositionPanel$startingPositionSpinner", "4" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
+            Page printed = browser.Submit(refused, new Dictionary<string, string> {
+                { "promptControl1", "Gadget" }, { "promptPanel$promptControl2", "5" }, { "promptPanel_promptControl2_Raw", "5" },
+                { "txtCopies", "2" }, { "startingPositionPanel$startingPositionSpinner", "4" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
 
-                string job = Directory.GetFiles(site.Output, "*.xml").Single();
-                XmlDocument output = new XmlDocument();
-                output.Load(job);
-                Assert.Equal("Label Printer", output.DocumentElement.GetAttribute("Printer"));
-                Assert.Equal("2", output.DocumentElement.GetAttribute("IdenticalCopies"));
-                Assert.Equal("4", output.DocumentElement.GetAttribute("StartingPosition"));
-                Assert.Equal("Gadget", output.SelectSingleNode("//SubString[@Name='ProductName']/@Value").Value);
-                Assert.Equal("5", output.SelectSingleNode("//SubString[@Name='QuantityText']/@Value").Value);
-            }
+            string job = Directory.GetFiles(site.Output, "*.xml").Single();
+            XmlDocument output = new XmlDocument();
+            output.Load(job);
+            Assert.Equal("Label Printer", output.DocumentElement.GetAttribute("Printer"));
+            Assert.Equal("2", output.DocumentElement.GetAttribute("IdenticalCopies"));
+            Assert.Equal("4", output.DocumentElement.GetAttribute("StartingPosition"));
+            Assert.Equal("Gadget", output.SelectSingleNode("//SubString[@Name='ProductName']/@Value").Value);
+            Assert.Equal("5", output.SelectSingleNode("//SubString[@Name='QuantityText']/@Value").Value);
         }
 
         [Fact]
         public void PreviewAndPrintPreviewShowImagesAndPrintingToPdfLeavesAPdf()
         {
-            using (Site site = new Site())
-            {
-                site.BehindTheCheck();
-                Browser browser = site.NewBrowser();
-                Page page = browser.Get("/LabelingPage.aspx?Name=Product%20Label");
+            Browser browser = site.NewBrowser();
+            Page page = browser.Get("/LabelingPage.aspx?Name=Product%20Label");
 
-                string preview = Regex.Match(page.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
-                Assert.True(File.Exists(Path.Combine(site.Root, "Temp", preview)));
-                Page pages = browser.Get("/" + Regex.Match(page.Body, "href=\"(PrintPreview\\.aspx\\?guid=\\w+)\"").Groups[1].Value);
-                string pageImage = Regex.Match(pages.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
-                Assert.True(File.Exists(Path.Combine(site.Root, "Temp", pageImage)));
+            string preview = Regex.Match(page.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
+            Assert.True(File.Exists(Path.Combine(site.Root, "Temp", preview)));
+            Page pages = browser.Get("/" + Regex.Match(page.Body, "href=\"(PrintPreview\\.aspx\\?guid=\\w+)\"").Groups[1].Value);
+            string pageImage = Regex.Match(pages.Body, "src=\"\\.\\./Temp/([^\"]+\\.png)\"").Groups[1].Value;
+            Assert.True(File.Exists(Path.Combine(site.Root, "Temp", pageImage)));
 
-                Page printed = browser.Submit(page, new Dictionary<string, string> {
-                    { "lstPrinter", "PDF\npdf\nAdobe PDF" }, { "btnPrint", "Print" } });
-                string pdf = Regex.Match(printed.Body, "href=\"\\.\\./Temp/([^\"]+\\.pdf)\"").Groups[1].Value;
-                Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(site.Root, "Temp", pdf)));
-            }
+            Page printed = browser.Submit(page, new Dictionary<string, string> {
+                { "lstPrinter", "PDF\npdf\nAdobe PDF" }, { "btnPrint", "Print" } });
+            string pdf = Regex.Match(printed.Body, "href=\"\\.\\./Temp/([^\"]+\\.pdf)\"").Groups[1].Value;
+            Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(site.Root, "Temp", pdf)));
         }
 
         [Fact]
         public void PrintingToAClientPrinterMakesAPrintFileForThePrintClient()
         {
-            using (Site site = new Site())
-            {
-                site.BehindTheCheck();
-                Browser browser = site.NewBrowser();
-                Page page = browser.Submit(browser.Get("/LabelingPage.aspx?Name=Product%20Label"),
-                    new Dictionary<string, string> { { "clientPrinters", "My Labels,Label Printer Model\n" } });
-                Assert.Contains("My Labels\nclient\nLabel Printer", page.Body);
+            Browser browser = site.NewBrowser();
+            Page page = browser.Submit(browser.Get("/LabelingPage.aspx?Name=Product%20Label"),
+                new Dictionary<string, string> { { "clientPrinters", "My Labels,Label Printer Model\n" } });
+            Assert.Contains("My Labels\nclient\nLabel Printer", page.Body);
 
-                Page printed = browser.Submit(page, new Dictionary<string, string> {
-                    { "lstPrinter", "My Labels\nclient\nLabel Printer" }, { "btnPrint", "Print" } });
+            Page printed = browser.Submit(page, new Dictionary<string, string> {
+                { "lstPrinter", "My Labels\nclient\nLabel Printer" }, { "btnPrint", "Print" } });
 
-                Assert.Contains("PrintFileToClient(\"../Temp/", printed.Body);
-                XmlDocument job = new XmlDocument();
-                job.Load(Directory.GetFiles(Path.Combine(site.Root, "Temp"), "*.prn").Single());
-                Assert.Equal("Label Printer", job.DocumentElement.GetAttribute("Printer"));
-            }
+            Assert.Contains("PrintFileToClient(\"../Temp/", printed.Body);
+            XmlDocument job = new XmlDocument();
+            job.Load(Directory.GetFiles(Path.Combine(site.Root, "Temp"), "*.prn").Single());
+            Assert.Equal("Label Printer", job.DocumentElement.GetAttribute("Printer"));
         }
     }
 }

@@ -83,6 +83,15 @@ namespace MobilePrinting.Tests
         }
     }
 
+    /// <summary>A site past the licence check, shared by the tests of a class.</summary>
+    public class SiteBehindTheCheck : Site
+    {
+        public SiteBehindTheCheck()
+        {
+            BehindTheCheck();
+        }
+    }
+
     public class Page
     {
         public int Status;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MobilePrinting.Tests
 {
-    /// <summary>Issue 11: the site's life, the template browser and the administration.</summary>
+    /// <summary>Issue 11: the site's life and the template browser.</summary>
     public class SiteTests
     {
         [Fact]
@@ -48,6 +48,12 @@ namespace MobilePrinting.Tests
             }
         }
 
+    }
+
+    /// <summary>Issue 11: the administration and the language it chooses (a class of its own, run
+    /// beside the others).</summary>
+    public class AdminTests
+    {
         [Fact]
         public void AdminSavesTheEngineCountAcrossTabsWhileHoldingTheLock()
         {

@@ -1,6 +1,7 @@
 // Stand-in for Mono's xsp4 web server (not a web server): listens on a loopback port and hands
 // each request to the site's application domain. Options as xsp4's: --port, --address, --root,
-// --nonstop.
+// --nonstop. When the site's application domain unloads (its Web.config or bin changed), the next
+// request starts it again, as xsp4 does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,10 @@ namespace XspHost
 {
     public static class Program
     {
+        private static readonly object s_hostLock = new object();
+        private static string s_root;
+        private static SiteHost s_host;
+
         public static int Main(string[] args)
         {
             string address = "127.0.0.1";
@@ -25,7 +30,8 @@ namespace XspHost
                 else if (args[i] == "--nonstop") nonstop = true;
             }
 
-            SiteHost host = SiteHost.Create(root);
+            s_root = root;
+            s_host = SiteHost.Create(root);
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://{0}:{1}/", address, port));
             listener.Start();
@@ -39,12 +45,23 @@ namespace XspHost
             while (listener.IsListening)
             {
                 HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(delegate { Serve(host, context, port); });
+                ThreadPool.QueueUserWorkItem(delegate { Serve(context, port); });
             }
             return 0;
         }
 
-        private static void Serve(SiteHost host, HttpListenerContext context, int port)
+        /// <summary>The host of the site's application domain; a new one when the domain unloaded.</summary>
+        private static SiteHost Host(SiteHost unloaded)
+        {
+            lock (s_hostLock)
+            {
+                if (s_host == unloaded)
+                    s_host = SiteHost.Create(s_root);
+                return s_host;
+            }
+        }
+
+        private static void Serve(HttpListenerContext context, int port)
         {
             try
             {
@@ -62,7 +79,16 @@ namespace XspHost
                     request.Body = body.ToArray();
                 }
 
-                SiteResponse response = host.Process(request);
+                SiteHost host = s_host;
+                SiteResponse response;
+                try
+                {
+                    response = host.Process(request);
+                }
+                catch (AppDomainUnloadedException)
+                {
+                    response = Host(host).Process(request);
+                }
                 context.Response.StatusCode = response.Status;
                 foreach (KeyValuePair<string, string> header in response.Headers)
                 {
