@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="LabelingPage" %>
+<%@ Page Language="C#" Inherits="LabelingPage" EnableEventValidation="false" %>
 <%@ Register TagPrefix="wps" TagName="PromptPanel" Src="~/PromptPanel.ascx" %>
 <%@ Register TagPrefix="wps" TagName="NamedDataSourcesPanel" Src="~/NamedDataSourcesPanel.ascx" %>
 <%@ Register TagPrefix="wps" TagName="QueryPromptsPanel" Src="~/QueryPromptsPanel.ascx" %>

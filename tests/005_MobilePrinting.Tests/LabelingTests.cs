@@ -72,10 +72,26 @@ namespace MobilePrinting.Tests
             Page printed = browser.Submit(page, new Dictionary<string, string> {
                 { "lstPrinter", "My Labels\nclient\nLabel Printer" }, { "btnPrint", "Print" } });
 
-            Assert.Contains("PrintFileToClient(\"../Temp/", printed.Body);
             XmlDocument job = new XmlDocument();
-            job.Load(Directory.GetFiles(Path.Combine(site.Root, "Temp"), "*.prn").Single());
+            job.Load(Path.Combine(site.Root, "Temp", Regex.Match(printed.Body, "PrintFileToClient\\(\"\\.\\./Temp/([^\"]+)\"").Groups[1].Value));
             Assert.Equal("Label Printer", job.DocumentElement.GetAttribute("Printer"));
+        }
+
+        [Fact]
+        public void PrintingToANewTcpPortChecksTheAddressAndHandsThePortToThePrintClient()
+        {
+            Browser browser = site.NewBrowser();
+            Page page = browser.Get("/LabelingPage.aspx?Name=Product%20Label");
+            Dictionary<string, string> toPort = new Dictionary<string, string> {
+                { "lstPrinter", "Direct to port\nclient\nport" }, { "printOptionsPanel$_printerPortList", "newtcp" },
+                { "printOptionsPanel$_newTCPAddressInput", "" }, { "printOptionsPanel$_newTCPPortInput", "9100" }, { "btnPrint", "Print" } };
+
+            Assert.Contains(Resources.resource.Error_InvalidTCPNewAddress, browser.Submit(page, toPort).Body);
+            toPort["printOptionsPanel$_newTCPAddressInput"] = "localhost";
+            Page printed = browser.Submit(page, toPort);
+
+            Assert.Contains("\"Direct to port\", \"tcp:localhost:9100\");", printed.Body);
+            Assert.Contains("selected=\"selected\" value=\"tcp:localhost:9100\"", printed.Body);
         }
     }
 }
