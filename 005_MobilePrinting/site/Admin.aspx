@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="AdminPage" %>
+<%@ Page Language="C#" Inherits="AdminPage" EnableEventValidation="false" %>
 <%@ Register TagPrefix="wps" TagName="AdminPanel" Src="~/AdminPanel.ascx" %>
 <!DOCTYPE html>
 <html>

@@ -70,7 +70,11 @@ namespace MobilePrinting.Tests
                     { "adminPanel$btProcessSpinner", "2" }, { "adminPanel$hfTabNum", "2" } });
                 Assert.Contains("name=\"adminPanel$server_Label Printer\"", printing.Body);
                 Assert.Contains("name=\"adminPanel$client_Label Printer Model\"", printing.Body);
-                Page saved = first.Submit(printing, new Dictionary<string, string> { { "adminPanel$btnLeaveSave", "Save" } });
+                // A client model turned off and on again comes back into the compatible-model list
+                // through the client script only.
+                Page modelOff = first.Submit(printing, new Dictionary<string, string> { { "adminPanel$client_Office Laser", null } });
+                Page saved = first.Submit(modelOff, new Dictionary<string, string> {
+                    { "adminPanel$client_Office Laser", "on" }, { "adminPanel$lstCompatibleModels", "Office Laser" }, { "adminPanel$btnLeaveSave", "Save" } });
 
                 Assert.Equal(302, saved.Status);
                 XmlDocument config = new XmlDocument();
