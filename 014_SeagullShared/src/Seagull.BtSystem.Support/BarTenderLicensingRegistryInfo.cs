@@ -84,6 +84,13 @@ namespace Seagull.BtSystem.Support
             return m_bHasInfo && ((m_edition >= 6 && m_edition <= 10) || m_edition == 12 || m_edition == 13);
         }
 
+        /// <summary>The Professional editions (codes 4 and 5) and every edition above them.</summary>
+        public static bool IsProfessionalEditionOrBetter()
+        {
+            EnsureRead();
+            return m_bHasInfo && (m_edition == 4 || m_edition == 5 || IsAutomationEditionOrBetter());
+        }
+
         public static bool IsEnterpriseAutomationEdition()
         {
             EnsureRead();
