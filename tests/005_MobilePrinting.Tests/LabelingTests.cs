@@ -33,7 +33,7 @@ namespace MobilePrinting.Tests
                 { "promptControl1", "Gadget" }, { "promptPanel$promptControl2", "5" }, { "promptPanel_promptControl2_Raw", "5" },
                 { "txtCopies", "2" }, { "startingPositionPanel$startingPositionSpinner", "4" }, { "lstPrinter", "Label Printer\nasynch\nLabel Printer" }, { "btnPrint", "Print" } });
 
-            string job = Directory.GetFiles(site.Output, "*.xml").Single();
+            string job = Directory.GetFiles(site.Output, "*.xml").Single(file => File.ReadAllText(file).Contains("Shipping Label"));
             XmlDocument output = new XmlDocument();
             output.Load(job);
             Assert.Equal("Label Printer", output.DocumentElement.GetAttribute("Printer"));
@@ -41,6 +41,30 @@ namespace MobilePrinting.Tests
             Assert.Equal("4", output.DocumentElement.GetAttribute("StartingPosition"));
             Assert.Equal("Gadget", output.SelectSingleNode("//SubString[@Name='ProductName']/@Value").Value);
             Assert.Equal("5", output.SelectSingleNode("//SubString[@Name='QuantityText']/@Value").Value);
+        }
+
+        [Fact]
+        public void CalendarAndDropdownPromptsGiveTheFormatsValues()
+        {
+            File.WriteAllText(Path.Combine(site.Root, "Documents", "Dated Label.btw"),
+                "<LabelFormat><SubStrings><SubString Name='Day' /><SubString Name='Color' /></SubStrings><Prompts>" +
+                "<Prompt Name='Day' Value='2026-03-04' SubString='Day' /><Prompt Name='Color' Value='R' SubString='Color' /><Layout><PROMPTSCREEN>" +
+                "<BACKGROUND><DIMENSION><WIDTH>300</WIDTH><HEIGHT>200</HEIGHT></DIMENSION></BACKGROUND><OBJECTS>" +
+                "<CALENDAR><NAME>Day</NAME><DATE_FORMAT>yyyy-MM-dd</DATE_FORMAT><TOP>10</TOP><LEFT>10</LEFT><WIDTH>200</WIDTH><HEIGHT>150</HEIGHT></CALENDAR>" +
+                "<DROPDOWN><NAME>Color</NAME><TOP>170</TOP><LEFT>10</LEFT><WIDTH>100</WIDTH><HEIGHT>22</HEIGHT>" +
+                "<LIST_ITEMS><LIST_ITEM>Red</LIST_ITEM><LIST_ITEM_VALUE>R</LIST_ITEM_VALUE></LIST_ITEMS>" +
+                "<LIST_ITEMS><LIST_ITEM>Green</LIST_ITEM><LIST_ITEM_VALUE>G</LIST_ITEM_VALUE></LIST_ITEMS></DROPDOWN>" +
+                "</OBJECTS></PROMPTSCREEN></Layout></Prompts></LabelFormat>");
+            Browser browser = site.NewBrowser();
+
+            browser.Submit(browser.Get("/LabelingPage.aspx?Name=Dated%20Label"), new Dictionary<string, string> {
+                { "promptPanel$promptControl1", "05/07/2026" }, { "promptPanel$promptControl2", "Green" },
+                { "lstPrinter", "Office Printer\nasynch\nOffice Printer" }, { "btnPrint", "Print" } });
+
+            XmlDocument output = new XmlDocument();
+            output.Load(Directory.GetFiles(site.Output, "*.xml").Single(file => File.ReadAllText(file).Contains("Dated Label")));
+            Assert.Equal("2026-05-07", output.SelectSingleNode("//SubString[@Name='Day']/@Value").Value);
+            Assert.Equal("G", output.SelectSingleNode("//SubString[@Name='Color']/@Value").Value);
         }
 
         [Fact]

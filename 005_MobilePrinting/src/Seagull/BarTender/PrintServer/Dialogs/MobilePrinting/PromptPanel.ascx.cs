@@ -382,7 +382,7 @@ namespace Seagull.BarTender.PrintServer.Dialogs.MobilePrinting
                         CalendarControl cc = new CalendarControl(wpsXmlObjectData);
 
                         hiddenFieldData = cc.ObjectType.ToString() + "\n" + cc.DataType.ToString() + "\n" +
-                            cc.Culture.Name + "\n" +
+                            cc.Culture.Name + "\n" + cc.ObjectDateFormat + "\n" +
                             cc.DataSourceDateFormat;
 
                         newObject = cc;
