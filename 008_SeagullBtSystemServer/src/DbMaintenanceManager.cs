@@ -169,6 +169,19 @@ namespace Seagull.BtSystem.Server
         }
 
         /// <summary>
+        /// The default device path of a backup: the database's name with .bak in the server's
+        /// backup folder; empty when that folder is not known.
+        /// </summary>
+        public string GetDefaultBackupFile(DbMaintenancePlan plan)
+        {
+            string sPath = GetBackupPath(plan.ConnectionString);
+            string sDatabase = string.IsNullOrEmpty(plan.DbName) ? DataAccess.DbProviderProperties.Instance.DatabaseName : plan.DbName;
+            if (string.IsNullOrEmpty(sPath) || string.IsNullOrEmpty(sDatabase))
+                return string.Empty;
+            return System.IO.Path.Combine(sPath, sDatabase + ".bak");
+        }
+
+        /// <summary>
         /// Configure and schedule a restore. Database must be reassigned after.
         /// </summary>
         /// <param name="sBackupFile">Source backup path.</param>

@@ -281,6 +281,9 @@ namespace Seagull.BtSystem.Server
         private bool PerformBackup(DbMaintenancePlan plan)
         {
             bool bOperationStatus = true;
+            // An empty file means the default device path.
+            if (string.IsNullOrEmpty(plan.BackupDevice))
+                plan.BackupDevice = DbMaintenanceManager.Instance.GetDefaultBackupFile(plan);
             // validate the file name
             if (string.IsNullOrEmpty(plan.BackupDevice))
             {
@@ -314,6 +317,9 @@ namespace Seagull.BtSystem.Server
         private bool PerformBackupDelete(DbMaintenancePlan plan)
         {
             bool bOperationStatus = true;
+            // An empty file means the default device path.
+            if (string.IsNullOrEmpty(plan.BackupDevice))
+                plan.BackupDevice = DbMaintenanceManager.Instance.GetDefaultBackupFile(plan);
             // validate the file name
             if (string.IsNullOrEmpty(plan.BackupDevice))
             {
@@ -370,6 +376,9 @@ namespace Seagull.BtSystem.Server
             // other ops such as restore should no affect the state of multiuser db
             command.ResetMultiUserMode = bIsResetMultiUser;
             bOperationStatus = command.Execute();
+            // The backup was taken under the maintenance lock, which comes back with the database.
+            if (bOperationStatus && !bIsResetMultiUser)
+                DbMaintenanceOwner.Instance.LockMaintenance(false, true);
             return bOperationStatus;
         }
         // log messages when maintenance begins for any type of backup to track when the tasks

@@ -7,8 +7,9 @@ namespace Seagull.BtSystem.Server
 {
     /// <summary>
     /// Restores the system database from a backup device, on a connection to the server's master
-    /// database: the database is set to single user for the restore and back to multi user after
-    /// it. With ResetMultiUserMode only the multi user mode is set again (after a failed restore).
+    /// database: the database is set to single user for the restore (the other connections to it
+    /// are ended, their transactions rolled back) and back to multi user after it. With
+    /// ResetMultiUserMode only the multi user mode is set again (after a failed restore).
     /// </summary>
     internal class DbRestoreCommand : BaseDbCommand
     {
@@ -40,7 +41,7 @@ namespace Seagull.BtSystem.Server
                 {
                     if (string.IsNullOrEmpty(DeviceName))
                         return false;
-                    proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER";
+                    proc.Name = "ALTER DATABASE " + db + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE";
                     proc.Execute();
                     try
                     {

@@ -87,6 +87,32 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void RestoreBringsBackTheBackedUpDatabase()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            string file = Path.Combine(m_service.WorkFolder, "Restore.bak");
+            Exception ex = null;
+            Assert.True(WaitForPlan(dsc, dsc.Backup(string.Empty, file, false, ref ex)).Passed);
+            m_service.Query("INSERT INTO [dbo].[ScSecurityEvents] ([Application], [Permission], [EventDateTime], [EventUTC]) VALUES (904, 1, @p0, @p0)", DateTime.UtcNow.Ticks);
+            DbMaintenanceInfo info = WaitForPlan(dsc, dsc.Restore(file, ref ex));
+            Assert.True(info.Passed, info.ErrorMessage);
+            Assert.Equal(0, Convert.ToInt32(m_service.Scalar("SELECT COUNT(*) FROM [dbo].[ScSecurityEvents] WHERE [Application] = 904")));
+            info = WaitForPlan(dsc, dsc.RunMaintenanceImmediate(ref ex));
+            Assert.True(info.Passed, info.ErrorMessage);
+        }
+
+        [Fact]
+        public void BackupWithNoFileWritesToTheServersBackupFolder()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            Exception ex = null;
+            DbMaintenanceInfo info = WaitForPlan(dsc, dsc.Backup(string.Empty, string.Empty, false, ref ex));
+            Assert.True(info.Passed, info.ErrorMessage);
+            string folder = m_service.Services().GetMaintenance().GetBackupPath(string.Empty);
+            Assert.True(File.Exists(Path.Combine(folder, m_service.DbName + ".bak")), folder);
+        }
+
+        [Fact]
         public void HostThatTakesOverMaintenanceIsThePrimary()
         {
             IMaintainDb maint = m_service.Services().GetMaintenance();

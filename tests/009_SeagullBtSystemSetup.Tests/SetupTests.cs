@@ -263,15 +263,9 @@ public class SetupTests : IClassFixture<SetUpDataService>
     [Fact]
     public void RunPlanNowFromTheMaintenanceTabRunsTheConfiguredPlan()
     {
-        // The plan backs up into the file its task names (a setting of the service's options).
-        ServiceClientHelper client = new ServiceClientHelper();
-        Assert.True(client.Connect());
-        DataServiceMaintenanceTasksTask task = client.GetTask(0);
-        task.BackupFile = Path.Combine(m_setUp.Service.Folder, "plan.bak");
-        Assert.True(client.SetTask(0, task) && client.SubmitServiceProperties());
-
+        // The wizard's plan names no backup file: it backs up into the database server's backup folder.
         Assert.Contains((int)SeagullMessage.MsgNum.IDS_COMMANDED_MSG, PressMaintenanceButton("Run Plan Now"));
-        Assert.NotEmpty(Directory.GetFiles(m_setUp.Service.Folder, "plan*.bak"));
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(m_setUp.Service.DataFolder, "Backup"), SetUpDataService.Database + "*.bak"));
     }
 
     // Presses a button of the maintenance tab; returns the ids of the messages the setup publishes.

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using Seagull.BtSystem.DataAccess;
 using Seagull.BtSystem.Support;
 
@@ -20,7 +22,7 @@ namespace Seagull.BtSystem.Server
                 }
                 ServersEntity entity = EntityFactory.CreateEntity<ServersEntity>(connection);
                 entity.Name = Utils.SimpleHostName;
-                entity.Domain = Environment.UserDomainName ?? string.Empty;
+                entity.Domain = GetDomainName();
                 entity.Workgroup = string.Empty;
                 int id;
                 if (bCreate) {
@@ -33,6 +35,17 @@ namespace Seagull.BtSystem.Server
                     m_serverId = id;
                 }
                 return id;
+            }
+        }
+
+        /// <summary>The DNS domain of this machine (name.domain is its full name); empty outside a domain.</summary>
+        private static string GetDomainName() {
+            try {
+                string fullName = Dns.GetHostEntry(Dns.GetHostName()).HostName;
+                int dot = fullName.IndexOf('.');
+                return dot > 0 ? fullName.Substring(dot + 1) : string.Empty;
+            } catch (SocketException) {
+                return string.Empty;
             }
         }
 

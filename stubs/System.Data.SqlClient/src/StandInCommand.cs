@@ -68,6 +68,18 @@ namespace SqlServerStandIn
             StandInConnection connection = DbConnection as StandInConnection;
             if (connection == null || connection.State != ConnectionState.Open)
                 throw new InvalidOperationException("ExecuteReader requires an open and available Connection.");
+            // A session killed by ALTER DATABASE ... WITH ROLLBACK IMMEDIATE runs nothing more.
+            StandInSession session = connection.Session;
+            lock (session.Gate)
+            {
+                if (session.Killed)
+                    throw SqlErrors.Create(596, "Cannot continue the execution because the session is in the kill state.");
+                return Run(connection);
+            }
+        }
+
+        private TSqlInterpreter Run(StandInConnection connection)
+        {
             TSqlInterpreter interpreter = new TSqlInterpreter(connection.Session);
             if (CommandType == CommandType.StoredProcedure)
             {

@@ -1,8 +1,12 @@
 // SQL Server stand-in: one login's session on the server: its current database (an open SQLite
 // connection; master is an empty in-memory one), its transaction count, and the database-level
-// operations (CREATE/DROP/BACKUP/RESTORE DATABASE, USE) and rights checks.
+// operations (CREATE/DROP/BACKUP/RESTORE DATABASE, ALTER DATABASE SET SINGLE_USER/MULTI_USER, USE)
+// and rights checks. The sessions of the process are known, so that a database set to single user
+// admits no other session and a restore needs exclusive access.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Mono.Data.Sqlite;
 
 namespace SqlServerStandIn
@@ -14,6 +18,13 @@ namespace SqlServerStandIn
         public SqliteConnection Db;
         public int TranCount;
         public int RowCount;
+        /// <summary>Held while a command of the session runs.</summary>
+        public readonly object Gate = new object();
+        public bool Killed;
+        private string m_entering;
+
+        private static readonly List<StandInSession> s_open = new List<StandInSession>();
+        private static readonly Dictionary<string, StandInSession> s_singleUser = new Dictionary<string, StandInSession>(StringComparer.OrdinalIgnoreCase);
 
         public StandInSession(StandInLogin login, string database)
         {
@@ -53,22 +64,102 @@ namespace SqlServerStandIn
                 throw SqlErrors.Create(errorNumber, string.Format("Database '{0}' does not exist.", name));
             if (!HasAccess(name))
                 throw SqlErrors.Create(errorNumber, string.Format("Cannot open database \"{0}\" requested by the login.", name));
-            SqliteConnection db;
-            if (StandInServer.IsSystemDatabase(name))
+            lock (s_open)
             {
-                db = new SqliteConnection("Data Source=:memory:;Version=3;BinaryGUID=False");
-                db.Open();
-                Prepare(db);
+                StandInSession holder;
+                if (s_singleUser.TryGetValue(name, out holder) && holder != this)
+                    throw SqlErrors.Create(924, string.Format("Database '{0}' is already open and can only have one user at a time.", name));
+                m_entering = name;
+                if (!s_open.Contains(this))
+                    s_open.Add(this);
             }
-            else
+            SqliteConnection db;
+            try
             {
-                db = OpenFile(name);
+                if (StandInServer.IsSystemDatabase(name))
+                {
+                    db = new SqliteConnection("Data Source=:memory:;Version=3;BinaryGUID=False");
+                    db.Open();
+                    Prepare(db);
+                }
+                else
+                {
+                    db = OpenFile(name);
+                }
+            }
+            finally
+            {
+                lock (s_open)
+                    m_entering = null;
             }
             if (Db != null)
                 Db.Dispose();
-            Db = db;
-            DatabaseName = name;
-            TranCount = 0;
+            lock (s_open)
+            {
+                Db = db;
+                DatabaseName = name;
+                TranCount = 0;
+            }
+        }
+
+        /// <summary>
+        /// ALTER DATABASE SET SINGLE_USER: this session holds the database, once the other sessions
+        /// in it are gone (with ROLLBACK IMMEDIATE they are killed, their transactions rolled
+        /// back; else they are waited for). SET MULTI_USER lets every session in again.
+        /// </summary>
+        public void SetUserMode(string name, bool singleUser, bool rollbackImmediate)
+        {
+            lock (s_open)
+            {
+                StandInSession holder;
+                if (!singleUser)
+                {
+                    s_singleUser.Remove(name);
+                    return;
+                }
+                if (s_singleUser.TryGetValue(name, out holder) && holder != this)
+                    throw SqlErrors.Create(5064, string.Format("Changes to the state or options of database '{0}' cannot be made at this time. The database is in single-user mode, and a user is currently connected to it.", name));
+                s_singleUser[name] = this;
+            }
+            for (int wait = 0; ; wait++)
+            {
+                List<StandInSession> others = OthersIn(name);
+                if (others.Count == 0)
+                    return;
+                if (rollbackImmediate)
+                {
+                    others.ForEach(s => s.Kill());
+                    continue;
+                }
+                if (wait == 300)
+                {
+                    lock (s_open)
+                        s_singleUser.Remove(name);
+                    throw SqlErrors.Create(5061, string.Format("ALTER DATABASE failed because a lock could not be placed on database '{0}'. Try again later.", name));
+                }
+                Thread.Sleep(100);
+            }
+        }
+
+        private List<StandInSession> OthersIn(string name)
+        {
+            lock (s_open)
+                return s_open.FindAll(s => s != this && (string.Equals(s.DatabaseName, name, StringComparison.OrdinalIgnoreCase)
+                                                         || string.Equals(s.m_entering, name, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        /// <summary>
+        /// Ends the session once its running command is done: its database connection is closed
+        /// (an open transaction rolls back) and its later commands fail.
+        /// </summary>
+        private void Kill()
+        {
+            lock (Gate)
+            {
+                Killed = true;
+                TranCount = 0;
+                Dispose();
+            }
         }
 
         public string Owner(string database)
@@ -140,7 +231,7 @@ namespace SqlServerStandIn
             string path = DevicePath(device);
             if (!File.Exists(path))
                 throw SqlErrors.Create(3201, string.Format("Cannot open backup device '{0}'.", device));
-            if (string.Equals(name, DatabaseName, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(name, DatabaseName, StringComparison.OrdinalIgnoreCase) || OthersIn(name).Count > 0)
                 throw SqlErrors.Create(3101, "Exclusive access could not be obtained because the database is in use.");
             File.Copy(path, StandInServer.DatabaseFile(name), true);
         }
@@ -155,6 +246,15 @@ namespace SqlServerStandIn
 
         public void Dispose()
         {
+            lock (s_open)
+            {
+                s_open.Remove(this);
+                foreach (KeyValuePair<string, StandInSession> held in new List<KeyValuePair<string, StandInSession>>(s_singleUser))
+                {
+                    if (held.Value == this)
+                        s_singleUser.Remove(held.Key);
+                }
+            }
             if (Db != null)
                 Db.Dispose();
             Db = null;

@@ -342,6 +342,9 @@ namespace SqlServerStandIn
                             sawSet = true;
                             continue;
                         }
+                        // ALTER DATABASE ... SET ... WITH ROLLBACK IMMEDIATE: options, not statements.
+                        if ((k.Is("SET") && kind == "ALTER") || (k.Is("ROLLBACK") && t[i - 1].Is("WITH")))
+                            continue;
                         return i;
                     }
                 }
@@ -624,6 +627,8 @@ namespace SqlServerStandIn
                     m_session.CreateDatabase(name);
                 else if (verb == "DROP")
                     m_session.DropDatabase(name);
+                else if (what + 3 < end && t[what + 2].Is("SET") && (t[what + 3].Is("SINGLE_USER") || t[what + 3].Is("MULTI_USER")))
+                    m_session.SetUserMode(name, t[what + 3].Is("SINGLE_USER"), what + 5 < end && t[what + 4].Is("WITH") && t[what + 5].Is("ROLLBACK"));
                 return;
             }
             if (kind == "PROCEDURE" || kind == "PROC" || kind == "FUNCTION")
@@ -641,8 +646,6 @@ namespace SqlServerStandIn
                 }
                 return;
             }
-            if (verb == "ALTER" && kind == "DATABASE")
-                return;
             if (verb == "CREATE" && kind == "TABLE")
             {
                 NonQuery(CreateTable(t, what + 1, end, scope, bind), bind);
@@ -690,8 +693,10 @@ namespace SqlServerStandIn
 
         public void BeginTran()
         {
+            // A transaction takes the write lock at its start: two sessions that both read and
+            // then write would otherwise lock each other out until the command timeout.
             if (m_session.TranCount == 0)
-                NonQuery("BEGIN", null);
+                NonQuery("BEGIN IMMEDIATE", null);
             m_session.TranCount++;
         }
 
