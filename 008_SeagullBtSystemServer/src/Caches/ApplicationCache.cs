@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Seagull.BtSystem.DataAccess;
 
 namespace Seagull.BtSystem.Server
@@ -19,6 +20,8 @@ namespace Seagull.BtSystem.Server
             m_ids.Clear();
         }
 
+        // One lookup at a time: two logging threads would both add a row that is not yet there.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public int FindId(string name, string version, int versionId, int major, int minor, int build, EntityConnection connection) {
             string key = KeyedIdCache.MakeKey(name, version, versionId, major, minor, build);
             int id;

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Seagull.BtSystem.DataAccess;
 
 namespace Seagull.BtSystem.Server
@@ -20,6 +21,8 @@ namespace Seagull.BtSystem.Server
             m_ids.Clear();
         }
 
+        // One lookup at a time: two logging threads would both add a row that is not yet there.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public int FindId(string printer, string model, string host, string port, string comment, int serverId, EntityConnection connection) {
             string key = KeyedIdCache.MakeKey(printer, model, host, port, comment, serverId);
             int id;
