@@ -110,6 +110,8 @@ namespace Seagull.BtSystem.DataAccess
                 return;
             Close();
             m_command.Dispose();
+            // No command marks the connection as disposed: a logger kept across a retry replaces it.
+            m_command = null;
             m_connection.Dispose();
             m_connection = null;
         }

@@ -10,6 +10,8 @@ namespace Seagull.BtSystem.Server.Tests
     {
         private const string SubStringsTable = "CREATE TABLE [dbo].[BtSubStrings] ([SubStringID] int IDENTITY(1,1) NOT NULL PRIMARY KEY, " +
             "[ObjectID] int NULL, [ShareNameID] int NULL, [StringNumber] int NULL, [SubStringValueID] int NULL, [TypeStringID] int NULL)";
+        private const string FormatsTable = "CREATE TABLE [dbo].[BtFormats] ([FormatID] int IDENTITY(1,1) NOT NULL PRIMARY KEY, " +
+            "[BaseFileNameID] int NULL, [FileNameID] int NULL)";
 
         private readonly ServiceFixture m_service;
 
@@ -62,6 +64,27 @@ namespace Seagull.BtSystem.Server.Tests
             int jobId = Count("SELECT [PrintJobID] FROM [dbo].[BtPrintJobs] WHERE [GUID] = @p0", guid);
             Assert.Equal(2, Count("SELECT COUNT(*) FROM [dbo].[BtPrintedLabels] WHERE [PrintJobID] = @p0", jobId));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM [dbo].[BtSubStringValues] WHERE [String] = @p0", "Plums"));
+        }
+
+        [Fact]
+        public void FailedMainJobIsStoredOnTheRetry()
+        {
+            Guid guid;
+            PrintJobLogger logger = MakeLogger("Pears", out guid);
+            m_service.Query("DROP TABLE [dbo].[BtFormats]");
+            bool stored;
+            try
+            {
+                stored = logger.Store();
+            }
+            finally
+            {
+                m_service.Query(FormatsTable);
+            }
+            Assert.False(stored);
+
+            Assert.True(logger.Store(), "retry: " + logger.OpException);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM [dbo].[BtPrintJobs] WHERE [GUID] = @p0", guid));
         }
 
         [Fact]
