@@ -4,16 +4,16 @@ using System.Collections.ObjectModel;
 
 namespace Seagull.Repository
 {
-    public class RepositoryFileCollection : ObservableCollection<RepositoryFile>
+    public class RepositoryItemCollection<T> : ObservableCollection<T> where T : RepositoryItem
     {
-        public bool ContainsItem(RepositoryFile file)
+        public bool ContainsItem(T item)
         {
-            return IndexOf(file.FullName) >= 0;
+            return IndexOf(item.FullName) >= 0;
         }
 
-        public bool RemoveItem(RepositoryFile file)
+        public bool RemoveItem(T item)
         {
-            return RemoveItemByName(file.FullName);
+            return RemoveItemByName(item.FullName);
         }
 
         /// <summary>Removes the item with that full name, or else with that name.</summary>
@@ -45,44 +45,11 @@ namespace Seagull.Repository
         }
     }
 
-    public class RepositoryFolderCollection : ObservableCollection<RepositoryFolder>
+    public class RepositoryFileCollection : RepositoryItemCollection<RepositoryFile>
     {
-        public bool ContainsItem(RepositoryFolder folder)
-        {
-            return IndexOf(folder.FullName) >= 0;
-        }
+    }
 
-        public bool RemoveItem(RepositoryFolder folder)
-        {
-            return RemoveItemByName(folder.FullName);
-        }
-
-        /// <summary>Removes the item with that full name, or else with that name.</summary>
-        public bool RemoveItemByName(string name)
-        {
-            int index = IndexOf(name);
-            if (index < 0)
-            {
-                for (int i = 0; i < Count && index < 0; i++)
-                {
-                    if (String.Equals(this[i].Name, name, StringComparison.OrdinalIgnoreCase))
-                        index = i;
-                }
-            }
-            if (index < 0)
-                return false;
-            RemoveAt(index);
-            return true;
-        }
-
-        private int IndexOf(string fullName)
-        {
-            for (int i = 0; i < Count; i++)
-            {
-                if (String.Equals(this[i].FullName, fullName, StringComparison.OrdinalIgnoreCase))
-                    return i;
-            }
-            return -1;
-        }
+    public class RepositoryFolderCollection : RepositoryItemCollection<RepositoryFolder>
+    {
     }
 }
