@@ -5,6 +5,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using XspHost;
+using Xunit;
+
+// Mono's AppDomain.CreateDomain is not safe from two threads at once: the sites start one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MobilePrinting.Tests
 {

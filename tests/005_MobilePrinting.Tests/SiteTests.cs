@@ -50,8 +50,7 @@ namespace MobilePrinting.Tests
 
     }
 
-    /// <summary>Issue 11: the administration and the language it chooses (a class of its own, run
-    /// beside the others).</summary>
+    /// <summary>Issue 11: the administration and the language it chooses (a class of its own).</summary>
     public class AdminTests
     {
         [Fact]
