@@ -95,6 +95,18 @@ namespace BatchMaker.Tests
             Pump(() => false, 100);
         }
 
+        /// <summary>Types a value into the Value cell of a grid's named row and presses Enter.</summary>
+        public void EditCell(string gridControl, string name, string value)
+        {
+            DataGridView grid = Get<Control>(gridControl).Controls.OfType<DataGridView>().Single();
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => Equals(r.Cells["Name"].Value, name));
+            grid.CurrentCell = row.Cells["Value"];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = value;
+            grid.EndEdit();
+            Pump(() => false, 100);
+        }
+
         /// <summary>Saves under the given name, as the Save As dialog would.</summary>
         public void SaveAs(string fileName, Seagull.Librarian.SubmitType submitType)
         {

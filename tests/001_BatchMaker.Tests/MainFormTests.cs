@@ -92,17 +92,26 @@ namespace BatchMaker.Tests
         }
 
         [Fact]
-        public void EditedSubstringBecomesAnOverrideOfTheBatch()
+        public void ValuesEditedInTheGridsAreSavedAsOverridesAndPrinted()
         {
+            string batch = Path.Combine(FormDriver.Root, "override.btbat");
             using (FormDriver driver = new FormDriver())
             {
-                driver.AddFormat(FormDriver.WriteFormat("override.btw", Serial));
-                DataTable subStrings = ((DataView)driver.Get<GridControl>("subStringsGridControl").DataSource).Table;
-                subStrings.Rows.Find("Serial")["Value"] = "0100";
-                Assert.True((bool)subStrings.Rows.Find("Serial")["Override"]);
-                string script = (string)driver.Call("GetScriptText");
-                Assert.Contains("<NamedSubString Name=\"Serial\" DefaultValue=\"0001\">", script);
-                Assert.Contains("<Value>0100</Value>", script);
+                driver.AddFormat(FormDriver.WriteFormat("override.btw", Serial, "<QueryPrompt Name=\"Lot\" Value=\"\" DefaultReply=\"L-1\" />"));
+                driver.EditCell("subStringsGridControl", "Serial", "0100");
+                driver.EditCell("queryPromptsGridControl", "Lot", "L-99");
+                driver.SaveAs(batch, SubmitType.ExistingVersion);
+            }
+
+            using (FormDriver driver = new FormDriver(batch))
+            {
+                driver.Select(0);
+                foreach (string grid in new[] { "subStringsGridControl", "queryPromptsGridControl" })
+                    Assert.All(((DataView)driver.Get<GridControl>(grid).DataSource).Table.Rows.Cast<DataRow>(), r => Assert.True((bool)r["Override"]));
+                Assert.True((bool)driver.Call("RunScript"), String.Join("\n", driver.Dialogs));
+                string job = Directory.GetFiles(FormDriver.OutputFolder).Select(File.ReadAllText).Single(j => j.Contains("override.btw"));
+                Assert.Contains("<SubString Name=\"Serial\" Value=\"0100\" />", job);
+                Assert.Contains("<QueryPrompt Name=\"Lot\" Value=\"L-99\" />", job);
             }
         }
 

@@ -250,6 +250,21 @@ namespace DevExpress.XtraGrid.Views.Base
             {
                 m_writing = false;
             }
+            // what the row's handlers changed while it was written shows in the grid
+            m_refreshing = true;
+            try
+            {
+                foreach (DataGridViewCell cell in gridRow.Cells)
+                {
+                    object value = GetValue(rowView, ((GridColumn)Grid.Columns[cell.ColumnIndex].Tag).FieldName);
+                    if (!Equals(cell.Value, value))
+                        cell.Value = value;
+                }
+            }
+            finally
+            {
+                m_refreshing = false;
+            }
         }
 
         private void DataView_ListChanged(object sender, ListChangedEventArgs e)

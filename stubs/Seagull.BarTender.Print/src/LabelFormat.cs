@@ -2,6 +2,7 @@
 // own plain XML, laid out as below; opening reads it and saving writes it. A document library
 // path (lib://...) is read from and saved to the library's working copy (Seagull.Librarian).
 //
+//   <?xml version="1.0" encoding="utf-8"?>
 //   <LabelFormat>
 //     <PrintSetup Printer="..." IdenticalCopiesOfLabel="1" NumberOfSerializedLabels="1" StartingPosition="0"
 //                 SupportsIdenticalCopies="true" SupportsSerializedLabels="true" />
