@@ -5,8 +5,8 @@ using Seagull.BarTender.PrintServer.Tasks;
 namespace LanleTia.Tasks
 {
     /// <summary>
-    /// Opens a label format in the engine with the printer and copies asked, for the engine's
-    /// print preview window.
+    /// Opens a label format in the engine with the printer and copies asked and shows its print
+    /// preview in the engine's window; the task ends when the preview is closed.
     /// </summary>
     public class BtTask_PrintPreview : Task
     {
@@ -42,6 +42,7 @@ namespace LanleTia.Tasks
             {
                 format.PrintSetup.NumberOfSerializedLabels = SerializedCopies;
             }
+            format.ShowPrintPreview();
             return base.OnRun();
         }
     }

@@ -82,7 +82,7 @@ namespace Seagull.BarTender.Print
                 m_open.Add(format);
                 m_lastUse[Key(format.FileName)] = DateTime.UtcNow;
                 int limit = m_settings.OpenDocumentLimit;
-                while (limit >= 0 && m_open.Count > limit)
+                while (limit > 0 && m_open.Count > limit)
                 {
                     m_lastUse.Remove(Key(m_open[0].FileName));
                     m_open.RemoveAt(0);
@@ -167,7 +167,7 @@ namespace Seagull.BarTender.Print
 
         public IntPtr ParentWindow { get; set; }
         public uint DesktopHeapSize { get; set; }
-        /// <summary>How many formats an engine keeps open after their tasks; 0 keeps none.</summary>
+        /// <summary>How many formats an engine keeps open after their tasks; 0 or less keeps them all.</summary>
         public int OpenDocumentLimit { get; set; }
         /// <summary>Seconds an open format may stay unused before it is closed; 0 or less keeps it.</summary>
         public int OpenDocumentIdleTime { get; set; }

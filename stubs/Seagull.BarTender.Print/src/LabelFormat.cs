@@ -16,6 +16,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using Seagull.BarTender.Print.Database;
@@ -172,6 +173,21 @@ namespace Seagull.BarTender.Print
 
             m_loaded = true;
             IsModified = false;
+        }
+
+        /// <summary>Shows the format's print preview in the engine's window and returns when it is
+        /// closed. The stand-in's preview is a blank page image of the format's size in the output
+        /// folder, named for the format, the printer and the copies; its file name is returned.</summary>
+        public string ShowPrintPreview()
+        {
+            EnsureLoaded();
+            string printer = String.IsNullOrEmpty(m_printSetup.PrinterName) ? StandInSettings.DefaultPrinter : m_printSetup.PrinterName;
+            string name = String.Format(CultureInfo.InvariantCulture, "preview-{0}-{1}-{2}x{3}.png", Path.GetFileNameWithoutExtension(m_fileName),
+                printer, m_printSetup.IdenticalCopiesOfLabel, m_printSetup.NumberOfSerializedLabels);
+            name = String.Join("_", name.Split(Path.GetInvalidFileNameChars().Concat(new[] { '\\', '/' }).ToArray()));
+            return PrintJobWriter.ExportImage(Path.Combine(StandInSettings.OutputFolder, name), ImageType.PNG,
+                Math.Max(1, (int)Math.Round(m_pageSetup.PaperWidth * 96)), Math.Max(1, (int)Math.Round(m_pageSetup.PaperHeight * 96)),
+                ColorDepth.Colors24Bit, OverwriteOptions.AppendNumber);
         }
 
         /// <summary>Writes the format to the given file, in the layout that Load reads.</summary>
