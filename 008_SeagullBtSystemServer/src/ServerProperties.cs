@@ -78,12 +78,20 @@ namespace Seagull.BtSystem.Server
             return EntityFactory.UpdateScripts.MinSchemaVersion;
         }
 
+        /// <summary>Whether the database's schema is older than the service's; a database that can't be opened needs none.</summary>
         public bool IsDbUpgradeRequired(string connectionString)
         {
-            using (EntityConnection connection = EntityFactory.CreateConnection(connectionString, false))
+            try
             {
-                connection.Open();
-                return VersionHelper.TryCheckVersion(connection.Connection) < ExpectedSchemaVersion();
+                using (EntityConnection connection = EntityFactory.CreateConnection(connectionString, false))
+                {
+                    connection.Open();
+                    return VersionHelper.TryCheckVersion(connection.Connection) < ExpectedSchemaVersion();
+                }
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
     }

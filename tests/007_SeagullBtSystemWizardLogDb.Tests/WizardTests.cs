@@ -113,6 +113,14 @@ public class WizardTests
     }
 
     [Fact]
+    public void SilentUpgradeOfAMissingDatabaseEndsWithTheWizardsMessage()
+    {
+        string log = NewLog();
+        Assert.True(RunSilent("/Silent", "/Upgrade", "/Log:" + log, "/Type:Connect", "/Server:localhost", "/Database:NoSuchDb"), File.ReadAllText(log));
+        Assert.Contains(BtStrings.IDS_SETUPSUCCESS, File.ReadAllText(log));
+    }
+
+    [Fact]
     public void StartStopsAtTheLicenceCheckAndLogsWhy()
     {
         string log = NewLog();
