@@ -119,4 +119,33 @@ public class WizardWindowTests
         }
         Assert.True(File.Exists(Path.Combine(m_service.DataFolder, "BtWizardPages.sqlite")));
     }
+
+    [Fact]
+    public void FinishOnTheDownloadPageLogsOpeningTheDownloadPage()
+    {
+        string log = Path.Combine(m_service.Folder, "download.log");
+        LogDBWizardProgram program = new LogDBWizardProgram();
+        Assert.True(program.EvaluateBaseParameters(new[] { "/Log:" + log }));
+        Assert.True(Call(program, "EvaluateBss"));
+        Assert.True(Call(program, "InitializeWizardValues"));
+
+        FrmSDSetupWizard form = new FrmSDSetupWizard();
+        try
+        {
+            form.Show();
+            Application.DoEvents();
+            Next(form);
+            Find<RadioButton>(form, r => r.Text == "&Install SQL Server Express on this computer").Checked = true;
+            Next(form);
+            Assert.Equal(EWizardSteps.SQLDownload, form.CurrentStep.Id);
+            Next(form);
+            Assert.True(form.IsDisposed);
+        }
+        finally
+        {
+            form.Close();
+            WizardEngine.Instance.Shutdown();
+        }
+        Assert.Contains("Opening http", File.ReadAllText(log));
+    }
 }

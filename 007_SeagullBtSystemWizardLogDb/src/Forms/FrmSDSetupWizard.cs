@@ -107,7 +107,11 @@ namespace Seagull.BtSystem.Wizard.LogDb
         {
             if (m_paginator.AtEnd)
             {
-                Close();
+                // Finish leaves the last step as Next leaves the others, then closes.
+                if (m_paginator.Current == null || m_paginator.Current.OnLeave(ENavigation.Forward))
+                {
+                    Close();
+                }
                 return;
             }
             Cursor = Cursors.WaitCursor;
