@@ -68,6 +68,28 @@ namespace MobilePrinting.Tests
         }
 
         [Fact]
+        public void AnUntouchedDropdownPromptPrintsTheFormatsValue()
+        {
+            File.WriteAllText(Path.Combine(site.Root, "Documents", "Graded Label.btw"),
+                "<LabelFormat><SubStrings><SubString Name='GradeCode' /></SubStrings><Prompts>" +
+                "<Prompt Name='Grade' Value='B' SubString='GradeCode' /><Layout><PROMPTSCREEN>" +
+                "<BACKGROUND><DIMENSION><WIDTH>200</WIDTH><HEIGHT>100</HEIGHT></DIMENSION></BACKGROUND><OBJECTS>" +
+                "<DROPDOWN><NAME>Grade</NAME><TOP>10</TOP><LEFT>10</LEFT><WIDTH>100</WIDTH><HEIGHT>22</HEIGHT>" +
+                "<LIST_ITEMS><LIST_ITEM>Grade A</LIST_ITEM><LIST_ITEM_VALUE>A</LIST_ITEM_VALUE></LIST_ITEMS>" +
+                "<LIST_ITEMS><LIST_ITEM>Grade B</LIST_ITEM><LIST_ITEM_VALUE>B</LIST_ITEM_VALUE></LIST_ITEMS>" +
+                "<LIST_ITEMS><LIST_ITEM>Grade C</LIST_ITEM><LIST_ITEM_VALUE>C</LIST_ITEM_VALUE></LIST_ITEMS></DROPDOWN>" +
+                "</OBJECTS></PROMPTSCREEN></Layout></Prompts></LabelFormat>");
+            Browser browser = site.NewBrowser();
+
+            browser.Submit(browser.Get("/LabelingPage.aspx?Name=Graded%20Label"), new Dictionary<string, string> {
+                { "lstPrinter", "Office Printer\nasynch\nOffice Printer" }, { "btnPrint", "Print" } });
+
+            XmlDocument output = new XmlDocument();
+            output.Load(Directory.GetFiles(site.Output, "*.xml").Single(file => File.ReadAllText(file).Contains("Graded Label")));
+            Assert.Equal("B", output.SelectSingleNode("//SubString[@Name='GradeCode']/@Value").Value);
+        }
+
+        [Fact]
         public void PreviewAndPrintPreviewShowImagesAndPrintingToPdfLeavesAPdf()
         {
             Browser browser = site.NewBrowser();

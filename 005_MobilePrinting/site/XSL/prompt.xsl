@@ -75,7 +75,7 @@
       <UseTextInput><xsl:value-of select="boolean(USE_TEXT_INPUT = 'TRUE')" /></UseTextInput>
       <ListItems>
         <xsl:for-each select="LIST_ITEMS">
-          <Item><xsl:if test="LIST_ITEM_VALUE"><xsl:attribute name="value"><xsl:value-of select="LIST_ITEM_VALUE" /></xsl:attribute></xsl:if><xsl:if test="LIST_ITEM = ../VALUE"><xsl:attribute name="selected">true</xsl:attribute></xsl:if><xsl:value-of select="LIST_ITEM" /></Item>
+          <Item><xsl:if test="LIST_ITEM_VALUE"><xsl:attribute name="value"><xsl:value-of select="LIST_ITEM_VALUE" /></xsl:attribute></xsl:if><xsl:if test="LIST_ITEM = ../VALUE or LIST_ITEM_VALUE = ../VALUE"><xsl:attribute name="selected">true</xsl:attribute></xsl:if><xsl:value-of select="LIST_ITEM" /></Item>
         </xsl:for-each>
       </ListItems>
     </WPSXmlObject></div>
