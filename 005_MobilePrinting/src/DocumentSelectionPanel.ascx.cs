@@ -158,6 +158,9 @@ public partial class DocumentSelectionPanel : System.Web.UI.UserControl
             // The list is sorted before rendering, so the start and end indexes refer to sorted
             // order.
             m_documentList.Sort();
+            // The previews are built again on every request and keep no view state: a posted search
+            // can put the no-formats message where the posting page had format links.
+            previewPanel.EnableViewState = false;
             if (m_documentList.Count == 0)
             {
                 previewPanel.Controls.Add(new LiteralControl(string.Format(Resources.resource.NoFormatsFound, HttpUtility.HtmlEncode(m_sSearchFilter))));

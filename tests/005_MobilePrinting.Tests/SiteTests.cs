@@ -48,6 +48,24 @@ namespace MobilePrinting.Tests
             }
         }
 
+        [Fact]
+        public void PostedSearchThatMatchesNothingShowsTheMessage()
+        {
+            using (Site site = new Site())
+            {
+                site.BehindTheCheck();
+                Browser browser = site.NewBrowser();
+
+                Page none = browser.Submit(browser.Get("/Default.aspx"), new Dictionary<string, string> { { "documentSelectionPanel$txtSearch", "zzz" } });
+                Assert.Equal(200, none.Status);
+                Assert.Contains(string.Format(Resources.resource.NoFormatsFound, "zzz"), none.Body);
+
+                Page found = browser.Submit(none, new Dictionary<string, string> { { "documentSelectionPanel$txtSearch", "ship" } });
+                Assert.Contains("Name=Shipping%20Label", found.Body);
+                Assert.DoesNotContain("Name=Product%20Label", found.Body);
+            }
+        }
+
     }
 
     /// <summary>Issue 11: the administration and the language it chooses (a class of its own).</summary>
