@@ -48,6 +48,18 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void BackupAfterAFailedBackupWritesTheBackupFile()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            Exception ex = null;
+            Assert.False(WaitForPlan(dsc, dsc.Backup(string.Empty, Path.Combine(m_service.WorkFolder, "NoSuchFolder", "x.bak"), false, ref ex)).Passed);
+            string file = Path.Combine(m_service.WorkFolder, "AfterFailure.bak");
+            DbMaintenanceInfo info = WaitForPlan(dsc, dsc.Backup(string.Empty, file, false, ref ex));
+            Assert.True(info.Passed, info.ErrorMessage);
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
         public void RunNowDeletesTheRecordsOlderThanThePlanAge()
         {
             ServerStatelessConnection dsc = m_service.Connect();

@@ -221,7 +221,14 @@ namespace SqlServerStandIn
                 throw SqlErrors.Create(SqlErrors.DatabaseNotFound, string.Format("Database '{0}' does not exist.", name));
             if (!IsDbOwner(name))
                 throw SqlErrors.Create(262, string.Format("BACKUP DATABASE permission denied in database '{0}'.", name));
-            File.Copy(StandInServer.DatabaseFile(name), DevicePath(device), true);
+            try
+            {
+                File.Copy(StandInServer.DatabaseFile(name), DevicePath(device), true);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                throw SqlErrors.Create(3201, string.Format("The backup file '{0}' can't be written: {1}", device, ex.Message));
+            }
         }
 
         public void Restore(string name, string device)
