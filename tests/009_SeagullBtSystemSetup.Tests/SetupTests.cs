@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Seagull.BtSystem;
 using Seagull.BtSystem.BtStringResources;
 using Seagull.BtSystem.Client;
+using Seagull.BtSystem.DataAccess;
 using Seagull.BtSystem.Setup;
 using Seagull.BtSystem.Support;
 using Seagull.BtSystem.UI;
@@ -252,6 +254,38 @@ public class SetupTests : IClassFixture<SetUpDataService>
         Assert.False(DbMaintenanceInfo.IsUninitializedId(planId) || planId == int.MaxValue, helper.LastException == null ? "" : helper.LastException.Message);
         Assert.True(helper.WaitForPlanToComplete(planId, TimeSpan.FromSeconds(60)));
         Assert.True(File.Exists(backup), backup);
+    }
+
+    [Fact]
+    public void RestoreFromAFileThatIsNoBackupIsRefusedAndTheDatabaseKeepsItsPrintJobs()
+    {
+        string text = Path.Combine(m_setUp.Service.Folder, "notabackup.bak");
+        File.WriteAllText(text, "These are notes, not a backup.");
+        Execute("INSERT INTO [dbo].[BtPrintJobs] ([TotalLabels]) VALUES (3)");
+        object jobs = Execute("SELECT COUNT(*) FROM [dbo].[BtPrintJobs]");
+        MaintenanceHelper helper = new MaintenanceHelper();
+        helper.BackupPath = text;
+        helper.SleepIntervalMillisecs = 200;
+
+        int planId = helper.Restore();
+        Assert.True(helper.WaitForPlanToComplete(planId, TimeSpan.FromSeconds(60)));
+        Assert.False(helper.GetCurrentMaintenanceInfo(planId).Passed);
+        Assert.Equal(jobs, Execute("SELECT COUNT(*) FROM [dbo].[BtPrintJobs]"));
+    }
+
+    // Runs a statement on the set-up database; returns the first value it selects.
+    private static object Execute(string sql)
+    {
+        using (DbConnection connection = EntityFactory.DbFactory.CreateConnection())
+        {
+            connection.ConnectionString = "Data Source=localhost;Integrated Security=True;Initial Catalog=" + SetUpDataService.Database;
+            connection.Open();
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                return command.ExecuteScalar();
+            }
+        }
     }
 
     [Fact]

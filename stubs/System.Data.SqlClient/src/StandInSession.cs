@@ -238,9 +238,22 @@ namespace SqlServerStandIn
             string path = DevicePath(device);
             if (!File.Exists(path))
                 throw SqlErrors.Create(3201, string.Format("Cannot open backup device '{0}'.", device));
+            if (!IsDatabaseFile(path))
+                throw SqlErrors.Create(3241, string.Format("The file '{0}' is not a backup of a database.", device));
             if (string.Equals(name, DatabaseName, StringComparison.OrdinalIgnoreCase) || OthersIn(name).Count > 0)
                 throw SqlErrors.Create(3101, "Exclusive access could not be obtained because the database is in use.");
             File.Copy(path, StandInServer.DatabaseFile(name), true);
+        }
+
+        /// <summary>
+        /// A backup is a database file as BACKUP copies it: a SQLite file, which begins with
+        /// SQLite's 16-byte header string.
+        /// </summary>
+        private static bool IsDatabaseFile(string path)
+        {
+            byte[] header = new byte[16];
+            using (FileStream file = File.OpenRead(path))
+                return file.Read(header, 0, header.Length) == header.Length && System.Text.Encoding.ASCII.GetString(header) == "SQLite format 3\0";
         }
 
         /// <summary>
