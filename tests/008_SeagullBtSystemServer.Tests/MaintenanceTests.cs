@@ -60,6 +60,30 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void SubmittedDailyPlanRunsNextAtItsTimeOfDay()
+        {
+            ServerStatelessConnection dsc = m_service.Connect();
+            XmlDataService options = dsc.GetDataServiceOptions(true, -1);
+            options.Maintenance.Tasks[0].Recurrence = EMaintenancePeriods.Days;
+            options.Maintenance.Tasks[0].Time = new DateTime(2000, 1, 1, 5, 30, 0);
+            Exception ex = null;
+            Assert.True(dsc.SetDataServiceOptions(options, ref ex));
+            IMaintainDb maint = m_service.Services().GetMaintenance();
+            DbMaintenanceInfo info = null;
+            for (int i = 0; i < 100 && (info == null || info.Recurrence != EMaintenancePeriods.Days); i++)
+            {
+                Thread.Sleep(100);
+                info = maint.GetScheduledPlanInfo(0, 30);
+            }
+            // The next 05:30, on the database server's clock (which differs from this one by its
+            // offset, a fraction of a second here).
+            DateTime next = DateTime.Today.AddHours(5.5);
+            if (next <= DateTime.Now)
+                next = next.AddDays(1);
+            Assert.InRange(info.NextRunTime, next.ToUniversalTime().AddSeconds(-1), next.ToUniversalTime().AddSeconds(1));
+        }
+
+        [Fact]
         public void RunNowDeletesTheRecordsOlderThanThePlanAge()
         {
             ServerStatelessConnection dsc = m_service.Connect();

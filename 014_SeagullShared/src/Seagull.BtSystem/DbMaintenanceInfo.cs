@@ -108,6 +108,8 @@ namespace Seagull.BtSystem
             m_recurrence = task.Recurrence;
             m_weekday = task.DayOfWeek;
             m_scheduledTime = task.Time;
+            // The task carries no next run time: it is unset, to be computed from the new schedule.
+            m_nextRunTime = UninitializedTime;
             m_staleCount = task.OlderThan;
             m_staleUnits = task.OlderThanUnits;
             if (task.BackupFile != null)
