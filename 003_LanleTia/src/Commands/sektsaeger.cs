@@ -477,7 +477,7 @@ namespace LanleTia.Commands {
             {
                 Messages messages = new Messages();
                 messages.Add(new Message(ex.Message, 0, MessageSeverity.Error, ""));
-                this.DisplayPrintMessages(messages, (this._repositoryFile.FileInfo["FullName"] as string));
+                this.CancelWizardAndDisplayMessages(messages);
             }
         }
         void PrintWizardWindow_WizardFinished(object sender, System.EventArgs e)
