@@ -22,7 +22,9 @@ namespace LanleTia.Converters
             if (values.Length == 2)
             {
                 string name = values[0] as string; 
-                // An unset binding value here is not a bool, so the cast would throw.
+                // An unset binding value here is not a bool, so an empty title is returned.
+                if (!(values[1] is bool))
+                    return string.Empty;
                 bool getName = (bool)values[1];
              
                 if (getName)
