@@ -195,6 +195,7 @@ namespace LanleTia.DocumentLibrary
 			}
 			// Path is set only after both collections are filled.
 			Path = path;
+			IsInitilized = true;
 
 			#endregion
 		}
