@@ -140,9 +140,14 @@ namespace LanleTia.Support
                                             , RequiredVersion);
 
                         MessageBox.Show(System.Windows.Application.Current.MainWindow, message, title);
-                        // The field is not set yet at this point, so this call does not stop the
-                        // manager that was just started.
-                        DeleteInstance();
+                        // The field is not set yet at this point, so the manager that was just
+                        // started is terminated and disposed here directly.
+                        try
+                        {
+                            manager.TaskManager.Terminate();
+                            manager.TaskManager.Dispose();
+                        }
+                        catch (Exception ) { }
                         return null;
                     }
 
