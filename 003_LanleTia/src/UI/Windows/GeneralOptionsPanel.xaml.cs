@@ -234,6 +234,13 @@ namespace LanleTia.UI.Windows
                         return true;
                     }
                 }
+                int imageLocation = this._imageLocationBox.SelectedIndex;
+                if ((imageLocation == 0 && this._appData.ImageLocation != AppData.ImageDockLocation.None)
+                    || (imageLocation == 1 && this._appData.ImageLocation != AppData.ImageDockLocation.OnLeft)
+                    || (imageLocation == 2 && this._appData.ImageLocation != AppData.ImageDockLocation.OnTop))
+                {
+                    return true;
+                }
                 if (this._appData.ShowFolders != this._ShowFolders.IsChecked.GetValueOrDefault(false))
                 {
                     return true;
