@@ -26,10 +26,10 @@ namespace LanleTia.UI.Windows
         #region Dependency properties
 
         /// <summary>
-        /// The owner type given here is StartupWindow, not StartupPanel.
+        /// The owner type given here is StartupPanel.
         /// </summary>
         public static readonly DependencyProperty SiteLocationProperty = DependencyProperty.Register(
-            "SiteLocation", typeof(string), typeof(UI.Windows.StartupWindow), new FrameworkPropertyMetadata(""));
+            "SiteLocation", typeof(string), typeof(StartupPanel), new FrameworkPropertyMetadata(""));
 
         public string SiteLocation
         {
