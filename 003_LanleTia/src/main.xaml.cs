@@ -1457,14 +1457,14 @@ namespace LanleTia
             else
             {
                 // IndexOf gives -1 when the Id is not in the order list. In that case the site is
-                // moved to position -1 rather than kept in place.
+                // kept in place.
                 int requestedIndex = _appData.LibrarySortOrder.IndexOf(siteData.Id);
                 for (int homeSiteIndex = 0; homeSiteIndex < _homeSites.Count; homeSiteIndex++)
                 {
                     Site siteToCheck = _homeSites[homeSiteIndex] as Site;
                     if (siteToCheck != null)
                     {
-                        if (siteToCheck.SiteId == siteData.Id && homeSiteIndex != requestedIndex)
+                        if (siteToCheck.SiteId == siteData.Id && requestedIndex != -1 && homeSiteIndex != requestedIndex)
                         {
                             _homeSites.RemoveAt(homeSiteIndex);
                             // An index past the end after removal is turned into an append, so the
