@@ -266,9 +266,9 @@ namespace Seagull.BtSystem.DataAccess
             }
             catch (Exception ex)
             {
-                // The message includes the whole connection string, and that string may contain a
+                // The message leaves out the connection string, because that string may contain a
                 // password.
-                throw new EntityException("Invalid Connection String: " + connectionString, ex);
+                throw new EntityException("Invalid Connection String.", ex);
             }
 
             return dbc;

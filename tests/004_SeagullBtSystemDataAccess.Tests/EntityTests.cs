@@ -209,6 +209,9 @@ namespace Seagull.BtSystem.DataAccess.Tests
                 Assert.True(EntityException.IsConnectionBroken(ex));
                 Assert.False(EntityException.IsDuplicateRecord(ex));
             }
+            // A connection string that can't be read is refused without its password.
+            EntityException invalid = Assert.Throws<EntityException>(() => EntityFactory.CreateConnection(SystemDatabase.Server + ";Password=Secret1;Timeout", 5, false, false));
+            Assert.DoesNotContain("Secret1", invalid.Message);
         }
     }
 }
