@@ -215,13 +215,12 @@ namespace Seagull.BtSystem.DataAccess.SqlClient {
 		#region Read-Only Properties
 
 		public bool CanConnect {
-			// Compares the numeric value, not the bit, so CreateOn alone (2) also passes, as does
-			// Upgrade alone (4).
-			get { return Rights >= DbAccessRights.Connect; }
+			// Tests the Connect bit itself, so CreateOn alone (2) or Upgrade alone (4) does not pass.
+			get { return (Rights & DbAccessRights.Connect) == DbAccessRights.Connect; }
 		}
 
 		public bool CanCreateOn {
-			get { return Rights >= DbAccessRights.CreateOn; }
+			get { return (Rights & DbAccessRights.CreateOn) == DbAccessRights.CreateOn; }
 		}
 
 		public bool CanUpgrade {
