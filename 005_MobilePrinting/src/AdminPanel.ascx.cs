@@ -184,9 +184,10 @@ public partial class AdminPanel : System.Web.UI.UserControl
                 int iNumBtProcesses = UpdateDataIfInput(m_tempConfig.NumBtProcesses, btProcessSpinner);
 
                 int maxBtProcesses = 8;
-                // TryParse always writes its out argument, so the 8 above is replaced by whatever
-                // it parses, or by 0 when parsing fails.
-                Int32.TryParse(ConfigurationManager.AppSettings["MaxBtProcesses"], out maxBtProcesses);
+                // TryParse always writes its out argument, so the default of 8 is restored when
+                // parsing fails.
+                if (!Int32.TryParse(ConfigurationManager.AppSettings["MaxBtProcesses"], out maxBtProcesses))
+                    maxBtProcesses = 8;
 
                 // The lower bound is applied first and the upper bound last, so if the upper limit
                 // read from AppSettings is below 1, the upper limit wins.
@@ -592,7 +593,8 @@ public partial class AdminPanel : System.Web.UI.UserControl
                 printClientList.SelectedIndex = (int)m_tempConfig.PrintClient;
 
                 int maxBtProcesses = 8;
-                Int32.TryParse(ConfigurationManager.AppSettings["MaxBtProcesses"], out maxBtProcesses);
+                if (!Int32.TryParse(ConfigurationManager.AppSettings["MaxBtProcesses"], out maxBtProcesses))
+                    maxBtProcesses = 8;
 
                 btProcessSpinner.MaxValue = maxBtProcesses;
                 // The spinner never shows more than the configured maximum, even if the stored
@@ -683,10 +685,9 @@ public partial class AdminPanel : System.Web.UI.UserControl
             }
 
 
-            // The two arrays are sorted separately, and index iCount is then used to pair a
-            // display name with a printer name.
-            Array.Sort(friendlyNames);
-            Array.Sort(serverNames);
+            // The two arrays are sorted together by printer name, and index iCount is then used to
+            // pair a display name with a printer name.
+            Array.Sort(serverNames, friendlyNames);
             
 
             m_printerControls.Clear();
