@@ -143,6 +143,10 @@ public partial class DocumentSelectionPanel : System.Web.UI.UserControl
                 hlUnFilter.Visible = false;
             }
             Session["SearchString"] = m_sSearchFilter;           
+            int lastPage = Math.Max(0, (m_documentList.Count - 1) / config.NumPerPage);
+            if (m_pageNum > lastPage)
+                m_pageNum = lastPage;
+            Session["PageNumber"] = m_pageNum;
             // This is the slice of the filtered list shown on this page. For page index 2 at 10
             // per page with 25 matches, the start is 20 and the end is min(30, 25) = 25, so the
             // labels read 21 to 25.

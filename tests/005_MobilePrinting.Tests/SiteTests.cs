@@ -45,6 +45,11 @@ namespace MobilePrinting.Tests
 
                 Page none = browser.Get("/Default.aspx?search=nothing");
                 Assert.Contains(string.Format(Resources.resource.NoFormatsFound, "nothing"), none.Body);
+
+                // Two pages of formats: a search from the second page shows its one match.
+                for (int i = 1; i <= 10; i++)
+                    File.Copy(Path.Combine(site.Root, "Documents", "Product Label.btw"), Path.Combine(site.Root, "Documents", "Product Label " + i + ".btw"));
+                Assert.Contains("Name=Shipping%20Label", browser.Get("/Default.aspx?page=2&search=ship").Body);
             }
         }
 
