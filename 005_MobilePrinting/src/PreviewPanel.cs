@@ -114,8 +114,12 @@ public class PreviewPanel : PanelControl
         }
         // Panel width and height become the export resolution, so SetHeight must run before this
         // to change the image size.
-        ExportImage(format, new Resolution(
-            (int) m_panelWidth, (int) m_panelHeight));
+        if (!ExportImage(format, new Resolution(
+            (int) m_panelWidth, (int) m_panelHeight)))
+        {
+            Response.Redirect(m_errorURL);
+            return;
+        }
 
         string filename = System.IO.Path.GetFileName(m_previewFilename);
         // Backslashes in the temp folder are turned into URL slashes, and the path is made
