@@ -1080,7 +1080,7 @@ public class Config : ICloneable
                 m_bNeedsImageReload = true;
 
             this.m_autoHeight = value;
-            this.m_isError = true;
+            this.m_isError = false;
         }
         get
         {
@@ -1121,7 +1121,7 @@ public class Config : ICloneable
                 m_bNeedsImageReload = true;
 
             this.m_autoWidth = value;
-            this.m_isError = true;
+            this.m_isError = false;
         }
         get
         {
