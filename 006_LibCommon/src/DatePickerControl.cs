@@ -160,9 +160,9 @@ public class DatePickerControl : WPSXmlPromptObject
         if (!DateTime.TryParseExact(webRequestValue, objectDateFormat, System.Threading.Thread.CurrentThread.CurrentCulture, DateTimeStyles.NoCurrentDateDefault, out foundDate))
             DateTime.TryParse(webRequestValue, out foundDate);
 
-        // The result uses the display format and the prompt culture, while parsing above uses the
+        // The result uses the data source format and the prompt culture, while parsing above uses the
         // thread culture.
-        return foundDate.ToString(objectDateFormat, promptCulture);
+        return foundDate.ToString(dataSourceDateFormat, promptCulture);
     }
 
 }
