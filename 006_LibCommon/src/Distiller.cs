@@ -3,6 +3,7 @@ using System.Diagnostics;
 using ACRODISTXLib;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
+using System.Collections.Generic;
 
 public class Distiller : IDisposable
 {
@@ -23,29 +24,37 @@ public class Distiller : IDisposable
                    = m_applicationIdentity.Impersonate();
                 try
                 {
-                    // The difference of the two process id sums is the id of the started process
-                    // only when exactly one acrodist process appeared between the scans and none
-                    // exited.
-                    int oldInstances = 0;
+                    // The started process is the single acrodist process whose id appeared between
+                    // the scans; if none or several appeared, no id is recorded.
+                    List<int> oldInstances = new List<int>();
+                    bool oldScanned = false;
                     try
                     {
                         Process[] procs = Process.GetProcessesByName("acrodist");
                         foreach (Process proc in procs)
-                            oldInstances += proc.Id;
+                            oldInstances.Add(proc.Id);
+                        oldScanned = true;
                     }
                     catch { }
                     m_distiller = new PdfDistillerClass();
 
                     int newInstances = 0;
+                    int newId = 0;
                     try
                     {
                         Process[] procs = Process.GetProcessesByName("acrodist");
                         foreach (Process proc in procs)
-                            newInstances += proc.Id;
+                        {
+                            if (!oldInstances.Contains(proc.Id))
+                            {
+                                newId = proc.Id;
+                                newInstances++;
+                            }
+                        }
                     }
-                    catch { }
+                    catch { newInstances = 0; }
 
-                    m_procId = newInstances - oldInstances;
+                    m_procId = (oldScanned && newInstances == 1) ? newId : 0;
                 }
                 catch (Exception)
                 {
