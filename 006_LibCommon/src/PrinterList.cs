@@ -155,7 +155,7 @@ public class PrinterList
         {
             if (printerStrings[iCount].Length > 0)
             {
-                string name = printerStrings[iCount];
+                string name = printerStrings[iCount].Split(',')[0].Trim();
                 string sFriendlyName = name;
                 string sDriverName = name;
 
@@ -354,7 +354,7 @@ public class PrinterList
         {
             for (int index = 0; index < m_clientPrinters.Length; index++)
             {
-                if (m_clientPrinters[index].IsEnabled)
+                if (m_clientPrinters[index] != null && m_clientPrinters[index].IsEnabled)
                 {
                     configString += m_clientPrinters[index].PrinterString;
                 }
@@ -364,14 +364,14 @@ public class PrinterList
     }
 
     /// <summary>
-    /// Disabled printers are left out; a null array throws.
+    /// Disabled printers and empty slots are left out; a null array throws.
     /// </summary>
     private List<PrinterInfo> GetPrinters(PrinterInfo[] printers)
     {
         List<PrinterInfo> printersList = new List<PrinterInfo>();
         for (int index = 0; index < printers.Length; index++)
         {
-            if (printers[index].IsEnabled)
+            if (printers[index] != null && printers[index].IsEnabled)
             {
                 printersList.Add(printers[index]);
             }

@@ -121,6 +121,12 @@ namespace MobilePrinting.Tests
             XmlDocument job = new XmlDocument();
             job.Load(Path.Combine(site.Root, "Temp", Regex.Match(printed.Body, "PrintFileToClient\\(\"\\.\\./Temp/([^\"]+)\"").Groups[1].Value));
             Assert.Equal("Label Printer", job.DocumentElement.GetAttribute("Printer"));
+
+            // A blank line in the print client's list is no printer.
+            Page blank = browser.Submit(browser.Get("/LabelingPage.aspx?Name=Product%20Label"),
+                new Dictionary<string, string> { { "clientPrinters", "My Labels,Label Printer Model\n\n" } });
+            Assert.Equal(200, blank.Status);
+            Assert.Contains("My Labels\nclient\nLabel Printer", blank.Body);
         }
 
         [Fact]
