@@ -119,12 +119,13 @@ namespace Seagull.BtSystem.Wizard.LogDb.Common
             // Highest table minor among entries with the same major and server flag. For example,
             // a non-server major 6 gives 2 (Windows 8), so 6.3 passes below.
             int iHighestMinimumVersion = 0;
-            // The loop returns OSSufficient only when the minor matches and the service pack is
-            // strictly higher. An equal service pack falls through to the minor comparison.
+            // The loop returns OSSufficient only when the minor matches a supported entry and the
+            // service pack is at least as high. Other entries only feed the minor comparison.
             foreach (IProductVersionInfo candidate in versions)
             {
-                // If we're the same version as a supported OS, make sure our servicepack is higher
-                if (operatingSystem.Minor == candidate.Minor && operatingSystem.ServicePack > candidate.ServicePack)
+                // If we're the same version as a supported OS, make sure our servicepack is at least as high
+                if (operatingSystem.Minor == candidate.Minor && operatingSystem.ServicePack >= candidate.ServicePack &&
+                    sqlServerFound.SupportedOses.Contains((OSVersions)candidate.VersionID))
                     return CompatibilityResult.OSSufficient;
 
                 // Remember the highest version we support for this type of OS among our major version
