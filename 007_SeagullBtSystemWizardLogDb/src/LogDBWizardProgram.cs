@@ -149,9 +149,9 @@ namespace Seagull.BtSystem.Wizard.LogDb
                 }
             }
 
-            // Only Abort and Cancel count as failure; every other dialog result is reported as
-            // success.
-            return (result != DialogResult.Abort && result != DialogResult.Cancel);
+            // None (the start-up stopped before the wizard ran), Abort and Cancel count as
+            // failure; every other dialog result is reported as success.
+            return (result != DialogResult.Abort && result != DialogResult.Cancel && result != DialogResult.None);
         }
 
         // *********************************************************************
@@ -192,8 +192,8 @@ namespace Seagull.BtSystem.Wizard.LogDb
                 evalText = cnsParentHWNDPrompt;
                 if (m_parser.IsAssigned(evalText))
                 {
-                    // A non-numeric value throws here, and the InvalidCastException handler below
-                    // reports it as an invalid number.
+                    // A non-numeric or out-of-range value throws here, and the handlers below
+                    // report it as an invalid number.
                     m_parentHWND = Convert.ToInt32(m_parser[evalText]);
                 }
                 else
@@ -265,6 +265,14 @@ namespace Seagull.BtSystem.Wizard.LogDb
                 Error(SeagullMessage.MsgNum.IDSM_HELP_CMDLINE_MISSING, '/' + evalText);
             }
             catch (InvalidCastException)
+            {
+                Error(SeagullMessage.MsgNum.IDSM_HELP_CMDLINE_INVALIDNUMBER, '/' + evalText);
+            }
+            catch (FormatException)
+            {
+                Error(SeagullMessage.MsgNum.IDSM_HELP_CMDLINE_INVALIDNUMBER, '/' + evalText);
+            }
+            catch (OverflowException)
             {
                 Error(SeagullMessage.MsgNum.IDSM_HELP_CMDLINE_INVALIDNUMBER, '/' + evalText);
             }

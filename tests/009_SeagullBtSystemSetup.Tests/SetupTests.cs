@@ -141,6 +141,20 @@ public class SetupTests : IClassFixture<SetUpDataService>
     }
 
     [Fact]
+    public void UpgradeDialogStoppedAtItsLicenceCheckReportsFailure()
+    {
+        using (LogDBSetupForm form = new LogDBSetupForm())
+        {
+            form.Show();
+            bool upgraded = true;
+            List<string> seen = CloseWindowsWhile(delegate { upgraded = LogDBWizardProgram.ShowUpgradeDialog(form.Handle, System.Globalization.CultureInfo.CurrentUICulture.Name); }, form);
+
+            Assert.Contains(seen, s => s.StartsWith(BtStrings.IDS_SYSTEM_DATABASE_WIZARD_FULLNAME));
+            Assert.False(upgraded);
+        }
+    }
+
+    [Fact]
     public void DatabaseTabShowsTheConnectionTheServiceReports()
     {
         using (LogDBSetupForm form = new LogDBSetupForm())
