@@ -129,14 +129,13 @@ namespace Seagull.BtSystem.Wizard.LogDb
         /// Hash code for server info
         public override int GetHashCode()
         {
-			// Name.GetHashCode is case-sensitive while Equals ignores case, so two equal entries
-			// that differ only in case can hash differently.
+			// The hash ignores case in the same way Equals does, so equal entries hash alike.
 			if( !String.IsNullOrEmpty(Name) )
 			{
-				return Name.GetHashCode();
+				return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
 			}
 
-            return base.GetHashCode();
+            return 0;
         }
 
 
