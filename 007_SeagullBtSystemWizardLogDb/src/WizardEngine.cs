@@ -477,6 +477,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
                 // Never raise an exception here.
                 m_Logger.Error(BtStrings.IDS_ERROR, internalEx.Message);
                 progReporter.IncreaseProgressBy(1, internalEx.Message);
+                bSuccess = false;
             }
             return bSuccess;
         }
@@ -738,14 +739,13 @@ namespace Seagull.BtSystem.Wizard.LogDb
         {
             WizardFactory wizFactory = WizardFactory.Instance;
 
-            if (wizFactory.Container != null)
-            {
-                wizFactory.Container.EnableVisibleMessages(false);
-            }
-
             // Find compatible databases.
             if (bForce || m_bEnumerationNeeded || m_config.Facets == null || m_config.Facets.Count == 0)
             {
+                if (wizFactory.Container != null)
+                {
+                    wizFactory.Container.EnableVisibleMessages(false);
+                }
                 m_Logger.Verbose(string.Format(LogStrings.IDS_SEARCHING_EXISTING_DATABASE,
                                                LogStrings.IDS_SYSTEM_DATABASE));
                 SqlClassifier classifier = new SqlClassifier(m_config.GetConnectionString(false));
@@ -1278,7 +1278,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
             {
                 // Upgrade-only mode sends users who may not upgrade this database to a separate
                 // page instead of the upgrade page.
-                if (!m_config.Facets.CanUpgrade(m_config.FinalDatabaseName, true))
+                if (m_config.Facets == null || !m_config.Facets.CanUpgrade(m_config.FinalDatabaseName, true))
                 {
                     return wizFactory.CreateStep(EWizardSteps.UnprivilegedUpgrader);
                 }
