@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Diagnostics;
@@ -65,13 +66,13 @@ namespace Seagull.BtSystem.Server
                 if (m_btApp == null)
                 {
                     // capture current BarTender process ids so we can kill them off later
-                    int nInitialBartenders = 0;
+                    List<int> initialBartenders = new List<int>();
                     try
                     {
                         Process[] BtProcs = Process.GetProcessesByName("BarTend");
                         foreach (Process proc in BtProcs)
                         {
-                            nInitialBartenders += proc.Id;
+                            initialBartenders.Add(proc.Id);
                             proc.Close();
                         }
                     }
@@ -101,22 +102,27 @@ namespace Seagull.BtSystem.Server
 
                     // capture current BarTender process ids so we can kill only off
                     // the ones that are associated with this service later
-                    int nCurrentBartenders = 0;
+                    int nNewBartender = 0;
+                    int nNewCount = 0;
                     try
                     {
                         Process[] BtProcs = Process.GetProcessesByName("BarTend");
                         foreach (Process proc in BtProcs)
                         {
-                            nCurrentBartenders += proc.Id;
+                            if (!initialBartenders.Contains(proc.Id))
+                            {
+                                nNewBartender = proc.Id;
+                                nNewCount++;
+                            }
                             proc.Close();
                         }
                     }
                     catch
                     {
                     }
-                    // Stays 0 when no new process appeared, e.g. when an already running engine
-                    // was reused; that value makes OnStopEngines skip killing.
-                    m_procId = nCurrentBartenders - nInitialBartenders;
+                    // Stays 0 unless exactly one new process appeared, e.g. when an already running
+                    // engine was reused; that value makes OnStopEngines skip killing.
+                    m_procId = (nNewCount == 1) ? nNewBartender : 0;
                 }
             }
         }
