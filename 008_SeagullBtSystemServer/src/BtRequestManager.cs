@@ -121,10 +121,9 @@ namespace Seagull.BtSystem.Server
 			if (!string.IsNullOrEmpty(requestDir))
 			{
 				DateTime now = DateTime.Now;
-				// Each request's log folder is named by timestamp, and the response is written to
-				// the same folder. Two requests in the same 0.1 ms share a folder and overwrite
-				// each other's files.
-				xmlFileName = now.ToString("yyMMdd_HH.mm.ss.ffff");
+				// Each request's log folder is named by timestamp and request, and the response is
+				// written to the same folder, so two requests in the same 0.1 ms keep apart.
+				xmlFileName = now.ToString("yyMMdd_HH.mm.ss.ffff") + "_" + requestGuid.ToString("N");
 
 				lock (m_lock)
 				{
@@ -256,7 +255,7 @@ namespace Seagull.BtSystem.Server
 						tempFormat = PathFromFilename(baseFilename);
 					else
 					{
-						string baseName = DateTime.Now.ToString("yyMMdd_HH.mm.ss.ffff");
+						string baseName = DateTime.Now.ToString("yyMMdd_HH.mm.ss.ffff") + "_" + Guid.NewGuid().ToString("N");
 						tempFormat = PathFromFilename(baseName);
 					}
 
