@@ -1325,13 +1325,13 @@ namespace Seagull.BtSystem.Server
                 case GlobalDataOpType.MoveToFolder:
                 case GlobalDataOpType.Unlock:
                 case GlobalDataOpType.Update:
-                    // The id is sent only when it is set, but the name is always sent. A null name
-                    // would throw at .Length here, and that exception is swallowed by Execute.
+                    // The id is sent only when it is set, but the name is always sent, as NULL when
+                    // there is none.
                     if (_fieldInfo.Id != Guid.Empty)
                     {
                         base.CreateAddParam(proc, IdParam, ParameterDirection.Input, _fieldInfo.Id, DbType.Guid, GuidLength);
                     }
-                    base.CreateAddParam(proc, NameParam, ParameterDirection.Input, _fieldInfo.Name, DbType.String, _fieldInfo.Name.Length);
+                    base.CreateAddParam(proc, NameParam, ParameterDirection.Input, (object)_fieldInfo.Name ?? DBNull.Value, DbType.String, _fieldInfo.Name == null ? 0 : _fieldInfo.Name.Length);
                     break;
                 default:
                     break;

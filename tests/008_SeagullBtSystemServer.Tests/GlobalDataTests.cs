@@ -76,5 +76,22 @@ namespace Seagull.BtSystem.Server.Tests
             Assert.Equal(EBtGlobalDataResult.FieldDoesNotExist, result);
             Assert.Equal(EBtGlobalDataResult.ParameterError, data.Create(new GlobalDataInfo()));
         }
+
+        [Fact]
+        public void FieldNamedOnlyByItsIdIsLockedAndDeleted()
+        {
+            IBtGlobalData data = m_service.Services().GetBtGlobalData();
+            Assert.Equal(EBtGlobalDataResult.Success, data.Create(Field("ById", "1")));
+            List<GlobalDataInfo> fields = new List<GlobalDataInfo>();
+            data.ListFields(ref fields);
+            Guid id = fields.Find(f => f.Name == "ById").Id;
+
+            Assert.Equal(EBtGlobalDataResult.Success, data.Lock(null, id, 300, true, false));
+            Assert.Equal(EBtGlobalDataResult.Success, data.Lock(null, id, 300, false, false));
+            Assert.Equal(EBtGlobalDataResult.Success, data.Delete(id, null));
+            fields.Clear();
+            data.ListFields(ref fields);
+            Assert.DoesNotContain(fields, f => f.Name == "ById");
+        }
     }
 }
