@@ -417,12 +417,15 @@ namespace Seagull.BtSystem.Server
         {
             DbMaintenanceInfo info = null;
             // This check is made outside the lock. The list can still be cleared by a reload
-            // before the copy is taken.
+            // before the copy is taken, so the count is checked again inside the lock.
             if (_plans == null || _plans.Count == 0) {
                 return info;
             }
             DbMaintenancePlan plan = null;
             lock (_plans) {
+                if (_plans.Count == 0) {
+                    return info;
+                }
                 plan = new DbMaintenancePlan(_plans[0]); //always first plan
             }
             plan.LoadFromDb(timeout);
