@@ -593,13 +593,12 @@ namespace Seagull.BtSystem.Server
 				return true;
 			}
 
-			bool update = false;
-			// If the database still names the old host as primary, nothing is written, this
-			// returns false and the rename stays pending. Otherwise this host forces itself to be
-			// primary.
-			if (_dbInterface.PrimaryHost != this._previousHostName)
+			bool update = true;
+			// If the database still names the old host as primary, this host writes its new
+			// name as primary. Otherwise another host is primary and nothing is written.
+			if (_dbInterface.PrimaryHost == this._previousHostName)
 			{
-				// Could be new install and empty Server table.
+				// Renamed primary updates its Server entry.
 				 update = _dbInterface.BecomePrimary(true);
 			}
 
