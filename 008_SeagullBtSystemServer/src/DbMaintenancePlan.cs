@@ -613,10 +613,10 @@ namespace Seagull.BtSystem.Server
                 dsPlan.Categories = m_planInfo.Categories;
                 switch (m_planInfo.PlanType)
                 {
-                    // Only DoBackup is set; DoPurge keeps whatever the entity already held, which
-                    // is the loaded value when the plan row was found.
+                    // Backup only: DoBackup is set and DoPurge is cleared.
                     case EMaintenanceTypes.BackupThenRecycle:
                         dsPlan.DoBackup = true;
+                        dsPlan.DoPurge = false;
                         break;
                     case EMaintenanceTypes.BackupAndRecycle:
                         dsPlan.DoBackup = true;
