@@ -173,10 +173,19 @@ namespace Seagull.BtSystem.Server
             {
                 if (conn != null)
                 {
-                    if (UpdatesComplete)
-                        conn.CommitTransaction();
-
-                    conn.Dispose();
+                    try
+                    {
+                        if (UpdatesComplete)
+                        {
+                            UpdatesComplete = false;
+                            conn.CommitTransaction();
+                            UpdatesComplete = true;
+                        }
+                    }
+                    finally
+                    {
+                        conn.Dispose();
+                    }
                 }
             }
 
@@ -316,6 +325,7 @@ namespace Seagull.BtSystem.Server
 			{
 				// Any failure while reading is handled like an empty table: the load only
 				// completes once the reloads have expired.
+				_numLoadRetries++;
 				ReloadComplete = ReloadsExpired;
 			}
 		}
