@@ -114,6 +114,8 @@ namespace Seagull.BtSystem.Server
 
             // remove perf counter categories
             DeleteCategories();
+            m_bCategoriesCreated = false;
+            m_bEnabled = false;
 
             return true;
         }
