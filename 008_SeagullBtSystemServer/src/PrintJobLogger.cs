@@ -555,6 +555,7 @@ namespace Seagull.BtSystem.Server
 				<BtPrintJobMessagesEntity>(this.m_connection);
 			MessageStringCache msc = MessageStringCache.Instance;
 			bool bFirstInsert = true;
+			int lastStored = this.m_lastMessageStored;
 
 			this.m_connection.BeginTransaction();
 
@@ -570,7 +571,7 @@ namespace Seagull.BtSystem.Server
 				if (rmt == null)
 				{
 					bFirstInsert = false;
-					this.m_lastMessageStored++;
+					lastStored++;
 					continue;
 				}
 				mle.GUID = rmt.Guid;
@@ -616,7 +617,7 @@ namespace Seagull.BtSystem.Server
 
 						if (Utils.IsValidID(be.FindKey(true, false)))
 						{
-							this.m_lastMessageStored++; // Skip over this one
+							lastStored++; // Skip over this one
 							continue;
 						}
 					}
@@ -626,10 +627,11 @@ namespace Seagull.BtSystem.Server
 				be.PrintJobID = this.m_printJobID;
 				be.Save();
 
-				this.m_lastMessageStored++;
+				lastStored++;
 			}
 
 			this.m_connection.CommitTransaction();
+			this.m_lastMessageStored = lastStored;
 
 			return true;
 		}
@@ -949,11 +951,14 @@ namespace Seagull.BtSystem.Server
 					be.JobLabelNumber = pageLabel.JobPosition;
 					be.TemplateNameID = lastTemplateNameID;
 					be.IsBack = pageLabel.Back;
-					// IsBlank is never set back to false on the shared entity, so once set it
-					// stays true for the labels saved after it.
+					// IsBlank is set for every label because the entity is shared across labels.
 					if (pageLabel.Items == null && !pageLabel.IdenticalCopy)
 					{
 						be.IsBlank = true;
+					}
+					else
+					{
+						be.IsBlank = false;
 					}
 
 					// Only the last label on a page carries the page's media handling action; the
