@@ -163,7 +163,7 @@ namespace Seagull.BtSystem.Setup
             {
                 m_ClientHelper = m_parentForm.ClientHelper;
 
-                m_Title = theForm.Title;
+                m_Title = m_parentForm.Title;
             }
 
             // set spin max
