@@ -202,8 +202,8 @@ namespace Seagull.BtSystem.Setup {
 		/// True if everything worked ok.
 		/// </returns>
 		public bool ConnectToClientHelper() {
-			// Always drops the old connection, so a failed reconnect leaves a helper that is set
-			// but not connected and Initialize won't retry.
+			// Always drops the old connection; a failed connect clears the helper so Initialize
+			// retries on the next operation.
 			m_helper = null;
 			m_helper = new ServiceClientHelper();
 			// A connection that opens but returns no data service options is treated as failed
@@ -218,6 +218,7 @@ namespace Seagull.BtSystem.Setup {
 					LogPublisher.Error((int) SeagullMessage.MsgNum.IDS_CONNECT_SVC_MSG, SeagullMessage.GetFormat(SeagullMessage.MsgNum.IDS_CONNECT_SVC_MSG),
 										UiHelper.AppName, BtStrings.IDS_DATASERVICE_NAME, m_helper.Host.GetFullName() );
 				}
+				m_helper = null;
 				return false;
 			}
 			return true;
