@@ -177,8 +177,10 @@ namespace LanleTia.Controls.FolderNavigator.Controls
                 return;
             }
             Window mainparentWindow = treeView.GetParentDependencyObject<Window>();
-            // These handlers are attached on every call and never detached here, so repeated calls
-            // add further subscriptions to the same scroll viewer.
+            // These handlers are detached before being attached, so repeated calls keep a single
+            // subscription on the same scroll viewer.
+            scrollViewer.ScrollChanged -= new ScrollChangedEventHandler(ScrollViewer_ScrollChanged);
+            _horizontalScrollBarVisibilityPropertyNotifier.RemoveValueChanged(scrollViewer, HorizontalScrollBarIsVisibilityChanged);
             scrollViewer.ScrollChanged += new ScrollChangedEventHandler(ScrollViewer_ScrollChanged);
             _horizontalScrollBarVisibilityPropertyNotifier.AddValueChanged(scrollViewer, HorizontalScrollBarIsVisibilityChanged);
             _treeViewAdornerLayer = AdornerLayer.GetAdornerLayer(treeView);
@@ -201,12 +203,21 @@ namespace LanleTia.Controls.FolderNavigator.Controls
                         //create arrow adorner
                         CreateArrowAdorner(treeViewItemBorder, treeView);
                     }
+                    else
+                    {
+                        RemoveAdorner(typeof(TreeViewItemArrowAdorner));
+                        RemoveAdorner(typeof(TreeViewItemBackGroundAdorner));
+                    }
 
 
                     if (ShowExtenderAdorner)
                     {
                         //create extender arrow
                         CreateExtenderAdorner(treeViewItemBorder, treeView);
+                    }
+                    else
+                    {
+                        RemoveAdorner(typeof(TreeViewItemExtenderAdorner));
                     }
 
                     // Applies the current scroll bar height at once, since the change notification
