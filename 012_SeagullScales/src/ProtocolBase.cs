@@ -416,6 +416,7 @@ namespace Seagull.Scales
 			dst.CurrentUnit = this.CurrentUnit;
 			dst.BuiltIn = this.BuiltIn;
 			dst.DefaultUnit = this.DefaultUnit;
+			dst.Name = this.Name;
 			return dst;
 		}
 
