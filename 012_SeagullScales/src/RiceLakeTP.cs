@@ -35,7 +35,7 @@ namespace Seagull.Scales
             @"|(?<Grain>GR)"+    // Grain
             @"|(?<TaelHK>TL)"+   // Hong Kong Tael
             @"|(?<Momme>MO)"+    //Momme
-            @"|(?<Tola>to))"+    //Tola
+            @"|(?<Tola>TO|to))"+    //Tola
 
             @"(?<Status>(?:[LGH\x20])(?:" +
             @"(?<Stable>S)|(?<Unstable>U)|(?<Error>E)|\x20" +
