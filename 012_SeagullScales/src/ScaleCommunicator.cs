@@ -418,7 +418,7 @@ namespace Seagull.Scales
                         if (m_tareMethod == TareMethod.Simulate)
                         {
                             Weight calcNet;
-                            calcNet = calculatedNetWeight != null ? calculatedNetWeight : rawWeight;
+                            calcNet = calculatedNetWeight != null ? calculatedNetWeight : rawWeight != null ? rawWeight : grossWeight;
 
                             if (m_emulatedTareWeight != null)
                             {
@@ -725,8 +725,8 @@ namespace Seagull.Scales
 
         /// <summary>
         /// In Simulate mode the current net becomes the software tare, or is added to an existing
-        /// one, and the published net becomes zero. Otherwise the scale's tare command is sent if
-        /// there is one.
+        /// one, and the published net becomes zero. With any other tare method the scale's tare
+        /// command is sent if there is one.
         /// </summary>
         public void Tare()
         {
@@ -749,7 +749,7 @@ namespace Seagull.Scales
 
                         SetCurrentWeight(new Weight(0.0, m_netWeight.Units), m_emulatedTareWeight, m_stable);
                     }
-                    else
+                    else if (m_tareMethod != TareMethod.Simulate)
                     {
                         if (m_protocol.HasTareCommand && m_connectionInterface != null)
                         {
