@@ -57,8 +57,8 @@ namespace Seagull.Scales
 		}
 
 		/// <summary>
-		/// Runs until the stop flag is set or the socket throws; closing the socket is what
-		/// unblocks Receive.
+		/// Runs until the stop flag is set, the peer closes or the socket throws; closing the
+		/// socket is what unblocks Receive.
 		/// </summary>
 		private void DoReceiveScaleData()
 		{
@@ -67,11 +67,15 @@ namespace Seagull.Scales
 				// One buffer is reused for every read, so a handler that runs after the next
 				// Receive may see newer bytes in it.
 				var bytes = new byte[4096];
-				while (!_stopReceivingData)
+				Socket socket = _socket;
+				while (socket != null && !_stopReceivingData)
 				{
-					// Receive blocks; a zero return means the peer closed, and the loop then keeps
-					// polling.
-					int numberOfBytesReceived = _socket.Receive(bytes, SocketFlags.None);
+					// Receive blocks; a zero return means the peer closed, and the loop then ends.
+					int numberOfBytesReceived = socket.Receive(bytes, SocketFlags.None);
+					if (numberOfBytesReceived == 0)
+					{
+						break;
+					}
 					if (numberOfBytesReceived > 0)
 					{
 						lock(eventSyncObject)
@@ -91,6 +95,9 @@ namespace Seagull.Scales
 				}
 			}
 			catch (ThreadAbortException)
+			{
+			}
+			catch (ObjectDisposedException)
 			{
 			}
 			catch (SocketException)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 
 using FakeScale;
 using Xunit;
@@ -130,6 +132,20 @@ namespace Seagull.Scales.Tests
 			{
 				Assert.False(session.WaitFor(null).Stable);
 			}
+		}
+
+		[Fact]
+		public void ReaderEndsWhenTheScaleClosesTheConnection()
+		{
+			TcpListener scale = new TcpListener(IPAddress.Loopback, 0);
+			scale.Start();
+			TcpConnection connection = new TcpConnection();
+			connection.OpenConnection(new TcpPortSettings { HostNameOrIpAddress = "127.0.0.1", PortNumber = ((IPEndPoint)scale.LocalEndpoint).Port });
+			scale.AcceptTcpClient().Close();
+			Thread reader = (Thread)typeof(TcpConnection).GetField("_threadDataReceive", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connection);
+			Assert.True(reader.Join(2000));
+			connection.CloseConnection();
+			scale.Stop();
 		}
 	}
 }
