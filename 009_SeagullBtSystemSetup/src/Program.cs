@@ -67,7 +67,7 @@ namespace Seagull.BtSystem.Setup {
 				LogDBSetupForm	logDbSetup;
 				logDbSetup = new LogDBSetupForm();
 				// Centers the dialog only when it has an owner form or parent window.
-				if ( 0 != Application.OpenForms.Count || 0 != parentHWND.ToInt32() ) {
+				if ( 0 != Application.OpenForms.Count || IntPtr.Zero != parentHWND ) {
 					logDbSetup.StartPosition = FormStartPosition.CenterParent;
 				}
 				logDbSetup.ShowDialog(new Win32Handle(parentHWND));
