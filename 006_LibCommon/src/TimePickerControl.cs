@@ -92,8 +92,8 @@ public class TimePickerControl : WPSXmlPromptObject
     }
 
     /// <summary>
-    /// The posted value is parsed in the thread culture and re-formatted in the prompt culture.
-    /// dataType and dataSourceDateFormat are not read.
+    /// The posted value is parsed in the thread culture and re-formatted in the data source format
+    /// and the prompt culture. dataType is not read.
     /// </summary>
     static public string GetControlValueFromWebRequest(String webRequestValue, String dataType, CultureInfo promptCulture, String objectDateFormat, String dataSourceDateFormat)
     {
@@ -106,6 +106,6 @@ public class TimePickerControl : WPSXmlPromptObject
             DateTime.TryParse(webRequestValue, out dt);
         }
 
-        return dt.ToString(objectDateFormat, promptCulture);
+        return dt.ToString(dataSourceDateFormat, promptCulture);
     }
 }
