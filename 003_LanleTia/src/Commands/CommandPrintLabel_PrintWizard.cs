@@ -100,7 +100,7 @@ namespace LanleTia.Commands {
                     // A command-line value overrides the stored setting only when the owner is the
                     // main window and that window was started with command-line values; a missing
                     // toggle keeps the stored setting.
-                    bool flag = this._appData.AllowPrinterSelection;
+                    bool allowPrinterSelection = this._appData.AllowPrinterSelection;
                     if (this._owner != null)
                     {
                         if (this._owner is Main)
@@ -110,13 +110,13 @@ namespace LanleTia.Commands {
                                 bool? commandLineToggle = this._appData.GetCommandLineToggle("AllowPrinterSelection");
                                 if (commandLineToggle.HasValue)
                                 {
-                                    flag = commandLineToggle.Value;
+                                    allowPrinterSelection = commandLineToggle.Value;
                                 }
                             }
                         }
                     }
-                    this._printLabelFormatPage.IsPrinterSelectionEnabled = flag;
-                    bool flag2 = this._appData.DisablePrintQuantity;
+                    this._printLabelFormatPage.IsPrinterSelectionEnabled = allowPrinterSelection;
+                    bool disablePrintQuantity = this._appData.DisablePrintQuantity;
                     if (this._owner != null)
                     {
                         if (this._owner is Main)
@@ -126,12 +126,12 @@ namespace LanleTia.Commands {
                                 bool? commandLineToggle = this._appData.GetCommandLineToggle("DisablePrintQuantity");
                                 if (commandLineToggle.HasValue)
                                 {
-                                    flag2 = commandLineToggle.Value;
+                                    disablePrintQuantity = commandLineToggle.Value;
                                 }
                             }
                         }
                     }
-                    this._printLabelFormatPage.IsPrintQuantityDisabled = flag2;
+                    this._printLabelFormatPage.IsPrintQuantityDisabled = disablePrintQuantity;
                     this._printLabelFormatPage.PreviewImageDataContext = item;
                     if (this._printingPage == null)
                     {
@@ -208,10 +208,9 @@ namespace LanleTia.Commands {
                 // initialize step can still read its print setup, printer name and copy counts
                 // from it.
                 this._getLabelFormatTask.CloseFormatAfterCompletion = false;
-                PrintWizardWindow printWizardWindow = this._printWizardWindow;
                 // Queued at background priority so the wizard window can finish drawing the
                 // reading page before the task is handed to the task queue.
-                printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(this.GetLabelData_RunBackground), this._getLabelFormatTask);
+                this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(this.GetLabelData_RunBackground), this._getLabelFormatTask);
             }
             catch (System.Exception ex)
             {
@@ -246,10 +245,9 @@ namespace LanleTia.Commands {
             {
                 if (status != TaskStatus.Aborted)
                 {
-                    PrintWizardWindow printWizardWindow = this._printWizardWindow;
                     // Completion can arrive off the UI thread, so all page and window work is
                     // marshalled back through the wizard window's dispatcher.
-                    printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.GetLabelData_ErrorForUI), getLabelFormatTask);
+                    this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.GetLabelData_ErrorForUI), getLabelFormatTask);
                 }
             }
             else
@@ -257,8 +255,7 @@ namespace LanleTia.Commands {
                 // The task's format replaces the one created before queueing, and the print page's
                 // initialize step reads from this field.
                 this._labelFormat = getLabelFormatTask.LabelFormat;
-                PrintWizardWindow printWizardWindow = this._printWizardWindow;
-                printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.GetLabelData_CompletedForUI), getLabelFormatTask);
+                this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.GetLabelData_CompletedForUI), getLabelFormatTask);
             }
         }
         object GetLabelData_CompletedForUI(object taskIn)
@@ -376,10 +373,9 @@ namespace LanleTia.Commands {
                 this._printTask.SaveAfterPrintCondition = (PrintLabelFormatTask.SaveAfterPrintConditions.FileNotSaved | PrintLabelFormatTask.SaveAfterPrintConditions.DriverChanged);
                 this._printTask.CloseFormatAfterCompletion = false;
                 this._printTask.SaveType = PrintLabelFormatTask.SaveTypes.Normal;
-                PrintWizardWindow printWizardWindow = this._printWizardWindow;
                 // Same deferral as the read task: queueing happens from the dispatcher at
                 // background priority, after the printing page has shown.
-                printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(this.PrintLabelFormat_RunBackground), this._printTask);
+                this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(this.PrintLabelFormat_RunBackground), this._printTask);
             }
             catch (System.Exception ex)
             {
@@ -405,19 +401,15 @@ namespace LanleTia.Commands {
         void PrintLabelFormat_TaskCompleted(object sender, TaskEventArgs e)
         {
             BtTask_Print btTask_Print = sender as BtTask_Print;
-            bool flag = btTask_Print.Status == TaskStatus.Completed;
-            if (flag)
+            if (btTask_Print.Status == TaskStatus.Completed)
             {
-                PrintWizardWindow printWizardWindow = this._printWizardWindow;
-                printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintLabelFormat_CompletedForUI), btTask_Print);
+                this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintLabelFormat_CompletedForUI), btTask_Print);
             }
             else
             {
-                bool flag2 = btTask_Print.Status != TaskStatus.Aborted;
-                if (flag2)
+                if (btTask_Print.Status != TaskStatus.Aborted)
                 {
-                    PrintWizardWindow printWizardWindow = this._printWizardWindow;
-                    printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintLabelFormat_ErrorForUI), btTask_Print);
+                    this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintLabelFormat_ErrorForUI), btTask_Print);
                 }
             }
         }
@@ -429,8 +421,7 @@ namespace LanleTia.Commands {
             this._printWizardWindow.Close();
             // Messages are shown only when the file carries its info table, since the label name
             // for the window title comes from its FullName entry.
-            bool flag = this._repositoryFile.FileInfo != null;
-            if (flag)
+            if (this._repositoryFile.FileInfo != null)
             {
                 this.DisplayPrintMessages(this._printTask.Messages, (this._repositoryFile.FileInfo["FullName"] as string));
             }
@@ -528,8 +519,7 @@ namespace LanleTia.Commands {
         void CancelWizardAndDisplayMessages(Messages messages)
         {
             this._printWizardWindow.Close();
-            bool flag = this._repositoryFile.FileInfo != null;
-            if (flag)
+            if (this._repositoryFile.FileInfo != null)
             {
                 this.DisplayPrintMessages(messages, (this._repositoryFile.FileInfo["FullName"] as string));
             }
@@ -543,13 +533,11 @@ namespace LanleTia.Commands {
         {
             this._printWizardWindow.Close();
             this._labelBrowser.ShowBrowserItems = true;
-            bool flag = this._restoreFolderNavigator;
-            if (flag)
+            if (this._restoreFolderNavigator)
             {
                 this._folderNavigator.Visibility = Visibility.Visible;
             }
-            bool flag2 = this._restoreBreadCrumb;
-            if (flag2)
+            if (this._restoreBreadCrumb)
             {
                 this._breadCrumb.Visibility = Visibility.Visible;
             }
@@ -559,13 +547,11 @@ namespace LanleTia.Commands {
         {
             this._printWizardWindow.Close();
             this._labelBrowser.ShowBrowserItems = true;
-            bool flag = this._restoreFolderNavigator;
-            if (flag)
+            if (this._restoreFolderNavigator)
             {
                 this._folderNavigator.Visibility = Visibility.Visible;
             }
-            bool flag2 = this._restoreBreadCrumb;
-            if (flag2)
+            if (this._restoreBreadCrumb)
             {
                 this._breadCrumb.Visibility = Visibility.Visible;
             }
@@ -581,14 +567,12 @@ namespace LanleTia.Commands {
         /// </summary>
         void ActivateTopWindow()
         {
-            PrintWizardWindow printWizardWindow = this._printWizardWindow;
-            printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintWizard_ActivateTopWindow), null);
+            this._printWizardWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(this.PrintWizard_ActivateTopWindow), null);
         }
         object PrintWizard_ActivateTopWindow(object notUsed)
         {
             Window topParent = this.GetTopParent();
-            bool flag = topParent != null;
-            if (flag)
+            if (topParent != null)
             {
                 topParent.Activate();
             }
@@ -600,7 +584,7 @@ namespace LanleTia.Commands {
         /// </summary>
         Window GetTopParent()
         {
-            DependencyObject dependencyObject = ((FrameworkElement)this._labelBrowser).Parent;
+            DependencyObject dependencyObject = this._labelBrowser.Parent;
             do
             {
                 dependencyObject = LogicalTreeHelper.GetParent(dependencyObject);
@@ -663,24 +647,21 @@ namespace LanleTia.DocumentLibrary.Utils {
         /// </summary>
         public static System.Nullable<System.DateTime> GetLastModifiedTime(RepositoryItem item)
         {
-            System.Nullable<System.DateTime> result;
-            result = default(System.Nullable<System.DateTime>);
+            System.Nullable<System.DateTime> result = null;
             if (item != null && item is RepositoryFile)
             {
                 RepositoryFile repositoryFile = item as RepositoryFile;
                 if (repositoryFile.FileInfo != null)
                 {
-                    bool flag = repositoryFile.FileInfo.ContainsKey("LastWriteTimeUtc");
-                    if (flag)
+                    if (repositoryFile.FileInfo.ContainsKey("LastWriteTimeUtc"))
                     {
-                        result = new System.Nullable<System.DateTime>(repositoryFile.FileInfo.GetPropertyValue<System.DateTime>("LastWriteTimeUtc"));
+                        result = repositoryFile.FileInfo.GetPropertyValue<System.DateTime>("LastWriteTimeUtc");
                     }
                     else
                     {
-                        bool flag2 = repositoryFile.FileInfo.ContainsKey("ModifiedTime");
-                        if (flag2)
+                        if (repositoryFile.FileInfo.ContainsKey("ModifiedTime"))
                         {
-                            result = new System.Nullable<System.DateTime>(repositoryFile.FileInfo.GetPropertyValue<System.DateTime>("ModifiedTime"));
+                            result = repositoryFile.FileInfo.GetPropertyValue<System.DateTime>("ModifiedTime");
                         }
                     }
                 }
@@ -689,7 +670,7 @@ namespace LanleTia.DocumentLibrary.Utils {
         }
         public static BitmapImage GetRepositoryFilePreviewImage(RepositoryFile file)
         {
-            return LanleTia.DocumentLibrary.Utils.RepositoryHelper.GetRepositoryFilePreviewImage(file, System.Drawing.Point.Empty);
+            return GetRepositoryFilePreviewImage(file, System.Drawing.Point.Empty);
         }
         /// <summary>
         /// An empty point means no sample position is used, and a fixed grey is made transparent
@@ -714,15 +695,13 @@ namespace LanleTia.DocumentLibrary.Utils {
                 {
                     System.Drawing.Color color = transparentColorLocation.IsEmpty ? System.Drawing.Color.FromArgb(112, 112, 112) : bitmap.GetPixel(transparentColorLocation.X, transparentColorLocation.Y);
                     bitmap.MakeTransparent(color);
-                    System.Windows.Media.Imaging.BitmapImage result = LanleTia.Library.Graphics.ImageHelper.GetBitmapImage(bitmap, System.Drawing.Imaging.ImageFormat.Png);
+                    BitmapImage result = LanleTia.Library.Graphics.ImageHelper.GetBitmapImage(bitmap, System.Drawing.Imaging.ImageFormat.Png);
                     // When the file type is known, the decode size is set from that type so
                     // previews of one type share a size.
-                    bool flag = file.FileInfo != null && file.FileInfo.ContainsKey("FileType");
-                    if (flag)
+                    if (file.FileInfo != null && file.FileInfo.ContainsKey("FileType"))
                     {
                         FileTypeBase propertyValue = file.FileInfo.GetPropertyValue<FileTypeBase>("FileType");
-                        bool flag2 = propertyValue != null;
-                        if (flag2)
+                        if (propertyValue != null)
                         {
                             result.DecodePixelWidth = propertyValue.ImageDecodeSize;
                             result.DecodePixelHeight = propertyValue.ImageDecodeSize;
