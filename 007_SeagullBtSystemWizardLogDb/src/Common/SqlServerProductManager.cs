@@ -98,8 +98,8 @@ namespace Seagull.BtSystem.Wizard.LogDb.Common
                     // KB identifier. One missing patch fails the whole check.
                     foreach (int requirement in operatingSystemFound.Requirements)
                     {
-                        WindowsPatch secretCode = (WindowsPatch)requirement;
-                        if (!WindowsPatchFinder.IsKBInstalled(secretCode.ToString()))
+                        WindowsPatch patch = (WindowsPatch)requirement;
+                        if (!WindowsPatchFinder.IsKBInstalled(patch.ToString()))
                             return CompatibilityResult.OSInsufficient;
                     }
                 }
