@@ -791,9 +791,9 @@ namespace Seagull.BtSystem.Server
         private void QueueScheduledPlans()
         {
             DbMaintenanceOwner owner = DbMaintenanceOwner.Instance;
-            // Only the first due plan in the list is offered with affinity. Every later plan,
-            // including one-shots, is checked with affinity false.
-            bool affineToRunOneShots = true;
+            // Only the first due plan in the list refreshes the owner's state. Every later plan,
+            // including one-shots, is checked without a refresh.
+            bool refreshOwner = true;
             bool okToRunScheduled;
             string sDatasource, sDatabase;
             lock (_plans) {
@@ -801,18 +801,18 @@ namespace Seagull.BtSystem.Server
                     if (plan.IsTimeToRun) {
                         okToRunScheduled = true;
                         if (plan.IsOneShot) {
-                            if (!owner.CanRunOneShotMaintenance(affineToRunOneShots)) {
+                            if (!owner.CanRunOneShotMaintenance(refreshOwner)) {
                                 // A one-shot this host may not run is skipped untouched, so its
                                 // next run time is not recalculated here.
-                                affineToRunOneShots = false;
+                                refreshOwner = false;
                                 continue;
                             }
                         } else {
-                            if (!owner.CanRunScheduledMaintenance(affineToRunOneShots)) {
+                            if (!owner.CanRunScheduledMaintenance(refreshOwner)) {
                                 okToRunScheduled = false;
                             }
                         }
-                        affineToRunOneShots = false;
+                        refreshOwner = false;
                         GetDatabaseDatasource(out sDatabase, out sDatasource);
                         plan.UpdateDBInformation(sDatasource, sDatabase);
                         // The next run time is calculated for every due plan. It is stored and the
@@ -1002,8 +1002,8 @@ namespace Seagull.BtSystem.Server
         public static bool IsLocalDbServer()
         {
             string sDatabase, sDatasource;
-            GetDatabaseDatasource(out sDatasource, out sDatabase);
-            return MsSqlSearcher.IsLocalServer(sDatabase);
+            GetDatabaseDatasource(out sDatabase, out sDatasource);
+            return MsSqlSearcher.IsLocalServer(sDatasource);
         }
 
         /// <summary>
