@@ -967,7 +967,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
             int v = m_config.SqlInstallerVersionMajor * 10;
             string sSqlSetupLog = string.Format(@"\Microsoft SQL Server\{0}\Setup Bootstrap\LOG\Summary.txt", v.ToString());  
             string sCandidate = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            string sNativeCandidate = sCandidate, sWow64Candidate;
+            string sWow64Candidate = sCandidate;
 
             // Derives both Program Files roots: from a 32-bit view it strips " (x86)" to reach the
             // native folder, otherwise it appends " (x86)" to reach the 32-bit folder. Either one
@@ -978,8 +978,8 @@ namespace Seagull.BtSystem.Wizard.LogDb
             }
             else
             {
-                sNativeCandidate = sNativeCandidate.TrimEnd(Path.DirectorySeparatorChar);
-                sNativeCandidate += " (x86)";
+                sWow64Candidate = sWow64Candidate.TrimEnd(Path.DirectorySeparatorChar);
+                sWow64Candidate += " (x86)";
             }
 
             string sDesiredLogFile = sCandidate + sSqlSetupLog;
@@ -1001,7 +1001,7 @@ namespace Seagull.BtSystem.Wizard.LogDb
             if (!bFound)
             {
                 // Look for counterpart to sDesiredLogFile (32 or 64 bit), reject if not updated in the last 5 minutes
-                sDesiredLogFile = sNativeCandidate + sSqlSetupLog;
+                sDesiredLogFile = sWow64Candidate + sSqlSetupLog;
 
                 if (!File.Exists(sDesiredLogFile))
                 {
