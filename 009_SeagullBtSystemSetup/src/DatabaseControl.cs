@@ -349,8 +349,8 @@ namespace Seagull.BtSystem.Setup
             // The limits come from the drive holding the system folder, with its total size in MB
             // as the maximum, e.g. 274877906944 bytes / 1048576 = 262144. This replaces the
             // designer's 50..999999 range.
-            string sProgramFiles = Environment.GetFolderPath(Environment.SpecialFolder.System);
-            string sDriveLetter = System.IO.Path.GetPathRoot(string.IsNullOrEmpty(sProgramFiles) ? System.IO.Path.DirectorySeparatorChar.ToString() : sProgramFiles);
+            string sSystemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            string sDriveLetter = System.IO.Path.GetPathRoot(string.IsNullOrEmpty(sSystemFolder) ? System.IO.Path.DirectorySeparatorChar.ToString() : sSystemFolder);
             System.IO.DriveInfo drvSystem = new System.IO.DriveInfo(sDriveLetter);
             long nTotalSpace = drvSystem.TotalSize / (1024 * 1024);
 
