@@ -294,7 +294,7 @@ namespace LanleTia.UI.Windows
 		/// </summary>
 		private bool Save()
 		{
-            bool requiresRestart = _panelGeneralOptions.WriteSettings();
+            bool redisplayIcons = _panelGeneralOptions.WriteSettings();
 			_panelAdvancedOptions.WriteSettings();
 			_panelSecurityOptions.WriteSettings();
 
@@ -314,7 +314,7 @@ namespace LanleTia.UI.Windows
 					if (siteData == null) continue;
 
                     // A change reported by the General panel marks every site as changed.
-                    if (requiresRestart)
+                    if (redisplayIcons)
                         siteData.HasChanged = true;
 
 					// A site with no visible users becomes a public root folder, and a public root
@@ -337,7 +337,7 @@ namespace LanleTia.UI.Windows
 				// all set.
 				_appData.Save();
 			}
-			return requiresRestart;
+			return redisplayIcons;
 		}
 
 		#endregion Private Methods
