@@ -260,7 +260,7 @@ namespace Seagull.DataViewer.BarTender
         private void ReprintLabelObject(int[] rowHandles)
         {
             List<int> labelsForReprint = new List<int>();
-            List<int> bluntReprints = new List<int>();
+            List<int> rowLabelIds = new List<int>();
             LabelObject labelObjectToPrint = null;
 
             foreach (int rowHandle in rowHandles)
@@ -281,7 +281,7 @@ namespace Seagull.DataViewer.BarTender
                     throw new Exception("Error generating label ID list: unable to find all labels in database!");
 
                 // Cleared per row so each row's IDs are merged into the overall list only once.
-                bluntReprints.Clear();
+                rowLabelIds.Clear();
 
                 bool isGroupRecord = false;
                 if (rowHandle < 0)
@@ -317,7 +317,7 @@ namespace Seagull.DataViewer.BarTender
                         {
                             Label label = records[i] as Label;
                             if (label != null)
-                                bluntReprints.Add(label.PrintedLabelID);
+                                rowLabelIds.Add(label.PrintedLabelID);
                         }
                     }
                     //To print a flip sheet group, get the associated page numbers
@@ -334,7 +334,7 @@ namespace Seagull.DataViewer.BarTender
                         if (records.Count == 0)
                             throw new Exception("Error building label ID list: invalid page ID");
 
-                        bool hasFrot = false;
+                        bool hasFront = false;
                         bool hasBack = false;
 
                         //Get label types up front - no need to process the loop otherwise
@@ -346,14 +346,14 @@ namespace Seagull.DataViewer.BarTender
                                 if (label.Back)
                                     hasBack = true;
                                 else
-                                    hasFrot = true;
+                                    hasFront = true;
                             }
 
-                            if (hasBack && hasFrot)
+                            if (hasBack && hasFront)
                                 break;
                         }
 
-                        if (!hasBack && !hasFrot)
+                        if (!hasBack && !hasFront)
                             throw new Exception("Error building label ID list: no label sides found");
 
                         // When both sides exist only fronts are walked, each followed straight
@@ -365,11 +365,11 @@ namespace Seagull.DataViewer.BarTender
 
                             if (label != null)
                             {
-                                if ((hasBack == true) && (hasFrot == true))
+                                if ((hasBack == true) && (hasFront == true))
                                 {
                                     if (label.Back == false)
                                     {
-                                        bluntReprints.Add(label.PrintedLabelID);
+                                        rowLabelIds.Add(label.PrintedLabelID);
 
                                         for (int j = 0; j < records.Count; j++)
                                         {
@@ -378,24 +378,24 @@ namespace Seagull.DataViewer.BarTender
                                             if ((bkLabel != null) && (bkLabel.Back == true) &&
                                                 DuplexLabelHelper.IsComplementaryLabel(label, bkLabel, DuplexType))
                                             {
-                                                bluntReprints.Add(bkLabel.PrintedLabelID);
+                                                rowLabelIds.Add(bkLabel.PrintedLabelID);
                                                 break;
                                             }
                                         }
                                     }
                                 }
                                 else
-                                    bluntReprints.Add(label.PrintedLabelID);
+                                    rowLabelIds.Add(label.PrintedLabelID);
                             }
                         }
                     }
                 }
                 else
                 {
-                    bluntReprints.Add(labelObjectToPrint.PrintedLabelID);
+                    rowLabelIds.Add(labelObjectToPrint.PrintedLabelID);
                 }
 
-                foreach (int labelId in bluntReprints)
+                foreach (int labelId in rowLabelIds)
                 {
                     if (!labelsForReprint.Contains(labelId))
                         labelsForReprint.Add(labelId);
