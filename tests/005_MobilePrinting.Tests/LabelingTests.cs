@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MobilePrinting.Tests
 {
-    /// <summary>Issue 12: the labeling page with its panels, printing and preview.</summary>
+    /// <summary>The labeling page with its panels, printing and preview.</summary>
     public class LabelingTests : IClassFixture<SiteBehindTheCheck>
     {
         private readonly Site site;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MobilePrinting.Tests
 {
-    /// <summary>Issue 11: the site's life and the template browser.</summary>
+    /// <summary>The site's life and the template browser.</summary>
     public class SiteTests
     {
         [Fact]
@@ -73,7 +73,7 @@ namespace MobilePrinting.Tests
 
     }
 
-    /// <summary>Issue 11: the administration and the language it chooses (a class of its own).</summary>
+    /// <summary>The administration and the language it chooses (a class of its own).</summary>
     public class AdminTests
     {
         [Fact]
