@@ -129,18 +129,18 @@ public class PreviewPanel : PanelControl
         ScaleImageSize();
 
         // if the label has rounded corners, apply rounded corners
-        bImageResult = (format.PageSetup.LabelCorners == (Shape)3)
+        bImageResult = (format.PageSetup.LabelCorners == Shape.ROUNDED_SHAPE_ALL_CORNERS)
             && System.IO.File.Exists(m_previewFilename);
         if (bImageResult)
         {
-            if (format.PageSetup.LabelShape == (Shape)2)
+            if (format.PageSetup.LabelShape == Shape.ROUNDED_RECTANGLE)
             {
                 // sample it with 1em radius.
                 imgPreview.Style.Add("border-radius", "1em");
                 imgPreview.Style.Add("-moz-border-radius", "1em");
                 imgPreview.Style.Add("-webkit-border-radius", "1em");
             }
-            else if (format.PageSetup.LabelShape == (Shape)4)
+            else if (format.PageSetup.LabelShape == Shape.ELLIPSE)
             {
                 // sample it with X / Y part of the image.
                 // If it is a legacy fashion browser, this doesn't do anything.
@@ -192,7 +192,7 @@ public class PreviewPanel : PanelControl
         TaskStatus taskStatus = Common.TaskManager.TaskQueue.QueueTaskAndWait(eitft, Common.TaskTimeout);
 
         // Check for errors.
-        if (taskStatus != (TaskStatus)3)
+        if (taskStatus != TaskStatus.Completed)
         {
             string errorStr = Resources.resource.Error_BarTender;
 
