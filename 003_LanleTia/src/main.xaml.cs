@@ -2245,7 +2245,7 @@ namespace LanleTia
             int resourceIndex = FolderTreeNavigatorMergedDictionaryIndex("FolderViewCenterImage.xaml");
             // The image is centred only for a root node with no grandchild folders while images
             // are enabled.
-            if (nodeHasChildren == false && _folderTreeViewNavigator.RootNodes.Contains(folderNode) && (int)_appData.ImageLocation != 0 && imageDockToTopEnabled == false)
+            if (nodeHasChildren == false && _folderTreeViewNavigator.RootNodes.Contains(folderNode) && _appData.ImageLocation != AppData.ImageDockLocation.None && imageDockToTopEnabled == false)
             {
                 // add it in since it doesn't exist
                 if (resourceIndex == -1)
@@ -3131,7 +3131,7 @@ namespace LanleTia
 
             // Zero stands for no image here; in that case icons are off and the top-dock resource
             // is removed.
-            if ((int)location != 0 && location == AppData.ImageDockLocation.OnTop)
+            if (location != AppData.ImageDockLocation.None && location == AppData.ImageDockLocation.OnTop)
             {
                 if(resourceIndex == -1)
                 {
@@ -3162,7 +3162,7 @@ namespace LanleTia
                 }
             }
 
-            if ((int)location == 0)
+            if (location == AppData.ImageDockLocation.None)
             {
                 // turn off icons
                 _folderTreeViewNavigator.ShowIcons = false;

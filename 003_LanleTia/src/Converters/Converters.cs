@@ -51,7 +51,7 @@ namespace LanleTia.Converters
         {
             // true maps to index 0 and false to index 1; ConvertBack reverses this, so the pair
             // round-trips.
-            int result = (bool)value == true ? (int)0 : (int)1;
+            int result = (bool)value == true ? 0 : 1;
             return result;
         }
         
