@@ -240,8 +240,6 @@ namespace Seagull.BtSystem.Setup {
 		/// Get the maintenance plan status that is configured.
 		/// </summary>
 		public DbMaintenanceInfo GetConfiguredMaintenanceInfo() {
-			DbMaintenanceInfo	info = new DbMaintenanceInfo();
-
 			if ( null == m_helper || null == m_helper.DataServiceConnection ) {
 				return null;
 			}
@@ -253,7 +251,7 @@ namespace Seagull.BtSystem.Setup {
 		/// Get the name of the maintenance plan that is configured.
 		/// </summary>
 		public string GetConfiguredPlanName() {
-			DbMaintenanceInfo	info = new DbMaintenanceInfo();
+			DbMaintenanceInfo	info;
 
 			if ( null == m_helper || null == m_helper.DataServiceConnection ) {
 				return string.Empty;
