@@ -45,9 +45,9 @@ namespace MobilePrinting.Tests
         private static string FindSite()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "005_MobilePrinting", "site")))
+            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "MobilePrinting", "site")))
                 dir = dir.Parent;
-            return Path.Combine(dir.FullName, "005_MobilePrinting", "site");
+            return Path.Combine(dir.FullName, "MobilePrinting", "site");
         }
 
         private static void Copy(string from, string to)
