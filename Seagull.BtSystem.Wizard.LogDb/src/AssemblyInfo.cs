@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
 // The tests start behind the licence check, through the wizard's own internal steps.
-[assembly: InternalsVisibleTo("007_SeagullBtSystemWizardLogDb.Tests")]
+[assembly: InternalsVisibleTo("Seagull.BtSystem.Wizard.LogDb.Tests")]
 [assembly: InternalsVisibleTo("009_SeagullBtSystemSetup.Tests")]
