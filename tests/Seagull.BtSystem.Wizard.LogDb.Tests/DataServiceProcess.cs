@@ -22,7 +22,7 @@ public sealed class DataServiceProcess : IDisposable
         Directory.CreateDirectory(DataFolder);
         Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DATA", DataFolder);
 
-        string build = Path.Combine(RepositoryRoot(), "008_SeagullBtSystemServer", "bin", "Debug");
+        string build = Path.Combine(RepositoryRoot(), "Seagull.BtSystem.Server", "bin", "Debug");
         string program = Path.Combine(Folder, "service");
         foreach (string file in Directory.GetFiles(build, "*", SearchOption.AllDirectories))
         {

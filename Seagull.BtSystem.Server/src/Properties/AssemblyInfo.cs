@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
 // The tests reach the service's internal loggers and commands.
-[assembly: InternalsVisibleTo("008_SeagullBtSystemServer.Tests")]
+[assembly: InternalsVisibleTo("Seagull.BtSystem.Server.Tests")]
