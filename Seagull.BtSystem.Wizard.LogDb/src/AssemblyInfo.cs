@@ -2,4 +2,4 @@ using System.Runtime.CompilerServices;
 
 // The tests start behind the licence check, through the wizard's own internal steps.
 [assembly: InternalsVisibleTo("Seagull.BtSystem.Wizard.LogDb.Tests")]
-[assembly: InternalsVisibleTo("009_SeagullBtSystemSetup.Tests")]
+[assembly: InternalsVisibleTo("Seagull.BtSystem.Setup.Tests")]
