@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
 // The tests set the grid view's internal duplex and blank-page settings as the viewer does.
-[assembly: InternalsVisibleTo("010_SeagullDataViewerBarTender.Tests")]
+[assembly: InternalsVisibleTo("Seagull.DataViewer.BarTender.Tests")]
