@@ -90,6 +90,8 @@ namespace Seagull.BtSystem.DataAccess.Tests
             Assert.True(size.GlobalDataUsedBytes >= 20000);
             Assert.Equal(0, size.DocumentUsedBytes);
             Assert.True(size.DatabaseSizeBytes > size.GlobalDataUsedBytes);
+            // A connection string that can't be read reports failure, not an all-zero size.
+            Assert.False(new SqlClassifier("Data Source").ReadDbSizeInfo(size));
         }
     }
 }

@@ -194,7 +194,7 @@ namespace Seagull.BtSystem.DataAccess.SqlClient
         /// <returns></returns>
         public bool ReadDbSizeInfo(DatabaseSizeInfo sizeInfo)
         {
-            bool success = true;
+            bool success = false;
             // Values are zeroed first, so categories missing from the result keep 0.
             sizeInfo.Reset();
             try
@@ -271,6 +271,7 @@ namespace Seagull.BtSystem.DataAccess.SqlClient
                                 usedByteCount = rdr.GetInt64(colUsed);
                                 sizeInfo.SetDatabaseSize(fileType, usedByteCount);
                             }
+                            success = true;
                         }
                     }
                 }
