@@ -159,8 +159,8 @@ namespace Seagull.BtSystem.Server
         /// </summary>
         public static void Start() {
             try {
-                // The startup thread is created only from the Unknown state, so a later Start call
-                // does not run DoStartup a second time.
+                // The startup thread is created only from the Unknown state, so a Start call once
+                // the server is Running does not run DoStartup a second time.
                 if (ServerState.State == ServerState.States.Unknown) {
                     m_startupThread = new TemplateThread();
                     // 100 ms synchronisation timeout for the startup thread.
@@ -171,9 +171,6 @@ namespace Seagull.BtSystem.Server
             } catch (Exception e) {
                 DataServiceTrace.TraceError(MsgNum.MSG31180, DataServiceTrace.CategoryBtSystemService, BtStrings.IDS_STARTING_SERVER_ERROR + ": ", e);
             }
-            // The state is set to Running even when creating the startup thread failed, and even
-            // before DoStartup has finished.
-            ServerState.State = ServerState.States.Running;
         }
 
         /// <summary>
@@ -243,6 +240,8 @@ namespace Seagull.BtSystem.Server
 
             // Needs the print-response queue, so it is created after that queue has been started.
             m_printEventsMonitor = new PrintEventsMonitor(m_printResponseJobThread);
+            // Clients get print jobs only from here on, with the queues started and the monitor set.
+            ServerState.State = ServerState.States.Running;
 
             DbMaintenanceManager.Instance.Start();
             DbBtGlobalDataManager.Instance.Start();

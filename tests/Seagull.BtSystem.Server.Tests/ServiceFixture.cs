@@ -56,7 +56,9 @@ namespace Seagull.BtSystem.Server.Tests
             ServiceProperties.DataServiceOptions.Maintenance.Tasks = new DataServiceMaintenanceTasksTask[] { task };
             Host = new DataServiceHost();
             Host.StartService();
-            for (int i = 0; i < 100 && DataServiceSingleton.PrintEventsMonitor == null; i++)
+            // What a client asking at once gets, before the startup thread has started the queues.
+            PrintJobBeforeStartup = new DataService().GetBtPrintJob();
+            for (int i = 0; i < 100 && ServerState.State != ServerState.States.Running; i++)
                 Thread.Sleep(100);
         }
 
@@ -89,6 +91,7 @@ namespace Seagull.BtSystem.Server.Tests
         public string EngineOutput { get { return Path.Combine(WorkFolder, "EngineOutput"); } }
         public string ConnectionString { get { return Server + ";Initial Catalog=" + DbName; } }
         public DataServiceHost Host { get; private set; }
+        public IBtPrintJob PrintJobBeforeStartup { get; private set; }
 
         /// <summary>A client connection to the service, made as the setup programs make it.</summary>
         public ServerStatelessConnection Connect()

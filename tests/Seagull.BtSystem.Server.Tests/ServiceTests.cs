@@ -77,6 +77,14 @@ namespace Seagull.BtSystem.Server.Tests
         }
 
         [Fact]
+        public void ServiceHandsOutPrintJobsOnlyOnceItsQueuesRun()
+        {
+            Assert.Null(m_service.PrintJobBeforeStartup);
+            Assert.NotNull(DataServiceSingleton.PrintEventsMonitor);
+            Assert.NotNull(new DataService().GetBtPrintJob());
+        }
+
+        [Fact]
         public void DiscoveryServerAnswersOnTheServerPort()
         {
             using (UdpClient udp = new UdpClient(0))
@@ -125,7 +133,11 @@ namespace Seagull.BtSystem.Server.Tests
                 ServiceClientHelper helper = new ServiceClientHelper();
                 helper.Host = new Peer("127.0.0.1");
                 helper.Port = port;
-                Assert.True(helper.Connect());
+                // The facade answers once the startup thread has made the service Running.
+                bool connected = false;
+                for (int i = 0; i < 50 && !(connected = helper.Connect()); i++)
+                    Thread.Sleep(100);
+                Assert.True(connected);
                 Assert.Equal(port, helper.Settings.ServerPort);
             }
             finally
